@@ -298,7 +298,7 @@ public class AccountManager : Singleton<AccountManager>
         PopupManager.Instance.PopupMessageDialog("Oops! You got disconnected!\nPress OK to reconnect.", "OK", () =>
             {
                 SceneLoader.Instance.LoadScene("Login");
-            });
+            }, null, null);
     }
 
     /// <summary>

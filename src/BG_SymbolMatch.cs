@@ -356,22 +356,22 @@ public class BG_SymbolMatch : ExtraGame {
 		switch ((SYMBOL)rewardIndex)
 		{
 			case SYMBOL.Witch:
-				SoundManager.Instance.PlayClip(symbolSound[0]);
+				SoundManager.Instance.PlayClip(symbolSound[0], false);
 				break;
 			case SYMBOL.Dolphin:
-				SoundManager.Instance.PlayClip(symbolSound[1]);
+				SoundManager.Instance.PlayClip(symbolSound[1], false);
 				break;
 			case SYMBOL.Nimo:
-				SoundManager.Instance.PlayClip(symbolSound[2]);
+				SoundManager.Instance.PlayClip(symbolSound[2], false);
 				break;
 			case SYMBOL.Turtle:
-				SoundManager.Instance.PlayClip(symbolSound[3]);
+				SoundManager.Instance.PlayClip(symbolSound[3], false);
 				break;
 			case SYMBOL.Pearl:
-				SoundManager.Instance.PlayClip (symbolSound [4]);
+				SoundManager.Instance.PlayClip (symbolSound [4], false);
 				break;
 			case SYMBOL.Mermaid:
-				SoundManager.Instance.PlayClip (symbolSound [5]);
+				SoundManager.Instance.PlayClip (symbolSound [5], false);
 				break;
 		}
 		yield return new WaitForSeconds (clickActionLength);
@@ -399,7 +399,7 @@ public class BG_SymbolMatch : ExtraGame {
 			return;
 		}
 
-		WWWManager.Instance.RequestPost (WWWManager.URL_BONUS_GAME, parameter, RequestBonusGameCallback, WWWManager.FailDeleagte.OPTION_POPUP_RETRY_CANCEL);
+		WWWManager.Instance.RequestPost (WWWManager.URL_BONUS_GAME, parameter, RequestBonusGameCallback);
 	}
 
 	/// <summary>

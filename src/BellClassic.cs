@@ -54,7 +54,7 @@ public class BellClassic : GameScene
     {
         // The reel-pair tracking used by WillShowReelSymbol is reset only when a spin starts while
         // the reels are decelerating.
-        if (reelState.State == ReelState.STATE.DECELERATING)
+        if (reelState.State == ReelState.STATE.STOP)
         {
             CurReelId = -1;
             CurReelSymbol = null;
@@ -161,7 +161,7 @@ public class BellClassic : GameScene
         var ac = FindSoundEffect(SoundEffectName_JackpotBell);
         if (ac != null)
         {
-            SoundManager.Instance.PlayClip(ac);
+            SoundManager.Instance.PlayClip(ac, false);
         }
         // Fills the visible reels with the jackpot layout built in OnSlotMachineInfoSuccess.
         ChangeReelSymbolsWithJackpot();

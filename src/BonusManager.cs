@@ -188,7 +188,7 @@ public class BonusManager : Singleton<BonusManager>
 	}
 
 	// 플레이 타임 보너스 정보(보너스 시간, 보너스 금액)을 가져온다
-	public TimeBonus.Bonus GetCurrentTimeBonus()
+	public Table.TimeBonus.Bonus GetCurrentTimeBonus()
 	{
 		// The bonus row is chosen by the account's current time-bonus order.
 		return Singleton<TableManager>.Instance.timeBonusTable.GetBonus(Singleton<AccountManager>.Instance.timeBonusOrder);

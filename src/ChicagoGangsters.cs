@@ -56,7 +56,7 @@ public class ChicagoGangsters : GameScene
 
                 if (soundEffect != null)
                 {
-                    SoundManager.Instance.PlayClip(soundEffect);
+                    SoundManager.Instance.PlayClip(soundEffect, false);
                 }
 
                 // Waits for the wild effects, which also last 1.5 s, before the multiplier

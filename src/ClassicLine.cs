@@ -423,7 +423,7 @@ public class ClassicLine : MonoBehaviour
                 else
                 {
                     SoundManager.Instance.StopClip(_feverSound);
-                    SoundManager.Instance.PlayClip(_feverSound);
+                    SoundManager.Instance.PlayClip(_feverSound, false);
                     feverSound = _feverSound;
                 }
             }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SlotMachineInfo.Symbol;
-using SimpleJSON;
 
 /// <summary>
 /// Dance-themed slot where a symbol transform covers whole reels with dancer effects before line
@@ -34,7 +33,7 @@ public class DancingParty : GameScene
     }
     public override void StartSpin()
     {
-        if (reelState.State == ReelState.WHOLE_STOP && slotMachine.symbolTransformOn)
+        if (reelState.State == ReelState.STATE.WAIT && slotMachine.symbolTransformOn)
         {
             OffSpecialSymbols();
         }

@@ -205,7 +205,7 @@ public class DazzlingCoin : GameScene
                                 string animName = "ReelBack_" + (_reelID + 1);
                                 reelBackGroup.Play(animName);
                                 if (WildSound != null)
-                                    SoundManager.Instance.PlayClip(WildSound[_reelID]);
+                                    SoundManager.Instance.PlayClip(WildSound[_reelID], false);
                                 play = true;
                             }
                             isSame = true;
@@ -253,7 +253,7 @@ public class DazzlingCoin : GameScene
                                         string animName = "ReelBack_" + (_reelID + 1);
                                         reelBackGroup.Play(animName);
                                         if (WildSound != null)
-                                            SoundManager.Instance.PlayClip(WildSound[_reelID]);
+                                            SoundManager.Instance.PlayClip(WildSound[_reelID], false);
                                         play = true;
                                     }
                                     isSame = true;

@@ -61,7 +61,7 @@ public class Game : MonoBehaviour
         param.Add("type",        AccountManager.Instance.lastMachineType);
         param.Add("version",     AccountManager.Instance.lastMachineVersion);
         
-        WWWManager.Instance.RequestPost(WWWManager.URL_MACH_INFO, param, SlotMachineInfoCallback, WWWManager.HTTP_TYPE.HTTP);
+        WWWManager.Instance.RequestPost(WWWManager.URL_MACH_INFO, param, SlotMachineInfoCallback);
     }
 
 	protected virtual void SpinStartCall()
@@ -100,7 +100,7 @@ public class Game : MonoBehaviour
 
         // Spin, FreeSpin and JackpotGame all share SpinCallback. Their results are told apart only
         // by lastGameType and by what the server returns.
-        WWWManager.Instance.RequestPost(WWWManager.URL_REEL_SPIN, param, SpinCallback, WWWManager.HTTP_TYPE.HTTP);
+        WWWManager.Instance.RequestPost(WWWManager.URL_REEL_SPIN, param, SpinCallback);
     }
 
     protected void FreeSpin()
@@ -119,7 +119,7 @@ public class Game : MonoBehaviour
         SpinStartCall();
 
         // A free spin sends no bet or line count. Only the session parameters go with it.
-        WWWManager.Instance.RequestPost(WWWManager.URL_REEL_FREESPIN, param, SpinCallback, WWWManager.HTTP_TYPE.HTTP);
+        WWWManager.Instance.RequestPost(WWWManager.URL_REEL_FREESPIN, param, SpinCallback);
     }
 
 	protected void BonusGame()
@@ -146,7 +146,7 @@ public class Game : MonoBehaviour
         param.Add("bettingLine", slotMachine.lines);
 
 
-        WWWManager.Instance.RequestPost(WWWManager.URL_JACKPOT_GAME, param, SpinCallback, WWWManager.HTTP_TYPE.HTTP);
+        WWWManager.Instance.RequestPost(WWWManager.URL_JACKPOT_GAME, param, SpinCallback);
     }
 
     protected void Respin()
@@ -178,8 +178,7 @@ public class Game : MonoBehaviour
             OnAccumulatedJackpotInfoFail();
             return;
         }
-        // This request uses HTTP2, while the other requests use HTTP.
-        WWWManager.Instance.RequestPost(WWWManager.URL_JACKPOT, param, AccumulatedJackpotInfoCallback, WWWManager.HTTP_TYPE.HTTP2);
+        WWWManager.Instance.RequestPost(WWWManager.URL_JACKPOT, param, AccumulatedJackpotInfoCallback);
 
     }
 

@@ -175,7 +175,7 @@ public class GoldRushGameScene : GameScene
 				AudioClip sound = FindSoundEffect(SoundEffectName_WildEffect);
 				if (sound != null)
 				{
-					SoundManager.Instance.PlayClip(sound);
+					SoundManager.Instance.PlayClip(sound, false);
 				}
 
                 // Only the last path tween created is appended; every path lasts 0.9 s, so the

@@ -136,9 +136,9 @@ public class JackpotNotice : MonoBehaviour
 			labelImage.gameObject.SetActive (false);
 		}
 		backImage.SetNativeSize ();
-		winMultiple.text = "X " + data.multiple.ToString().InsertComma();
+		winMultiple.text = "X " + DisplayTextUtil.InsertComma(data.multiple.ToString());
 		// The winCoin text is formatted through InsertComma with an argument of -100.
-		totalCoins.text = data.winCoin.ToString().InsertComma(-100);
+		totalCoins.text = DisplayTextUtil.InsertComma(data.winCoin.ToString(), -100);
 
 		userPanel.SetUserInfo(data.userInfo);
 

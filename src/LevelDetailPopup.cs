@@ -1,5 +1,6 @@
 using UnityEngine;
 using Table;
+using Level = Table.Level;
 using UnityEngine.UI;
 
 public class LevelDetailPopup : MonoBehaviour {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Table;
+using Level = Table.Level;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -638,7 +638,7 @@ public class LobbyScene : Lobby
 
             if (dailyBonusActivate == true)
             {
-                SoundManager.Instance.PlayClip(loopSoundEffect);
+                SoundManager.Instance.PlayClip(loopSoundEffect, false);
             }
         }
     }

@@ -254,7 +254,7 @@ public class LoginScene : MonoBehaviour {
         {
             // On a newer server version the flow stops here: Initialize never runs, and the only
             // way on is the rate popup.
-            PopupManager.Instance.PopupMessageDialog("There is a newer version available for update.", "OK", () => { PopUp_Besocial.Rate(); }, null);
+            PopupManager.Instance.PopupMessageDialog("There is a newer version available for update.", "OK", () => { PopUp_Besocial.Rate(); }, null, null);
         }
         else
         {

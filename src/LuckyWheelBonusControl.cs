@@ -181,7 +181,6 @@ public class LuckyWheelBonusControl : MonoBehaviour
     {
         PopupManager.Instance.PauseAnnounce(AccountManager.Instance.lastMachineType);
         // Cleared before the request so repeated taps do not send more requests.
-        // RetryType.UNLIMITED keeps retrying the one that was sent.
         WheelButton.ClickDelegate = null;
         ClickArrow.SetActive(false);
         RequestBonusGame();
@@ -233,7 +232,7 @@ public class LuckyWheelBonusControl : MonoBehaviour
                 }
                 else
                 {
-                    pinSoundChannel = SoundManager.Instance.PlayClip(roulettePinSound, loop: false, volume: 2f, startAlwaysPlay: true);
+                    pinSoundChannel = SoundManager.Instance.PlayClip(roulettePinSound, loop: false, vol: 2f, retain: true);
                 }
                 currentIndex = nextIndex;
             }
@@ -270,7 +269,7 @@ public class LuckyWheelBonusControl : MonoBehaviour
         if (parameters == null)
             return;
 
-        WWWManager.Instance.RequestPost(WWWManager.URL_BONUS_GAME, parameters, RequestBonusGameCallback, RetryType.UNLIMITED);
+        WWWManager.Instance.RequestPost(WWWManager.URL_BONUS_GAME, parameters, RequestBonusGameCallback);
     }
 
     void RequestBonusGameCallback(JsonData _jsonResultData)

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using LuckyWheelSwitchObject;
-using MachineSlot;
 
 /// <summary>
 /// Slot scene whose bonus flips the three reel symbols and then runs LuckyWheelBonusControl.
@@ -56,7 +55,7 @@ public class LuckyWheelWannaBell : GameScene
 
     public override void StartSpin()
     {
-        if (reelState.State == ReelState.Playing)
+        if (reelState.State == ReelState.STATE.WAIT)
         {
             for (int i = 0; i < RewardIdList.Count; ++i )
             {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MachineSlot;
 
 using System;
 using System.Collections;
@@ -60,7 +59,7 @@ public class MagicShowScene : GameScene {
 
 					var soundEffect = FindSymbolHitSoundEffect(symbol.type);
 					if (soundEffect != null) {
-						SoundManager.Instance.PlayClip(soundEffect, loop: false, volume: 1, startAlwaysPlay: false);
+						SoundManager.Instance.PlayClip(soundEffect, loop: false, vol: 1, retain: false);
 					}
 				}
 
@@ -84,7 +83,7 @@ public class MagicShowScene : GameScene {
 						if (!playingSounds.Contains(toSymbol)) {
 							var soundEffect = FindSymbolHitSoundEffect(toSymbol);
 							if (soundEffect != null) {
-								SoundManager.Instance.PlayClip(soundEffect, loop: false, volume: 1, startAlwaysPlay: false);
+								SoundManager.Instance.PlayClip(soundEffect, loop: false, vol: 1, retain: false);
 								playingSounds.Add(toSymbol);
 							}
 						}

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using SlotAPI;
 
 /// <summary>
 /// Man of jungle.

@@ -5,7 +5,6 @@ using System.Collections;
 using DG.Tweening;
 using SlotMachineInfo.Symbol;
 using SingletonPattern;
-using SoundInfo;
 
 
 public class MonsterPicnic : GameScene
@@ -423,17 +422,17 @@ public class MonsterPicnic : GameScene
 
             for (var j = 0; j < slotMachine.totalLine[i]; ++j)
             {
-                if (freeGameChoicesGameTable[i][j] && GetCurrentReelSymbol(j, i).IsScatterSymbol())
+                if (freeGameChoicesGameTable[i][j] && Symbol.IsScatterSymbol(GetCurrentReelSymbol(j, i)))
                 {
                     freeChoiceCnt++;
                 }
 
-                if (freeGameTable[i][j] && GetCurrentReelSymbol(j, i).IsScatterSymbol())
+                if (freeGameTable[i][j] && Symbol.IsScatterSymbol(GetCurrentReelSymbol(j, i)))
                 {
                     scatterCnt++;
                 }
 
-                if (bonusGameTable[i][j] && GetCurrentReelSymbol(j, i).IsBonusSymbol())
+                if (bonusGameTable[i][j] && Symbol.IsBonusSymbol(GetCurrentReelSymbol(j, i)))
                 {
                     bonusCnt++;
                 }
@@ -808,7 +807,7 @@ public class MonsterPicnic : GameScene
         {
             for (int j = 0; j < slotMachine.totalLine[i]; ++j)
             {
-                if (GetCurrentReelSymbol(j, i).IsEqual(Symbol.DUMMY))
+                if (Symbol.IsEqual(GetCurrentReelSymbol(j, i), Symbol.DUMMY))
                 {
                     var symbol = reelLines[i].GetVisibleTile(j).GetComponent<NewSymbol>();
                     var animator = symbol.symbolLayer.GetComponent<Animator>();

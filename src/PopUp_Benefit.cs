@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using System.IO;
 public class PopUp_Benefit : PopUpCommon

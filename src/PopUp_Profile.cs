@@ -315,7 +315,7 @@ public class PopUp_Profile : PopUpCommon, IPointerClickHandler
         if (_info.portrait != SingletonPattern.Singleton<AccountManager>.Instance.userInfo.portrait)
             sessionParameter.Add("portraitId", _info.portrait);
 
-        SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_USER_PROFILE, sessionParameter, OnUserProfileCallback, WWWManager.URL_TYPE.SERVER);
+        SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_USER_PROFILE, sessionParameter, OnUserProfileCallback);
     }
 
     void OnUserProfileCallback(LitJson.JsonData _data)

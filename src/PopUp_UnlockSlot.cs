@@ -77,8 +77,7 @@ public class PopUp_UnlockSlot : PopUpCommon
 
         SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_LOBBY_OUT,
                                                                     requestData,
-                                                                    new WWWManager.DelegateFunction(OnNotifyLeavedGameResult),
-                                                                    WWWManager.Loading.NOTLOOP
+                                                                    new WWWManager.DelegateFunction(OnNotifyLeavedGameResult)
                                                                    );
         PopupManager.Instance.ResumeAnnounce();
     }

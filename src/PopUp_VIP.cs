@@ -521,8 +521,7 @@ public class PopUp_VIP : PopUpCommon
         parameters.Add("tableId", _tid);
         SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_ARCHIEVEMENT_RECV,
                                                                parameters,
-                                                               Achieve_Reward_Recv_Result,
-                                                               WWWManager.Loading.NOTLOOP
+                                                               Achieve_Reward_Recv_Result
                                                                );
     }
 
@@ -574,8 +573,7 @@ public class PopUp_VIP : PopUpCommon
         PopupManager.Instance.ShowLoadingPopUp("achievelist");
         SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_ARCHIEVEMENT,
                                                                parameters,
-                                                               Achieve_Data_Refresh_Result,
-                                                               WWWManager.Loading.NOTLOOP
+                                                               Achieve_Data_Refresh_Result
                                                                );
     }
 
@@ -595,8 +593,7 @@ public class PopUp_VIP : PopUpCommon
 
         SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_EMBLEMLIST,
                                                                parameters,
-                                                               Achieve_Emblem_Recv_Result,
-                                                               WWWManager.Loading.NOTLOOP
+                                                               Achieve_Emblem_Recv_Result
                                                                );
     }
 

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using LitJson;
 using Table;
+using Product = Table.Product;
 using Spine.Unity;
 
 public class PopUp_Vault : PopUpCommon

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 
 using LitJson;
 using Table;
+using Product = Table.Product;
 
 public class PopUp_VaultInfo : PopUpCommon
 {

@@ -602,7 +602,7 @@ public class PopupManager : MonoBehaviour
         {
             parameters.Add("end_level", _endLv);
         }
-        SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_VIP_TABLE, parameters, HideLoadingPopUp_afterPacket, WWWManager.REQUEST_TYPE.CONSOLE_LOG);
+        SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_VIP_TABLE, parameters, HideLoadingPopUp_afterPacket);
     }
 
     void RequestVaultTabel(int _startLv, int _endLv)
@@ -618,7 +618,7 @@ public class PopupManager : MonoBehaviour
         {
             parameters.Add("end_level", _endLv);
         }
-        SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_VAULT_TABLE, parameters, HideLoadingPopUp_afterPacket, WWWManager.REQUEST_TYPE.CONSOLE_LOG);
+        SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_VAULT_TABLE, parameters, HideLoadingPopUp_afterPacket);
     }
 
     void RequestGetUserData(List<string> _keys, WWWManager.DelegateFunction _callback)
@@ -641,8 +641,7 @@ public class PopupManager : MonoBehaviour
 
         SingletonPattern.Singleton<WWWManager>.Instance.RequestPost(WWWManager.URL_USER_DATA
                                                 , parameters
-                                                , _callback
-                                                , WWWManager.REQUEST_TYPE.CONSOLE_LOG);
+                                                , _callback);
     }
 
     #region NoticePanel_Jackpot

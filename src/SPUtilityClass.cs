@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using BestHTTP;
-using BestHTTP.Forms;
 using LitJson;
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
-using UnityEngine.Analytics;
 using Table.Vault;
 
 public class TopUI : UiResolutionSizeCheck

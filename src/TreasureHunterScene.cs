@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using SlotMachineInfo;
+using Symbol = SlotMachineInfo.Symbol;
 
 public class TreasureHunterScene : GameScene
 {

@@ -85,7 +85,7 @@ public class TripleGoldScene : GameScene
 			AudioClip source = FindSoundEffect(niceWin ? SoundEffectName_HitHigh : SoundEffectName_HitLow);
 			
 			if (source != null)
-				SoundManager.Instance.PlayClip(source);
+				SoundManager.Instance.PlayClip(source, false);
 		}
 	}
 
@@ -140,7 +140,7 @@ public class TripleGoldScene : GameScene
 			// name.
 			AudioClip symbolHitSound = FindSoundEffect(SoundEffectName_Jackpot);
 			if (symbolHitSound != null)
-				SoundManager.Instance.PlayClip(symbolHitSound);
+				SoundManager.Instance.PlayClip(symbolHitSound, false);
 
 			// 애니메이션 빨리돌아서
 			yield return new WaitForSeconds(3f);

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Table.Achievement;
-using Table.Gift;
 
 /// <summary>
 /// Shows one achievement row: title, goal, reward, progress text and gauge, and forwards a reward

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using kk;
 using SingletonPattern;
 using CryptographySSL;
-using Stores;
 using System;
 using LitJson;
 
@@ -37,7 +35,7 @@ public class UnderTheSea : GameScene
 		// Picks one clip at random per spin; the array must hold at least one clip or indexing
 		// throws.
 		spinSound = SlotSpinBGSound[UnityEngine.Random.Range(0, SlotSpinBGSound.Length)];
-		SoundManager.Instance.PlayClip(spinSound);
+		SoundManager.Instance.PlayClip(spinSound, false);
 	}
 
 	protected override IEnumerator EndSpin()
@@ -167,7 +165,7 @@ public class UnderTheSea : GameScene
 		// just run the base behaviour.
 		if(gameState == GAME_STATE.ST_GAME_BONUS)
 		{
-			bonusController.StartGame(OnEndBonusGame);
+			bonusController.StartGame(OnEndBonusGame, null);
 			SoundManager.Instance.PlayMusic(backgroundMusicJackpotGame);
 		}
 	}	

@@ -1,4 +1,3 @@
-using kk;
 using UnityEngine;
 using System.Collections.Generic;
 using SingletonPattern;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Spine;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Wild-west slot theme: during free spins a reel that lands fully wild is tracked and shown by a
@@ -134,7 +133,7 @@ public class WildWest : GameScene {
 
     protected override void StartFreeGame()
     {
-        if (reelState.State == ReelState.STOPPED)
+        if (reelState.State == ReelState.STATE.WAIT)
         {
             if (slotMachine.hasHitInfo)
             {

@@ -67,7 +67,7 @@ namespace SlotMachineInfo.Rule
 		{
 			System.Text.StringBuilder bd = new System.Text.StringBuilder ();
 			foreach (int id in Symbols()) {
-				bd.Append ("(" + SlotMachineInfo.Symbol.Symbol.GetSymbolWithID (id).name + ")");
+				bd.Append ("(" + global::SlotMachineInfo.Symbol.Symbol.GetSymbolWithID (id).name + ")");
 			}
 			return bd.ToString ();
 		}
@@ -126,10 +126,10 @@ namespace SlotMachineInfo.Rule
 			{
 				return MatchSuccess;
 			}
-			else if (SlotMachineInfo.Symbol.Symbol.IsWildSymbol (symbolId))
+			else if (global::SlotMachineInfo.Symbol.Symbol.IsWildSymbol (symbolId))
 			{
 				foreach (int f in fixedSymbol [index].Symbols()) {
-					if (!SlotMachineInfo.Symbol.Symbol.IsWildExceptSymbol(f)) {
+					if (!global::SlotMachineInfo.Symbol.Symbol.IsWildExceptSymbol(f)) {
 						return MatchSuccess;
 					}
 				}						
@@ -149,13 +149,13 @@ namespace SlotMachineInfo.Rule
 			else
 			{
 				foreach (int f in fixedSymbol [index].Symbols()) {
-					bool isExceptSymbol = SlotMachineInfo.Symbol.Symbol.IsWildExceptSymbol(f);
+					bool isExceptSymbol = global::SlotMachineInfo.Symbol.Symbol.IsWildExceptSymbol(f);
 					foreach (int symbolId in symbolIds) {
 						if (f == symbolId)
 						{
 							return MatchSuccess;
 						}
-						else if (!isExceptSymbol && SlotMachineInfo.Symbol.Symbol.IsWildSymbol (symbolId))
+						else if (!isExceptSymbol && global::SlotMachineInfo.Symbol.Symbol.IsWildSymbol (symbolId))
 						{
 							return MatchSuccess;
 						}
@@ -263,9 +263,9 @@ namespace SlotMachineInfo.Rule
 						foreach (string symbol in symbolNames)
 						{
 							if (fr[s] == null) {
-								fr[s] = new FixedSymbol(SlotMachineInfo.Symbol.Symbol.GetSymbolWithName (symbol).id);
+								fr[s] = new FixedSymbol(global::SlotMachineInfo.Symbol.Symbol.GetSymbolWithName (symbol).id);
 							} else {
-								fr[s].Append(SlotMachineInfo.Symbol.Symbol.GetSymbolWithName (symbol).id);
+								fr[s].Append(global::SlotMachineInfo.Symbol.Symbol.GetSymbolWithName (symbol).id);
 							}
 						}
 					} else {
@@ -281,9 +281,9 @@ namespace SlotMachineInfo.Rule
 					if (index >= 0) {
 						if (symbolNames.Length == 1)
 						{
-							fr[s] = new FixedSymbol(SlotMachineInfo.Symbol.Symbol.GetSymbolWithName(symbolNames[0]).id);
+							fr[s] = new FixedSymbol(global::SlotMachineInfo.Symbol.Symbol.GetSymbolWithName(symbolNames[0]).id);
 						} else {
-							fr[s] = new FixedSymbol(SlotMachineInfo.Symbol.Symbol.GetSymbolWithName(symbolNames[index]).id);
+							fr[s] = new FixedSymbol(global::SlotMachineInfo.Symbol.Symbol.GetSymbolWithName(symbolNames[index]).id);
 						}
 					} else {
 						fr [s] = FixedSymbol.Undefined;

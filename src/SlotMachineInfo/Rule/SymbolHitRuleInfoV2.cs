@@ -32,7 +32,7 @@ namespace SlotMachineInfo.Rule
 				if (symball.EndsWith (")")) {
 					symball = symball.Substring (0, symball.IndexOf ('('));
 				}
-				symbols.Add(SlotMachineInfo.Symbol.Symbol.GetSymbolWithName(symball).id);
+				symbols.Add(global::SlotMachineInfo.Symbol.Symbol.GetSymbolWithName(symball).id);
 			}
 		}
 
