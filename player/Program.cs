@@ -1,0 +1,146 @@
+// The start: a console program standing in for the Unity player. It starts the game server
+// stand-in (or uses GAME_SERVER_URL), points the addresses the code names at it, registers the
+// build list, loads Title and steps frames in real time. Typed lines stand in for taps and keys.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+public static class Player
+{
+    /// <summary>The machine scenes, each named after its main script.</summary>
+    public static readonly string[] Machines =
+    {
+        "BellClassic", "ChicagoGangsters", "ClassicGameScene", "DancingParty", "DazzlingCoin",
+        "GoldRushGameScene", "LuckyWheelWannaBell", "MagicShowScene", "ManOfJungle", "MonsterPicnic",
+        "NeonSeven", "Neverland", "RoseGarden", "Slot21th", "TreasureHunterScene", "TripleGoldScene",
+        "UnderTheSea", "WildWest",
+    };
+
+    /// <summary>Scene name -> its main script, and PopupManager where the scene reaches it.</summary>
+    public static void RegisterBuildList()
+    {
+        Engine.RegisterScene("Title", typeof(Title), typeof(PopupManager));
+        Engine.RegisterScene("Login", typeof(LoginScene), typeof(PopupManager));
+        Engine.RegisterScene("Loading", typeof(LoadingScene), typeof(ProgressBar));
+        Engine.RegisterScene("Lobby", typeof(LobbyScene), typeof(PopupManager));
+        foreach (string machine in Machines)
+            Engine.RegisterScene(machine, typeof(Game).Assembly.GetType(machine), typeof(PopupManager));
+        Engine.RegisterScene("JP_GoldRush", typeof(JP_GoldRush));
+    }
+
+    /// <summary>Points the addresses the code names at the game server stand-in.</summary>
+    public static void MapAddresses(string serverUrl)
+    {
+        Engine.AddressMap["https://game.example"] = serverUrl;
+        Engine.AddressMap["https://chat.example"] = serverUrl;
+        Engine.AddressMap["http://192.168.100.20"] = serverUrl;
+    }
+
+    public static int Main()
+    {
+        StandIn.GameServer.Server server = null;
+        string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+        if (string.IsNullOrEmpty(url))
+        {
+            server = StandIn.GameServer.Server.Start();
+            url = server.Url;
+        }
+        Console.WriteLine("[player] game server: " + url);
+        MapAddresses(url);
+        Engine.LogWritten += line => Console.WriteLine(line);
+        Engine.SceneLoaded += name => Console.WriteLine("[scene] " + name);
+        Engine.ResourceMissing += path => Console.WriteLine("[missing resource] " + path);
+        RegisterBuildList();
+        SceneManager.LoadScene("Title");
+
+        var input = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) input.Add(line);
+            input.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        var clock = Stopwatch.StartNew();
+        double last = 0, waitUntil = 0;
+        while (!Engine.QuitRequested)
+        {
+            double now = clock.Elapsed.TotalSeconds;
+            Engine.Step((float)Math.Min(now - last, 0.1));
+            last = now;
+            if (now >= waitUntil)
+            {
+                if (input.IsCompleted) break;
+                if (input.TryTake(out string command))
+                {
+                    if (!Run(command.Trim(), ref waitUntil, now)) break;
+                }
+            }
+            Thread.Sleep(15);
+        }
+        Console.WriteLine("[player] quit");
+        if (server != null) server.Stop();
+        return 0;
+    }
+
+    static bool Run(string command, ref double waitUntil, double now)
+    {
+        string[] words = command.Split(' ', 4, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
+        switch (words[0])
+        {
+            case "quit":
+                return false;
+            case "back":
+                Engine.PressKey(KeyCode.Escape);
+                break;
+            case "wait":
+                waitUntil = now + (words.Length > 1 ? double.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1);
+                break;
+            case "tree":
+                foreach (GameObject root in Engine.RootObjects)
+                    Print(root.transform, 0);
+                break;
+            case "send":
+                if (words.Length < 3) { Console.WriteLine("[player] send <object> <method> [arg]"); break; }
+                GameObject target = Engine.RootObjects.Select(r => FindActive(r.transform, words[1])).FirstOrDefault(t => t != null);
+                if (target == null) Console.WriteLine("[player] no active object " + words[1]);
+                else if (words.Length > 3) target.SendMessage(words[2], words[3]);
+                else target.SendMessage(words[2]);
+                break;
+            default:
+                Console.WriteLine("[player] commands: send <object> <method> [arg], back, tree, wait <s>, quit");
+                break;
+        }
+        return true;
+    }
+
+    static GameObject FindActive(Transform t, string name)
+    {
+        if (!t.gameObject.activeInHierarchy) return null;
+        if (t.name == name) return t.gameObject;
+        foreach (Transform child in t)
+        {
+            GameObject found = FindActive(child, name);
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    static void Print(Transform t, int depth)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        var line = new StringBuilder(new string(' ', depth * 2)).Append(t.name);
+        Text text = t.GetComponent<Text>();
+        if (text != null && !string.IsNullOrEmpty(text.text)) line.Append(" \"").Append(text.text).Append('"');
+        Console.WriteLine(line);
+        foreach (Transform child in t) Print(child, depth + 1);
+    }
+}
