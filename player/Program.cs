@@ -125,7 +125,7 @@ public static class Player
     static GameObject FindActive(Transform t, string name)
     {
         if (!t.gameObject.activeInHierarchy) return null;
-        if (t.name == name) return t.gameObject;
+        if (t.name == name || t.name == name + " singleton") return t.gameObject;
         foreach (Transform child in t)
         {
             GameObject found = FindActive(child, name);
