@@ -71,16 +71,9 @@ public abstract class GameTest : IDisposable
 
     /// <summary>
     /// Registers a stand-in prefab for a Resources path (prefabs are not in the source): an
-    /// object carrying the given components, their serialized fields filled as a scene's would be.
+    /// object carrying the given component, its serialized fields filled as a scene's would be.
     /// </summary>
-    protected static GameObject Prefab(string path, Type component)
-    {
-        GameObject root = Engine.CreateSceneRoot(component);
-        root.SetActive(false);
-        UnityEngine.Object.DontDestroyOnLoad(root);
-        Engine.RegisterPrefab(path, root);
-        return root;
-    }
+    protected static GameObject Prefab(string path, Type component) => Engine.RegisterPrefab(path, component);
 
     /// <summary>Sets a serialized field as the scene would have.</summary>
     protected static void Set(object target, string field, object value)

@@ -91,6 +91,19 @@ namespace UnityEngine.StandIn
         /// The object Resources.Load returns for a GameObject path.
         public static void RegisterPrefab(string path, GameObject prefab) => s_Prefabs[path] = prefab;
 
+        /// Registers a stand-in prefab for the path: an object carrying the script, its fields filled as a
+        /// scene's would be, kept active under an inactive holder as a saved prefab is (no Awake until copied).
+        public static GameObject RegisterPrefab(string path, Type scriptType)
+        {
+            GameObject holder = new GameObject("Prefab " + path, false);
+            Object.DontDestroyOnLoad(holder);
+            GameObject prefab = SceneFiller.BuildRoot(scriptType);
+            prefab.transform.SetParent(holder.transform, false);
+            prefab.SetActive(true);
+            RegisterPrefab(path, prefab);
+            return prefab;
+        }
+
         internal static GameObject FindPrefab(string path) => s_Prefabs.TryGetValue(path, out GameObject go) && go != null ? go : null;
 
         static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
