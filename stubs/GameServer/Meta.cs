@@ -391,7 +391,7 @@ namespace StandIn.GameServer
                 {
                     User w = npcs[(i + daysAgo) % npcs.Count];
                     winners.Add(Obj("uid", w.uid, "userId", w.userId, "nickName", w.nickName, "level", w.level, "emblem", w.emblem, "portrait", w.portrait,
-                        "place", i, "serial", 900000L + day / 86400 * 10 + i, "prize", AsLong(lottery["prizes"][i])));
+                        "place", i + 1, "serial", 900000L + day / 86400 * 10 + i, "prize", AsLong(lottery["prizes"][i])));
                 }
                 JsonData lot = Obj("date", day, "phase", daysAgo == 0 ? "ongoing" : "closed", "prizePool", AsLong(lottery["prizePool"]),
                     "winners", daysAgo == 0 ? Arr() : winners, "myTickets", daysAgo == 0 ? Arr(s.User.lotteryTickets) : Arr());
@@ -461,7 +461,7 @@ namespace StandIn.GameServer
                 JsonData top = Arr();
                 for (int i = 0; i < ranked.Count && i < 10; i++) top.Add(Ranking(ranked[i], i, c));
                 int mine = ranked.IndexOf(s.User);
-                return Ok(Obj("contestId", AsLong(c["contestId"]), "topPlayers", top, "myPlaceData", Ranking(s.User, mine, c)));
+                return Ok(Obj("contestId", AsLong(c["contestId"]), "topPlayers", top, "myPlaceData", Ranking(s.User, s.User.contestPoints > 0 ? mine : -1, c)));
             });
             OnSession("/contest/takeBreak", (req, s) =>
             {
@@ -483,9 +483,9 @@ namespace StandIn.GameServer
                 }
                 DateTime today = DateTimeOffset.FromUnixTimeMilliseconds(NowMs).UtcDateTime.Date;
                 DateTime start = today, end = today;
-                if (period == "daily") { start = today.AddDays(offset); end = start; }
-                else if (period == "weekly") { start = today.AddDays(-(((int)today.DayOfWeek + 6) % 7) + 7 * offset); end = start.AddDays(6); }
-                else if (period == "monthly") { start = new DateTime(today.Year, today.Month, 1).AddMonths(offset); end = start.AddMonths(1).AddDays(-1); }
+                if (period == "daily") { start = today.AddDays(-offset); end = start; }   // offsetPeriod counts back: 1 is the last period
+                else if (period == "weekly") { start = today.AddDays(-(((int)today.DayOfWeek + 6) % 7) - 7 * offset); end = start.AddDays(6); }
+                else if (period == "monthly") { start = new DateTime(today.Year, today.Month, 1).AddMonths(-offset); end = start.AddMonths(1).AddDays(-1); }
                 int rank = all.IndexOf(s.User);
                 return Ok(Obj(
                     "myInfo", Obj("uid", s.User.uid, "userId", s.User.userId ?? "", "nickName", Name(s.User), "level", s.User.level, "myEmblem", s.User.emblem, "value", value(s.User), "rank", rank),
