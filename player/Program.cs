@@ -23,10 +23,13 @@ public static class Player
         "UnderTheSea", "WildWest",
     };
 
-    /// <summary>Scene name -> its main script, and PopupManager where the scene reaches it.</summary>
+    /// <summary>
+    /// Scene name -> its main script, PopupManager where the scene reaches it, and SoundHelper, the
+    /// effect player that Title leaves for every later scene.
+    /// </summary>
     public static void RegisterBuildList()
     {
-        Engine.RegisterScene("Title", typeof(Title), typeof(PopupManager));
+        Engine.RegisterScene("Title", typeof(Title), typeof(PopupManager), typeof(SoundHelper));
         Engine.RegisterScene("Login", typeof(LoginScene), typeof(PopupManager));
         Engine.RegisterScene("Loading", typeof(LoadingScene), typeof(ProgressBar));
         Engine.RegisterScene("Lobby", typeof(LobbyScene), typeof(PopupManager));
@@ -41,6 +44,7 @@ public static class Player
         Engine.AddressMap["https://game.example"] = serverUrl;
         Engine.AddressMap["https://chat.example"] = serverUrl;
         Engine.AddressMap["http://192.168.100.20"] = serverUrl;
+        Engine.AddressMap["https://play.google.com"] = serverUrl;
     }
 
     public static int Main()

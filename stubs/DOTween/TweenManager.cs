@@ -9,6 +9,11 @@ namespace DG.Tweening
     {
         static readonly List<Tween> running = new List<Tween>();
 
+        static TweenManager()
+        {
+            Engine.Resetting += running.Clear;
+        }
+
         internal static void Add(Tween t)
         {
             // Removing first keeps exactly one subscription, also after the hook list was cleared.

@@ -58,10 +58,12 @@ public abstract class GameTest : IDisposable
         Steps(2);
     }
 
-    /// <summary>Guest login through the game's own code, from the Login scene to the Lobby.</summary>
+    /// <summary>Guest login through the game's own code, from the Title scene to the Lobby.</summary>
     protected void GuestLoginToLobby()
     {
-        LoadScene("Login");
+        LoadScene("Title");
+        StepUntil(() => ActiveScene == "Login");
+        Steps(2);
         LoginScene login = UnityEngine.Object.FindObjectOfType<LoginScene>();
         Set(Get<LoadingProgress>(login, "statusText"), "messages", new[] { "Loading" });
         login.GuestLogin();

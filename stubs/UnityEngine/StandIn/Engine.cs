@@ -62,7 +62,11 @@ namespace UnityEngine.StandIn
             s_KeysDown = new HashSet<KeyCode>();
             s_KeysNext = new HashSet<KeyCode>();
             QuitRequested = false;
+            Resetting?.Invoke();
         }
+
+        /// Raised by Reset, so other stand-ins (tweens) drop what belonged to the old world.
+        public static event Action Resetting;
 
         // ---- web addresses ----
 
