@@ -176,7 +176,7 @@ public class LobbyBottomPanel : UiResolutionSizeCheck
 
 			// Paired with HideGameObject in OffTournamentShow; both run only on an actual state
 			// change because of the activeSelf checks.
-			SingletonPattern.Singleton<ApplicationFlowManager>.Instance.ShowGameObject("Canvas/LobbyBottomPanel", "OnTournamentShow");
+			SingletonPattern.Singleton<ApplicationFlowManager>.Instance.ShowGameObject("Canvas/LobbyBottomPanel", "OffTournamentShow");
 		}
     }
 

@@ -1,4 +1,10 @@
+using System.Linq;
+using Facebook.Unity;
+using StandIn.GameServer;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 public class SessionTests : GameTest
@@ -14,5 +20,167 @@ public class SessionTests : GameTest
         Assert.Equal(user.coins, account.credit);
         Assert.Equal(user.level, account.level);
         Assert.True(SlotMachineManager.Instance.numberOfMachines > 0);
+    }
+
+    /// <summary>As the scene holds it: the popup manager sits in a canvas, its cover carries an image.</summary>
+    internal static void CoverImage()
+    {
+        GameObject cover = Get<GameObject>(PopupManager.Instance, "PopBackCover");
+        if (cover.GetComponent<Image>() != null) return;
+        cover.AddComponent<Image>();
+        PopupManager.Instance.gameObject.AddComponent<Canvas>();
+    }
+
+    /// <summary>A stand-in prefab for a dialog popup carrying the project's NoticePopup, buttons with captions.</summary>
+    static void DialogPrefab(string name)
+    {
+        if (PopupManager.Instance != null) CoverImage();
+        NoticePopup popup = Prefab("Common/" + name, typeof(NoticePopup)).GetComponent<NoticePopup>();
+        foreach (string field in new[] { "okButton", "closeButton" })
+        {
+            GameObject button = Get<GameObject>(popup, field);
+            button.AddComponent<Button>();
+            new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
+        }
+    }
+
+    static NoticePopup Dialog => PopupManager.Instance.CurShowPopUp.GetComponent<NoticePopup>();
+    static string DialogText(string field) => Get<Text>(Dialog, field).text;
+    static void Press(string button) => Get<GameObject>(Dialog, button).GetComponent<Button>().onClick.Invoke();
+
+    void SignInAsGuest()
+    {
+        Engine.CreateSceneRoot(typeof(PopupManager));
+        DialogPrefab("NoticePopup");
+        AccountManager.Instance.GuestLogin();
+        StepUntil(() => AccountManager.Instance.hasSession);
+    }
+
+    [Fact]
+    public void TitleChecksTheVersionThenLoadsLogin()
+    {
+        SceneManager.LoadScene("Title");
+        StepUntil(() => ActiveScene == "Login");
+
+        Assert.Equal("1.6", AccountManager.Instance.ver);
+        Assert.Equal(new[] { 1 }, AccountManager.Instance.assetVer.AllVersions("emblems"));
+    }
+
+    [Fact]
+    public void OneSceneBuildDownloadsEachBundleWithProgressTo100()
+    {
+        Engine.Reset();
+        Engine.RegisterScene("Title", typeof(Title), typeof(PopupManager));
+        Title title = Engine.CreateSceneRoot<Title>();
+        Set(title, "AssetNames", new System.Collections.Generic.List<string> { "common", "emblems" });
+        LoadingProgress progress = Get<LoadingProgress>(title, "progressBar");
+        Set(progress, "messages", new[] { "Loading" });
+
+        StepUntil(() => Get<Text>(title, "ButtonText").text == "TOUCH THE SCREEN");
+
+        Assert.Equal(1f, Get<Image>(progress, "bar").fillAmount);
+        Assert.Equal("2", Get<Text>(title, "CurAssetCount").text);
+        Assert.Equal(2, Server.RequestLog.Count(p => p.Contains("common") || p.Contains("emblems")));
+    }
+
+    [Fact]
+    public void NewVersionShowsTheUpdateDialogAndStops()
+    {
+        Server.QueueReply("/version", "{\"code\":4,\"code_msg\":\"new version\",\"data\":null}");
+        Engine.CreateSceneRoot(typeof(PopupManager));
+        DialogPrefab("NoticePopup");
+        Engine.CreateSceneRoot(typeof(Title));
+
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
+        Steps(30);
+
+        Assert.Equal("There is a newer version available for update.", DialogText("firstText"));
+        Assert.Equal(new[] { "/version" }, Server.RequestLog.ToArray());
+    }
+
+    [Fact]
+    public void FacebookLoginOffersTheAccountChoiceThenEntersTheLobby()
+    {
+        Server.QueueReply("/user/login/facebook", "{\"code\":204,\"code_msg\":\"\",\"data\":{" +
+            "\"guestUserData\":{\"level\":3,\"coin\":1500,\"vipLevel\":0},\"facebookUserData\":{\"level\":12,\"coin\":2000000,\"vipLevel\":1}}}");
+        LoadScene("Login");
+        DialogPrefab("Pop_SelectAccount");
+        LoginScene login = Object.FindObjectOfType<LoginScene>();
+        Set(Get<LoadingProgress>(login, "statusText"), "messages", new[] { "Loading" });
+
+        login.FBLogin();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
+        Assert.StartsWith("Level 12\n", DialogText("firstText"));
+        Assert.StartsWith("Level 3\n", DialogText("secondText"));
+
+        Press("okButton");
+        StepUntil(() => ActiveScene == "Lobby");
+        Assert.Equal(StandInUser.Id, Server.UserByToken(AccountManager.Instance.token).facebookId);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void LogoutEndsTheSessionAndLoadsLogin(bool fromTopUI)
+    {
+        GuestLoginToLobby();
+        string token = AccountManager.Instance.token;
+
+        if (fromTopUI)
+            Engine.CreateSceneRoot<TopUI>().OnLogoutButton();
+        else
+            Engine.CreateSceneRoot<PopUp_LogOut>().LogOut();
+        StepUntil(() => ActiveScene == "Login");
+        Steps(10);
+
+        Assert.Null(Server.UserByToken(token));
+        Assert.False(AccountManager.Instance.hasSession);
+    }
+
+    [Fact]
+    public void TransportFailureRetriesThenOffersRetry()
+    {
+        Engine.CreateSceneRoot(typeof(PopupManager));
+        DialogPrefab("NoticePopup");
+        Server.FailNext("/user/login/guest", 3);
+
+        AccountManager.Instance.GuestLogin();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
+        Assert.Equal("Network error! Would you like to try again?", DialogText("firstText"));
+        Assert.Equal(3, Server.RequestLog.Count);
+
+        Press("okButton");
+        StepUntil(() => AccountManager.Instance.hasSession);
+        Assert.Equal(4, Server.RequestLog.Count);
+    }
+
+    [Theory]
+    [InlineData(10)]
+    [InlineData(11)]
+    public void LostSessionClearsTheAccountAndLeadsToLogin(int code)
+    {
+        SignInAsGuest();
+        Server.QueueReply("/user/data", "{\"code\":" + code + ",\"code_msg\":\"\",\"data\":null}");
+
+        AccountManager.Instance.GetUserData();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
+        Assert.Null(AccountManager.Instance.token);
+
+        Press("okButton");
+        StepUntil(() => ActiveScene == "Login");
+    }
+
+    [Fact]
+    public void ServerLockShowsItsMessageAndQuits()
+    {
+        SignInAsGuest();
+        Server.QueueReply("/user/data", "{\"code\":5,\"code_msg\":\"Server maintenance\",\"data\":null}");
+
+        AccountManager.Instance.GetUserData();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
+        Assert.Equal("Server maintenance", DialogText("firstText"));
+
+        Press("okButton");
+        Assert.True(Engine.QuitRequested);
     }
 }
