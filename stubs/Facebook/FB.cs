@@ -76,10 +76,10 @@ namespace Facebook.Unity
             Answer(callback, Cancelled());
         }
 
-        /// <summary>No app link opened the game: the result has an empty Url.</summary>
+        /// <summary>The app link that opened the game: empty unless a test set StandInUser.AppLinkUrl.</summary>
         public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
         {
-            Answer(callback, new Result("{}") { Url = string.Empty });
+            Answer(callback, new Result("{}") { Url = StandInUser.AppLinkUrl ?? string.Empty });
         }
 
         public static class Mobile
@@ -219,12 +219,16 @@ namespace Facebook.Unity
         /// <summary>Permissions the user has granted so far (every one asked is granted).</summary>
         internal static readonly HashSet<string> Granted = new HashSet<string>();
 
+        /// <summary>Test hook: the app link GetAppLink answers (none by default).</summary>
+        public static string AppLinkUrl;
+
         /// <summary>Uninitialized, signed out, nothing granted.</summary>
         public static void Reset()
         {
             FB.IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
             Granted.Clear();
+            AppLinkUrl = null;
         }
     }
 }
