@@ -132,7 +132,7 @@ public class LobbyTests : GameTest
         Assert.Equal(1, Requests("/contest/takeBreak"));
     }
 
-    [Fact(Skip = "DOTween stand-in keeps an earlier test's tweens across Engine.Reset; its DailyBonus DelayedCall spins again here")]
+    [Fact]
     public void JackpotPoolsArePolledIntoTheLobbyCountersUntilStopped()
     {
         EnterLobby();
@@ -151,7 +151,7 @@ public class LobbyTests : GameTest
         Assert.Equal(polls, Requests("/game/jackpot/prizeList"));
     }
 
-    [Fact(Skip = "DOTween stand-in keeps an earlier test's tweens across Engine.Reset; its DailyBonus DelayedCall spins again here")]
+    [Fact]
     public void TimeBonusCollectCreditsTheRewardAndStartsTheNextCountdown()
     {
         EnterLobby();
@@ -164,7 +164,7 @@ public class LobbyTests : GameTest
         Assert.True(Get<GameObject>(timeBonus, "CoolingGroup").activeSelf);
     }
 
-    [Fact(Skip = "DOTween stand-in keeps an earlier test's tweens across Engine.Reset; its DailyBonus DelayedCall spins again here")]
+    [Fact]
     public void DailyBonusWheelCreditsTheServersRewardOnceAndASecondCollectIsRefused()
     {
         EnterLobby();

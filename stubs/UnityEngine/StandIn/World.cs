@@ -101,11 +101,12 @@ namespace UnityEngine.StandIn
                 foreach (Transform x in Hierarchy(c)) yield return x;
         }
 
+        // As Unity does, the object asked is searched even while inactive; its children only when active.
         internal static IEnumerable<Component> ComponentsInChildren(GameObject go, bool includeInactive)
         {
             foreach (Transform t in Hierarchy(go.transform))
             {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
+                if (!includeInactive && t.m_GameObject != go && !t.m_GameObject.activeInHierarchy) continue;
                 foreach (Component c in t.m_GameObject.m_Components.ToArray()) yield return c;
             }
         }
