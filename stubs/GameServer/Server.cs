@@ -311,7 +311,7 @@ namespace StandIn.GameServer
                 if (v != null && v.IsObject && target.Keys.Contains(key) && target[key] != null && target[key].IsObject)
                     Merge(target[key], v);
                 else
-                    target[key] = Copy(v);
+                    target[key] = v != null && (v.IsObject || v.IsArray) ? Copy(v) : v;
             }
         }
 
