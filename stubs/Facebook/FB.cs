@@ -3,7 +3,8 @@
 // stand-in user (StandInUser) who grants every permission asked. Graph calls answer from that
 // user: "me" gives its id/name/email fields, "me/permissions" its granted permissions, any other
 // edge of "me" empty data ({"data":[]}); another object id answers a Graph error. App requests and
-// feed shares answer cancelled; Canvas.Pay answers cancelled (unpaid). Callbacks run at once.
+// feed shares answer cancelled, unless a test's own call (StandInUser.SendNextRequestTo) picked the
+// recipients of the next app request; Canvas.Pay answers cancelled (unpaid). Callbacks run at once.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -58,17 +59,17 @@ namespace Facebook.Unity
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            Answer(callback, Cancelled());
+            Answer(callback, RequestAnswer());
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<string> to, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            Answer(callback, Cancelled());
+            Answer(callback, RequestAnswer());
         }
 
         public static void AppRequest(string message, OGActionType actionType, string objectId, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            Answer(callback, Cancelled());
+            Answer(callback, RequestAnswer());
         }
 
         public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "", string linkDescription = "", Uri picture = null, string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
@@ -130,6 +131,16 @@ namespace Facebook.Unity
             dict["expiration_timestamp"] = new DateTimeOffset(token.ExpirationTime).ToUnixTimeSeconds();
             dict["granted_permissions"] = new List<string>(token.Permissions);
             return JsonSerializer.Serialize(dict);
+        }
+
+        /// <summary>Cancelled, or sent to the recipients a test's own call picked for this request.</summary>
+        static Result RequestAnswer()
+        {
+            string[] to = StandInUser.NextRequestTo;
+            StandInUser.NextRequestTo = null;
+            if (to == null)
+                return Cancelled();
+            return new Result(JsonSerializer.Serialize(new Dictionary<string, object> { { "request", "1" }, { "to", new List<string>(to) } }));
         }
 
         static Result Cancelled()
@@ -219,9 +230,18 @@ namespace Facebook.Unity
         /// <summary>Permissions the user has granted so far (every one asked is granted).</summary>
         internal static readonly HashSet<string> Granted = new HashSet<string>();
 
-        /// <summary>Uninitialized, signed out, nothing granted.</summary>
+        internal static string[] NextRequestTo;
+
+        /// <summary>A test's call: the next app request is sent to these ids instead of cancelled.</summary>
+        public static void SendNextRequestTo(params string[] ids)
+        {
+            NextRequestTo = ids;
+        }
+
+        /// <summary>Uninitialized, signed out, nothing granted, no request answer picked.</summary>
         public static void Reset()
         {
+            NextRequestTo = null;
             FB.IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
             Granted.Clear();
