@@ -106,6 +106,9 @@ public class JackpotNoticePanel : MonoBehaviour
 
 			yield return new WaitForSeconds(0.5f);
 		}
+		// Yields once so coroutine is cleared after StartCoroutine has stored it, also when
+		// nothing was shown.
+		yield return null;
 		coroutine = null;
 	}
 

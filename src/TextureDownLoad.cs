@@ -164,6 +164,7 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
 
     public Sprite GetSpriteFunc(string _name, Action<Texture2D> _callback)
     {
+        _name = url + _name;
         if (UsingTextureList.ContainsKey(_name))
         {
             Texture2D tex = GetUsingTexture(_name);
@@ -186,9 +187,7 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
                 WaitForTextureSpriteFunc.Add(_name, _action);
             }
 
-            // The download is keyed by the full URL, while callbacks are stored under the bare
-            // name, so EndCoroutineCallBackFunc looks up the URL key.
-            StartCoroutine(DownSingleTextureFunc(url + _name));
+            StartCoroutine(DownSingleTextureFunc(_name));
 
             return null;
         }

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+using BestHTTP.SocketIO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class NoticeTests : GameTest
+{
+    static GameObject WithText(GameObject go)
+    {
+        GameObject text = new GameObject("Text");
+        text.transform.SetParent(go.transform);
+        text.AddComponent<Text>();
+        return go;
+    }
+
+    static Dictionary<string, object> Notice(Dictionary<string, object> data) =>
+        new Dictionary<string, object> { { "code", 0 }, { "data", data } };
+
+    [Fact]
+    public void NoticeSocketRegistersTheUserAndCarriesWinNotices()
+    {
+        GuestLoginToLobby();
+        Prefab("JackpotNotice", typeof(JackpotNotice));
+        var hello = NoticeHub.Received.Single(m => m.EventName == "create_c2s");
+        Assert.Contains("\"uid\":\"" + AccountManager.Instance.uid + "\"", (string)hello.Args[0]);
+        Assert.Contains("\"userId\":\"" + AccountManager.Instance.userId + "\"", (string)hello.Args[0]);
+
+        AccountManager.Instance.IsJackPotAnnounceOn = true;
+        var panel = Engine.CreateSceneRoot<JackpotNoticePanel>();
+        panel.gameObject.name = "JackpotNoticePanel";
+        Steps(1);
+        string slot = SlotMachineManager.Instance.GetMachineInfoAtIndex(0).id;
+        PopupManager.Instance.PauseAnnounce(slot);
+        NoticeHub.Push("win_notice_s2c", Notice(new Dictionary<string, object> { { "slotId", slot }, { "multiple", 20 }, { "winCoin", 1000000L } }));
+        Steps(30);
+        Assert.Empty(panel.GetComponentsInChildren<JackpotNotice>(true));
+        PopupManager.Instance.ResumeAnnounce();
+        Steps(2);
+        JackpotNotice shown = panel.GetComponentsInChildren<JackpotNotice>(true).Single();
+        Assert.Equal("X 20", Get<Text>(shown, "winMultiple").text);
+
+        WWWManager.Instance.NoticeSocketClose();
+        Assert.Empty(NoticeHub.Connected);
+    }
+
+    [Fact]
+    public void TexturesDownloadOnceAndReachTheirImages()
+    {
+        GuestLoginToLobby();
+        DownLoadTexture textures = DownLoadTexture.Instance;
+        Image first = new GameObject("a").AddComponent<Image>(), second = new GameObject("b").AddComponent<Image>();
+        Assert.Null(textures.GetSprite("emblem_3.png", first));
+        StepUntil(() => first.sprite != null);
+        Assert.NotNull(textures.GetSprite("emblem_3.png", second));
+
+        Texture2D got = null;
+        textures.GetSpriteFunc("banner_1.png", t => got = t);
+        StepUntil(() => got != null);
+        Assert.NotNull(textures.GetSpriteFunc("banner_1.png", t => { }));
+
+        string picture = Server.Url + "/texture/portrait_2.png";
+        textures.SetSpriteByUrl(picture, second);
+        StepUntil(() => second.sprite != null && Server.RequestLog.Contains("/texture/portrait_2.png"));
+        textures.SetSpriteByUrl(picture, first);
+        Assert.Equal(3, Server.RequestLog.Count(p => p.StartsWith("/texture/")));
+    }
+
+    [Fact]
+    public void AssetBundleDownloadsIsCachedFoundAndUnloaded()
+    {
+        GuestLoginToLobby();
+        string url = AssetBundleLoader.assetSaveUrl + "bundles/standin";
+        int progress = -1;
+        var loader = new GameObject("loader").AddComponent<AssetBundleLoaderObj>();
+        loader.DownLoadSlot(AssetBundleLoader.assetSaveUrl + "bundles/", 7, "standin", p => progress = p);
+        StepUntil(() => progress == 100);
+        Assert.Equal(100, loader.GetDownLoadingCallBack("standin").GetProgrees);
+        Assert.True(Caching.IsVersionCached(url, 7));
+        Assert.NotNull(AssetBundleLoader.getAssetBundle("bundles/standin", 7));
+
+        AssetBundleLoader.unLoad(url, 7, true);
+        Assert.Null(AssetBundleLoader.getAssetBundle("bundles/standin", 7));
+    }
+
+    [Fact]
+    public void PopupsQueueStackAndReturnAndLoadingHidesById()
+    {
+        GuestLoginToLobby();
+        Get<GameObject>(PopupManager.Instance, "PopBackCover").AddComponent<Image>();
+        PopupManager.Instance.gameObject.AddComponent<Canvas>();
+        NoticePopup prefab = Prefab("Common/NoticePopup", typeof(NoticePopup)).GetComponent<NoticePopup>();
+        foreach (string button in new[] { "okButton", "closeButton" })
+            WithText(Get<GameObject>(prefab, button)).AddComponent<Button>();
+        Prefab("Common/Pop_A", typeof(PopUpCommon));
+        Prefab("Common/Pop_B", typeof(PopUpCommon));
+        Prefab("Common/Pop_Loading", typeof(PopUp_Loading)).SetActive(true);
+        PopupManager popups = PopupManager.Instance;
+
+        popups.PopupShow("Pop_A");
+        popups.PopupShow("Pop_B");
+        bool ok = false;
+        popups.PopupMessageDialog("Sure?", "Yes", () => ok = true, "No", null);
+        Assert.Equal("NoticePopup", popups.CurShowPopUp.name);
+        var notice = popups.CurShowPopUp.GetComponent<NoticePopup>();
+        Assert.Equal("Sure?", Get<Text>(notice, "firstText").text);
+        Get<GameObject>(notice, "okButton").GetComponent<Button>().onClick.Invoke();
+        notice.OkButtonClicked();
+        Assert.True(ok);
+        Assert.Equal("Pop_A", popups.CurShowPopUp.name);
+        popups.CurShowPopUp.GetComponent<PopUpCommon>().ClosePopup();
+        Assert.Equal("Pop_B", popups.CurShowPopUp.name);
+
+        popups.ShowLoadingPopUp("one");
+        popups.ShowLoadingPopUp("two");
+        GameObject overlay = Object.FindObjectOfType<PopUp_Loading>().gameObject;
+        popups.HideLoadingPopUp("one");
+        Assert.True(overlay.activeSelf);
+        popups.HideLoadingPopUp("two");
+        Assert.False(overlay.activeSelf);
+    }
+}
