@@ -751,7 +751,7 @@ public class CashShopManager : SingletonPattern.Singleton<CashShopManager>
                 }
 
                 PopupManager.Instance.PopupShow("Pop_PurchaseResult", true, new List<System.Object>()
-                    {rewardCoin, rewardVipPoint, vipBonus, productPrice, productType});
+                    {vipBonus, rewardVipPoint, rewardCoin, productPrice, productType});
             }
 
             if (jsonData.Keys.Contains("vip"))

@@ -1,0 +1,177 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopTests : GameTest
+{
+    // A Google Play receipt as Unity IAP hands it over (the test's own paid store answer).
+    const string Receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"t1\",\"Payload\":\"{\\\"json\\\":\\\"{\\\\\\\"orderId\\\\\\\":\\\\\\\"o1\\\\\\\"}\\\",\\\"signature\\\":\\\"s1\\\"}\"}";
+
+    /// <summary>UnityIAPHelper keeps the store in static fields; each test is a fresh start of the app.</summary>
+    public ShopTests()
+    {
+        foreach (string field in new[] { "controller", "extensions", "Initializing", "initCallback" })
+        {
+            var info = typeof(UnityIAPHelper).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            info.SetValue(null, info.FieldType == typeof(bool) ? (object)false : null);
+        }
+    }
+
+    static T Popup<T>(string name) where T : Component => Prefab("Common/" + name, typeof(T)).GetComponent<T>();
+
+    static T Shown<T>() where T : Component =>
+        Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+
+    /// <summary>What the Lobby scene gives the popup manager: its canvas, the back cover's image and the loading popup (saved active).</summary>
+    void PopupsReady()
+    {
+        Get<GameObject>(PopupManager.Instance, "PopBackCover").AddComponent<Image>();
+        PopupManager.Instance.gameObject.AddComponent<Canvas>();
+        Prefab("Common/Pop_Loading", typeof(PopUp_Loading)).SetActive(true);
+        lock (Log) Log.Clear();
+    }
+
+    static GameObject Child(Component parent, System.Type component)
+    {
+        GameObject go = Engine.CreateSceneRoot(component);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static readonly string[] Segments = { "LeftTopImage", "TopImage", "RightTopImage", "CenterImage", "LeftBottomImage", "BottomImage", "RightBottomImage" };
+
+    static GameObject Led(Component parent)
+    {
+        GameObject led = Child(parent, typeof(LedDigit));
+        foreach (string name in Segments) new GameObject(name).transform.SetParent(led.transform, false);
+        return led;
+    }
+
+    static bool Lit(GameObject led, string segment) => led.transform.FindChild(segment).gameObject.activeSelf;
+
+    StandIn.GameServer.Server.User User => Server.UserByToken(AccountManager.Instance.token);
+
+    [Fact]
+    public void TheProductTablesFillTheShopRows()
+    {
+        GuestLoginToLobby();
+        PopupsReady();
+        CashShopPopup prefab = Popup<CashShopPopup>("Pop_CashShop");
+        Set(prefab, "Items", new List<CashItemPanel> { Child(prefab, typeof(CashItemPanel)).GetComponent<CashItemPanel>(), Child(prefab, typeof(CashItemPanel)).GetComponent<CashItemPanel>() });
+        Set(prefab, "Bt_Coins", Child(prefab, typeof(UiTabButton)));
+        Set(prefab, "Bt_Coins_Begin", Child(prefab, typeof(UiTabButton)));
+        GameObject normal = Prefab("Shop/SubItemPanel_normal", typeof(SubscriptionItemPanel));
+        normal.AddComponent<LayoutElement>();
+        foreach (string field in new[] { "totalDurationText", "extendBonusText" })
+            Set(normal.GetComponent<SubscriptionItemPanel>(), field, null);   // a row with no subscription has none
+        Set(normal.GetComponent<SubscriptionItemPanel>(), "totalDurationSprite", new List<Sprite> { new Sprite(), new Sprite(), new Sprite() });
+        Popup<PopUp_BeginnerPack>("Pop_BeginnerPack");
+
+        PopupManager.Instance.PopupShow("Pop_CashShop");
+        StepUntil(() => Shown<CashShopPopup>() != null);
+        StepUntil(() => PopupManager.Instance.IsExist("Pop_BeginnerPack"));
+        CashShopPopup shop = Shown<CashShopPopup>();
+        CashItemPanel first = Get<List<CashItemPanel>>(shop, "Items")[1];
+        Assert.Equal("$1.99", Get<Text>(first, "PriceText").text);
+        Assert.Equal("20,000", Get<Text>(first, "ValueText").text);
+        Transform subscriptions = Get<RectTransform>(shop, "subscriptionContent");
+        Assert.Equal(1, subscriptions.childCount);
+        Assert.Equal("$4.99", Get<Text>(subscriptions.GetChild(0).GetComponent<SubscriptionItemPanel>(), "PriceText").text);
+
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void APaidPurchaseIsTransferredAndShowsTheResult()
+    {
+        GuestLoginToLobby();
+        PopupsReady();
+        Popup<PopUp_PurchaseResult>("Pop_PurchaseResult");
+        long credit = AccountManager.Instance.credit;
+        StandInStore.PayNextPurchase(Receipt);
+        Server.AcceptPayments(true);
+        bool bought = false;
+
+        CashShopManager.Instance.Purchase(CashShopManager.Instance.items["coinPackage"][0], () => bought = true);
+        StepUntil(() => bought);
+        Steps(5);
+
+        Assert.Equal(credit + 20000, AccountManager.Instance.credit);
+        Assert.Equal(User.coins, AccountManager.Instance.credit);
+        PopUp_PurchaseResult result = Shown<PopUp_PurchaseResult>();
+        Assert.Equal("2 POINTS", Get<Text>(result, "vipPointText").text);
+        Assert.False(Get<GameObject>(result, "vipRewardPanel").activeSelf);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void SpecialOffersOpenAndABuyEndsUnpaid()
+    {
+        GuestLoginToLobby();
+        PopupsReady();
+        PopUp_CashShopTimeLimit timeLimit = Popup<PopUp_CashShopTimeLimit>("Pop_CashShopTimeLimit");
+        Set(timeLimit, "timeLeftLedDigit10", Led(timeLimit));
+        Set(timeLimit, "timeLeftLedDigit1", Led(timeLimit));
+        Popup<PopUp_CashShopSpecial>("Pop_CashShopSpecial");
+        Popup<PopUp_BeginnerPack>("Pop_BeginnerPack");
+
+        CashShopManager.Instance.CheckSpecialOffers();
+        StepUntil(() => PopupManager.Instance.IsExist("Pop_BeginnerPack"));
+
+        Assert.True(PopupManager.Instance.IsExist("Pop_CashShopSpecial"));
+        PopUp_CashShopTimeLimit shown = Shown<PopUp_CashShopTimeLimit>();
+        GameObject tens = Get<GameObject>(shown, "timeLeftLedDigit10"), ones = Get<GameObject>(shown, "timeLeftLedDigit1");
+        Assert.True(Lit(tens, "CenterImage") && !Lit(tens, "LeftTopImage"));   // 3
+        Assert.True(!Lit(ones, "CenterImage") && Lit(ones, "LeftTopImage"));   // 0
+        Steps(36);
+        Assert.True(Lit(tens, "LeftBottomImage") && !Lit(tens, "LeftTopImage")); // 2
+        Assert.True(Lit(ones, "CenterImage") && !Lit(ones, "LeftBottomImage")); // 9
+        Assert.Equal("BUY NOW <color=#ffff00>FOR <size=32>$2.99</size></color>", Get<Text>(shown, "buyPriceButtonText").text);
+        long credit = AccountManager.Instance.credit;
+
+        shown.Buy();
+        StepUntil(() => Server.RequestLog.Contains("/shop/purchaseOrder"));
+        Steps(10);
+
+        Assert.Single(User.orders.Values, o => o.productId == 401 && !o.paid);
+        Assert.DoesNotContain("/shop/purchasePayment", Server.RequestLog);
+        Assert.Equal(credit, AccountManager.Instance.credit);
+        Assert.True(shown.gameObject.activeInHierarchy);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void ContinueOfferListsItsProducts()
+    {
+        GuestLoginToLobby();
+        PopupsReady();
+        List<Table.Product.Item> offered = null;
+
+        CashShopManager.Instance.RequestContinueOffer(list => offered = list);
+        StepUntil(() => offered != null);
+
+        Assert.All(offered, p => Assert.Equal("continueOffer", p.subType));
+        Assert.NotEmpty(offered);
+    }
+
+    [Fact]
+    public void PendingPaymentsAreTransferredAtLobbyStart()
+    {
+        GuestLoginToLobby();
+        PopupsReady();
+        Server.AcceptPayments(true);
+        var order = new StandIn.GameServer.Server.Order { uuid = "u1", productId = 101, paid = true };
+        User.orders[order.uuid] = order;
+        long credit = AccountManager.Instance.credit;
+
+        CashShopManager.Instance.TransferPayments();
+        StepUntil(() => order.transferred);
+        Steps(5);
+
+        Assert.Equal(credit + 20000, AccountManager.Instance.credit);
+    }
+}
