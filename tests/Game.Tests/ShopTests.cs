@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using LitJson;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.StandIn;
@@ -173,5 +174,35 @@ public class ShopTests : GameTest
         Steps(5);
 
         Assert.Equal(credit + 20000, AccountManager.Instance.credit);
+    }
+
+    [Theory]
+    [InlineData(0)]     // no product: the free server upgrade
+    [InlineData(101)]   // a product: the purchase, which the store leaves unpaid
+    public void VaultUpgradeTakesTheFreePathOrAnUnpaidPurchase(int productId)
+    {
+        JsonData table = JsonMapper.ToObject(System.IO.File.ReadAllText(System.IO.Path.Combine(Server.DataDir, "vault.json")))["table"];
+        foreach (JsonData row in table) { row["productId"] = productId; row["price"] = productId > 0 ? 1.99 : 0.0; }
+        Server.QueueReply("/vault/table", JsonMapper.ToObject("{\"coinsSaved\":0,\"table\":" + table.ToJson() + "}"));
+        GuestLoginToLobby();
+        PopupsReady();
+        PopUp_VaultInfo prefab = Popup<PopUp_VaultInfo>("Pop_VaultInfo");
+        var sprites = Enumerable.Range(0, 6).Select(_ => new Sprite()).ToList();
+        Set(prefab, "Grade_Images", sprites);
+        Set(prefab, "Grade_Text_Images", sprites);
+        Get<GameObject>(prefab, "UpGradeBt").AddComponent<Button>();
+
+        PopupManager.Instance.PopupShow("Pop_VaultInfo", true, new List<object> { 1 });
+        PopUp_VaultInfo info = Shown<PopUp_VaultInfo>();
+        Assert.Equal(productId > 0 ? "UPGRADE for $1.99" : "UPGRADE for FREE", Get<Text>(info, "upgradePriceText").text);
+        info.OnUpgrade();
+        StepUntil(() => Server.RequestLog.Contains(productId > 0 ? "/shop/purchaseOrder" : "/vault/upgrade"));
+        Steps(10);
+
+        Assert.Equal(productId > 0 ? 1 : 2, AccountManager.Instance.vaultGrade);
+        Assert.Equal(AccountManager.Instance.vaultGrade, User.vaultLevel);
+        Assert.Equal(productId > 0 ? 1 : 0, User.orders.Count);
+        Assert.DoesNotContain("/shop/purchasePayment", Server.RequestLog);
+        Assert.Empty(Errors());
     }
 }
