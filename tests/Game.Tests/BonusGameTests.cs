@@ -19,8 +19,6 @@ public class BonusGameTests : GameTest
             if (scene != type) return;
             Engine.SceneLoaded -= fill;
             foreach (string name in new[] { "SlotBack", "ReelObjects" }) new GameObject(name);
-            GameObject cover = Get<GameObject>(PopupManager.Instance, "PopBackCover");
-            if (cover.GetComponent<Image>() == null) cover.AddComponent<Image>();
             GameObject popParent = Get<RectTransform>(PopupManager.Instance, "PopParent").gameObject;
             if (popParent.GetComponent<Canvas>() == null) popParent.AddComponent<Canvas>();
             GameObject general = Engine.CreateSceneRoot(typeof(GeneralSymbol));

@@ -27,6 +27,34 @@ public abstract class GameTest : IDisposable
         Player.MapAddresses(Server.Url);
         Player.RegisterBuildList();
         Engine.LogWritten += OnLog;
+        Prefab("Common/Pop_Loading", typeof(PopUp_Loading));
+        WhenSceneLoads(name => SceneContent());
+    }
+
+    /// <summary>
+    /// Content the scenes hold, given after each load (and by a test that builds roots itself):
+    /// popups sit on a canvas under a cover that is an Image, and Title's effect player has a
+    /// clip for each effect.
+    /// </summary>
+    protected static void SceneContent()
+    {
+        PopupManager popups = PopupManager.Instance;
+        if (popups != null && popups.GetComponent<Canvas>() == null)
+        {
+            popups.gameObject.AddComponent<Canvas>();
+            Get<GameObject>(popups, "PopBackCover").AddComponent<UnityEngine.UI.Image>();
+        }
+        if (SoundHelper._instance != null && SoundHelper._instance.soundEffectClip.Length == 0)
+            SoundHelper._instance.soundEffectClip = new AudioClip[(int)SoundHelper.FX_ID.SOUND_EFFECT_SIZE];
+    }
+
+    readonly List<Action<string>> sceneHooks = new List<Action<string>>();
+
+    /// <summary>Runs after each scene load (after Awake, before Start), for this test only.</summary>
+    protected void WhenSceneLoads(Action<string> hook)
+    {
+        sceneHooks.Add(hook);
+        Engine.SceneLoaded += hook;
     }
 
     void OnLog(string line) { lock (Log) Log.Add(line); }
@@ -34,6 +62,7 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Engine.LogWritten -= OnLog;
+        foreach (Action<string> hook in sceneHooks) Engine.SceneLoaded -= hook;
         Server.Stop();
     }
 

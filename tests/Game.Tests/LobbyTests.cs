@@ -32,7 +32,6 @@ public class LobbyTests : GameTest
     /// <summary>Guest login into the Lobby with the lobby's prefabs, and its time bonus panel as the scene holds it.</summary>
     void EnterLobby()
     {
-        LivePrefab("Common/Pop_Loading", typeof(PopUp_Loading));
         LivePrefab("Lobby/GameButtonPage", typeof(GridLayoutGroup));
         LivePrefab("Lobby/Toggle", typeof(Toggle));
         GameObject body = LivePrefab("Lobby/Banner_Body", typeof(LobbyBanner));
@@ -53,14 +52,8 @@ public class LobbyTests : GameTest
             Child<Text>(item);
             item.AddComponent<RouletteItem>();
         }
-        Engine.SceneLoaded += name =>
+        WhenSceneLoads(name =>
         {
-            // The scenes' popups sit on a canvas, under a cover that is an Image.
-            PopupManager popups = UnityEngine.Object.FindObjectOfType<PopupManager>();
-            if (popups == null) return;
-            if (popups.GetComponent<Canvas>() == null) popups.gameObject.AddComponent<Canvas>();
-            GameObject cover = Get<GameObject>(popups, "PopBackCover");
-            if (cover.GetComponent<Image>() == null) cover.AddComponent<Image>();
             if (name != "Lobby") return;
             timeBonus = Engine.CreateSceneRoot<TimeBonus>();
             GameObject panel = new GameObject("TimeBonusOrderPanel");
@@ -73,8 +66,7 @@ public class LobbyTests : GameTest
             LobbyScene scene = UnityEngine.Object.FindObjectOfType<LobbyScene>();
             scene.timeBonusCanvas = timeBonus.gameObject;
             scene.TogglePanel.AddComponent<ToggleGroup>();
-        };
-        Engine.CreateSceneRoot<SoundHelper>().soundEffectClip = new AudioClip[Enum.GetValues(typeof(SoundHelper.FX_ID)).Length];
+        });
         GuestLoginToLobby();
         lobby = UnityEngine.Object.FindObjectOfType<LobbyScene>();
     }

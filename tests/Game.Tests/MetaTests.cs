@@ -10,7 +10,6 @@ public class MetaTests : GameTest
 {
     public MetaTests()
     {
-        Asset("Common/Pop_Loading", typeof(PopUp_Loading));
     }
     /// <summary>A child at the path under parent (made where missing) with the given components.</summary>
     static GameObject Node(GameObject parent, string path, params Type[] components)

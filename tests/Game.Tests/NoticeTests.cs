@@ -72,6 +72,7 @@ public class NoticeTests : GameTest
     public void AssetBundleDownloadsIsCachedFoundAndUnloaded()
     {
         GuestLoginToLobby();
+        AssetBundleLoader.assetSaveUrl = AccountManager.Instance.resourceUrl; // as Title does; one server per run
         string url = AssetBundleLoader.assetSaveUrl + "bundles/standin";
         int progress = -1;
         var loader = new GameObject("loader").AddComponent<AssetBundleLoaderObj>();
@@ -89,14 +90,11 @@ public class NoticeTests : GameTest
     public void PopupsQueueStackAndReturnAndLoadingHidesById()
     {
         GuestLoginToLobby();
-        Get<GameObject>(PopupManager.Instance, "PopBackCover").AddComponent<Image>();
-        PopupManager.Instance.gameObject.AddComponent<Canvas>();
         NoticePopup prefab = Prefab("Common/NoticePopup", typeof(NoticePopup)).GetComponent<NoticePopup>();
         foreach (string button in new[] { "okButton", "closeButton" })
             WithText(Get<GameObject>(prefab, button)).AddComponent<Button>();
         Prefab("Common/Pop_A", typeof(PopUpCommon));
         Prefab("Common/Pop_B", typeof(PopUpCommon));
-        Prefab("Common/Pop_Loading", typeof(PopUp_Loading)).SetActive(true);
         PopupManager popups = PopupManager.Instance;
 
         popups.PopupShow("Pop_A");
@@ -113,9 +111,10 @@ public class NoticeTests : GameTest
         popups.CurShowPopUp.GetComponent<PopUpCommon>().ClosePopup();
         Assert.Equal("Pop_B", popups.CurShowPopUp.name);
 
+        popups.HideLoadingPopUp(); // the lobby without its prefabs left "slotlist" up
         popups.ShowLoadingPopUp("one");
         popups.ShowLoadingPopUp("two");
-        GameObject overlay = Object.FindObjectOfType<PopUp_Loading>().gameObject;
+        GameObject overlay = Get<PopUp_Loading>(popups, "LoadingPopUp").gameObject;
         popups.HideLoadingPopUp("one");
         Assert.True(overlay.activeSelf);
         popups.HideLoadingPopUp("two");

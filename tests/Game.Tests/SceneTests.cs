@@ -53,7 +53,6 @@ public class SceneTests : GameTest
         Prefab("Common/Pop_Quit", typeof(PopUp_Quit));
         ApplicationFlowManager.Instance.OpenLiveContest();
         StepUntil(() => ActiveScene == "Lobby" && tournaments.gameObject.activeSelf);
-        SessionTests.CoverImage();
 
         Engine.PressKey(KeyCode.Escape);
         Steps(2);

@@ -22,19 +22,10 @@ public class SessionTests : GameTest
         Assert.True(SlotMachineManager.Instance.numberOfMachines > 0);
     }
 
-    /// <summary>As the scene holds it: the popup manager sits in a canvas, its cover carries an image.</summary>
-    internal static void CoverImage()
-    {
-        GameObject cover = Get<GameObject>(PopupManager.Instance, "PopBackCover");
-        if (cover.GetComponent<Image>() != null) return;
-        cover.AddComponent<Image>();
-        PopupManager.Instance.gameObject.AddComponent<Canvas>();
-    }
-
     /// <summary>A stand-in prefab for a dialog popup carrying the project's NoticePopup, buttons with captions.</summary>
     static void DialogPrefab(string name)
     {
-        if (PopupManager.Instance != null) CoverImage();
+        SceneContent();
         NoticePopup popup = Prefab("Common/" + name, typeof(NoticePopup)).GetComponent<NoticePopup>();
         foreach (string field in new[] { "okButton", "closeButton" })
         {

@@ -27,12 +27,8 @@ public class ShopTests : GameTest
     static T Shown<T>() where T : Component =>
         Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 
-    /// <summary>What the Lobby scene gives the popup manager: its canvas, the back cover's image and the loading popup (saved active).</summary>
     void PopupsReady()
     {
-        Get<GameObject>(PopupManager.Instance, "PopBackCover").AddComponent<Image>();
-        PopupManager.Instance.gameObject.AddComponent<Canvas>();
-        Prefab("Common/Pop_Loading", typeof(PopUp_Loading)).SetActive(true);
         lock (Log) Log.Clear();
     }
 

@@ -22,14 +22,6 @@ public class SocialTests : GameTest
             caption.transform.SetParent(go.transform);
             caption.AddComponent<Text>();
         }
-        Prefab("Common/Pop_Loading", typeof(PopUp_Loading)).SetActive(true);
-    }
-
-    new void GuestLoginToLobby()
-    {
-        base.GuestLoginToLobby();
-        Get<GameObject>(PopupManager.Instance, "PopBackCover").AddComponent<Image>();
-        PopupManager.Instance.gameObject.AddComponent<Canvas>();
     }
 
     /// <summary>The inbox popup as the scene holds it, each row prefab carrying Mail.</summary>
