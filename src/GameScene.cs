@@ -1386,7 +1386,7 @@ public class GameScene : Game
 
     protected void AddCredit(long _coin)
     {
-        SingletonPattern.Singleton<AccountManager>.Instance.AddCredit(_coin);
+        SingletonPattern.Singleton<AccountManager>.Instance.AddCredit(_coin, false);
         SetCreditCoin(creditCoin + _coin);
         topUI.UpdateCredit(creditCoin);
 		if (BabySpinEnableListener != null)
@@ -1396,7 +1396,7 @@ public class GameScene : Game
     }
     protected void SubCredit(long _coin)
     {
-        SingletonPattern.Singleton<AccountManager>.Instance.SubCredit(_coin);
+        SingletonPattern.Singleton<AccountManager>.Instance.SubCredit(_coin, false);
         SetCreditCoin(creditCoin - _coin);
         topUI.UpdateCredit(creditCoin);
     }
