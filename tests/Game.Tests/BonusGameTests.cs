@@ -7,66 +7,12 @@ using Xunit;
 
 public class BonusGameTests : GameTest
 {
-    /// <summary>The least machine content GameScene looks up (the scenes and prefabs are not in the source).</summary>
-    void EnterMachine(string type)
-    {
-        Prefab("GlobalShade", typeof(SpriteRenderer));
-        Prefab("NormalWin", typeof(Animator));
-        UnityEngine.Object.DontDestroyOnLoad(new GameObject("EffectPanel"));
-        Action<string> fill = null;
-        fill = scene =>
-        {
-            if (scene != type) return;
-            Engine.SceneLoaded -= fill;
-            foreach (string name in new[] { "SlotBack", "ReelObjects" }) new GameObject(name);
-            GameObject popParent = Get<RectTransform>(PopupManager.Instance, "PopParent").gameObject;
-            if (popParent.GetComponent<Canvas>() == null) popParent.AddComponent<Canvas>();
-            GameObject general = Engine.CreateSceneRoot(typeof(GeneralSymbol));
-            GameObject symbol = new GameObject("Symbol");
-            symbol.SetActive(false);
-            symbol.AddComponent<NewSymbol>().symbolPrefabs = Enumerable.Repeat(general, 20).ToArray();
-            symbol.SetActive(true);
-            GameObject panel = new GameObject("SlotControlPanel");
-            panel.SetActive(false);
-            foreach (string path in new[] { "TotalBetCoinsPanel/TotalBetCoinsText", "WinCoinsPanel/WinCoinsText", "AutoSpinButton/SpinCountText",
-                "AutoSpinButton/AutoSpinIcon", "AutoSpineButton2", "SpinCountPanel", "SpinButton", "StopAutoButton", "PayTableButton" })
-            {
-                Transform parent = panel.transform;
-                foreach (string part in path.Split('/'))
-                {
-                    Transform child = parent.Find(part) ?? new GameObject(part).transform;
-                    child.SetParent(parent);
-                    parent = child;
-                }
-                parent.gameObject.AddComponent(path.EndsWith("Text") ? typeof(Text) : typeof(Button));
-            }
-            panel.transform.Find("AutoSpinButton").gameObject.AddComponent<Button>();
-            SlotControlPanel control = panel.AddComponent<SlotControlPanel>();
-            Set(control, "spinButtonImage", panel.transform.Find("SpinButton").gameObject.AddComponent<Image>());
-            Set(control, "BottomUiTr", panel.transform);
-            Set(control, "BabySpin", Engine.CreateSceneRoot<UiBabySpinIcon>());
-            Set(control, "CoinMovePath", Engine.CreateSceneRoot<WinCoinPath>());
-            foreach (string name in new[] { "FreeGameEffect", "FreeGamePanel", "JackpotGamePanel" }) Set(control, name, new GameObject(name));
-            foreach (string name in new[] { "FreeGameCountText", "JackpotGameCountText" }) Set(control, name, new GameObject(name).AddComponent<Text>());
-            panel.SetActive(true);
-            GameScene game = UnityEngine.Object.FindObjectOfType<GameScene>();
-            Set(game, "symbolPrefab", symbol);
-            if (type != "LuckyWheelWannaBell" && type != "MonsterPicnic") Set(game, "SlotSpinBGSound", new[] { new AudioClip() });
-        };
-        Engine.SceneLoaded += fill;
-        SceneLoader.Instance.SelectSlotMachineWithType(type);
-        StepUntil(() => ActiveScene == type);
-        Steps(5);
-    }
-
     [Fact]
     public void MermaidChestPicksRevealTheServersKeysAndCreditTheWin()
     {
-        GuestLoginToLobby();
         GameObject result = Prefab("Common/Pop_Result", typeof(PopUp_Result));
         Get<PopUp_Result_Display>(result.GetComponent<PopUp_Result>(), "bonusGameParts").effect.AddComponent<PopUpEffect>();
-        EnterMachine("UnderTheSea");
-        UnderTheSea scene = UnityEngine.Object.FindObjectOfType<UnderTheSea>();
+        var scene = (UnderTheSea)EnterMachine("UnderTheSea", game => Set(game, "SlotSpinBGSound", new[] { new AudioClip() }));
         BG_Mermaid bonus = Get<BG_Mermaid>(scene, "bonusController");
         var boxes = Enumerable.Range(0, 4).Select(i => Engine.CreateSceneRoot<SecretBox>()).ToList();
         boxes.ForEach(b => b.gameObject.AddComponent<Collider>());

@@ -7,6 +7,7 @@ using StandIn.GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -45,7 +46,7 @@ public abstract class GameTest : IDisposable
             Get<GameObject>(popups, "PopBackCover").AddComponent<UnityEngine.UI.Image>();
         }
         if (SoundHelper._instance != null && SoundHelper._instance.soundEffectClip.Length == 0)
-            SoundHelper._instance.soundEffectClip = new AudioClip[(int)SoundHelper.FX_ID.SOUND_EFFECT_SIZE];
+            SoundHelper._instance.soundEffectClip = Enumerable.Range(0, (int)SoundHelper.FX_ID.SOUND_EFFECT_SIZE).Select(_ => new AudioClip()).ToArray();
     }
 
     readonly List<Action<string>> sceneHooks = new List<Action<string>>();
@@ -105,6 +106,97 @@ public abstract class GameTest : IDisposable
     /// object carrying the given component, its serialized fields filled as a scene's would be.
     /// </summary>
     protected static GameObject Prefab(string path, Type component) => Engine.RegisterPrefab(path, component);
+
+    /// <summary>Finds or makes the child at an "A/B" path, with the given components.</summary>
+    protected static GameObject Child(GameObject parent, string path, params Type[] components)
+    {
+        Transform t = parent.transform;
+        foreach (string name in path.Split('/'))
+        {
+            Transform c = t.FindChild(name);
+            if (c == null) { c = new GameObject(name).transform; c.SetParent(t, false); }
+            t = c;
+        }
+        foreach (Type type in components) if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
+        return t.gameObject;
+    }
+
+    /// <summary>Gives each unset serialized object field a blank child, as a scene's placeholder would be.</summary>
+    protected static void Fill(Component c)
+    {
+        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
+                else if (typeof(Transform).IsAssignableFrom(f.FieldType)) f.SetValue(c, Child(c.gameObject, f.Name).transform);
+                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(MonoBehaviour))
+                {
+                    Component made = Child(c.gameObject, f.Name, f.FieldType).GetComponent(f.FieldType);
+                    if (made is MonoBehaviour) Fill(made);
+                    f.SetValue(c, made);
+                }
+            }
+    }
+
+    /// <summary>
+    /// Guest login, then enters the machine as the lobby does; the scene gets the content GameScene
+    /// looks up by name (reel tiles, reel container, shade and win prefabs, symbol prefab, pay line,
+    /// control panel). The lobby's own faults are cleared from the log.
+    /// </summary>
+    protected GameScene EnterMachine(string machine, Action<GameScene> content = null)
+    {
+        Prefab("GlobalShade", typeof(SpriteRenderer));
+        Child(Prefab("NormalWin", typeof(Animator)), "coinText", typeof(TextMesh));
+        GameObject general = Prefab("GeneralSymbol", typeof(GeneralSymbol));
+        Child(general, "Symbol", typeof(SpriteRenderer));
+        var effect = Child(general, "Effect", typeof(SymbolEffectController)).GetComponent<SymbolEffectController>();
+        effect.stopLayers = effect.idleLayers = effect.hitLayers = effect.activeLayers = new GameObject[0];
+        GameObject symbol = Prefab("Symbol", typeof(NewSymbol));
+        symbol.GetComponent<NewSymbol>().symbolPrefabs = Enumerable.Repeat(general, 47).ToArray();
+        GameObject payLine = Prefab("HighlightLine", typeof(HighlightLineTag));
+        payLine.AddComponent<LineRenderer>();
+        Prefab("Common/Pop_LevelUp", typeof(LevelUpPopup));
+        Prefab("Common/Pop_UnlockSlot", typeof(PopUp_UnlockSlot));
+
+        // Scene objects GameScene finds by name as it wakes.
+        GameObject back = new GameObject("SlotBack");
+        for (int i = 0; i < 15; i++) Child(back, "Tile" + i.ToString("D2"));
+        foreach (GameObject go in new[] { back, new GameObject("ReelObjects"), new GameObject("EffectPanel") })
+            UnityEngine.Object.DontDestroyOnLoad(go);
+
+        WhenSceneLoads(name =>
+        {
+            if (name != machine) return;
+            GameScene scene = GameScene.CurrentGameScene;
+            scene.symbolPrefab = symbol;
+            scene.highlightLinePrefab = payLine;
+            scene.colorTable.highlightLineColors = Enumerable.Repeat(Color.yellow, 25).ToArray();
+
+            GameObject holder = new GameObject("SlotUI");
+            holder.SetActive(false);
+            GameObject panel = Child(holder, "SlotControlPanel");
+            Child(panel, "TotalBetCoinsPanel/TotalBetCoinsText", typeof(Text));
+            Child(panel, "WinCoinsPanel/WinCoinsText", typeof(Text));
+            Child(panel, "AutoSpinButton", typeof(Button));
+            Child(panel, "AutoSpinButton/AutoSpinIcon");
+            Child(panel, "AutoSpinButton/SpinCountText", typeof(Text));
+            Child(panel, "AutoSpineButton2", typeof(Button));
+            Child(panel, "SpinCountPanel");
+            Child(panel, "SpinButton", typeof(Button));
+            Child(panel, "StopAutoButton", typeof(Button));
+            Child(panel, "PayTableButton", typeof(Button));
+            Fill(panel.AddComponent<SlotControlPanel>());
+            holder.SetActive(true);
+            content?.Invoke(scene);
+        });
+        GuestLoginToLobby();
+        lock (Log) Log.Clear();
+        SceneLoader.Instance.SelectSlotMachineWithID(machine);
+        StepUntil(() => ActiveScene == machine);
+        Steps(30);
+        return GameScene.CurrentGameScene;
+    }
 
     /// <summary>Sets a serialized field as the scene would have.</summary>
     protected static void Set(object target, string field, object value)

@@ -10,132 +10,6 @@ public class SlotPlayTests : GameTest
 {
     const string Machine = "ClassicGameScene";
 
-    // ---- the machine scene's content, which the source lacks ----
-
-    /// <summary>Finds or makes the child at a "A/B" path, with the given components.</summary>
-    static GameObject Child(GameObject parent, string path, params Type[] components)
-    {
-        Transform t = parent.transform;
-        foreach (string name in path.Split('/'))
-        {
-            Transform c = t.FindChild(name);
-            if (c == null) { c = new GameObject(name).transform; c.SetParent(t, false); }
-            t = c;
-        }
-        foreach (Type type in components) if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
-        return t.gameObject;
-    }
-
-    /// <summary>Gives each unset serialized object field a blank child, as a scene's placeholder would be.</summary>
-    static void Fill(Component c)
-    {
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
-                else if (typeof(Transform).IsAssignableFrom(f.FieldType)) f.SetValue(c, Child(c.gameObject, f.Name).transform);
-                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(MonoBehaviour))
-                {
-                    Component made = Child(c.gameObject, f.Name, f.FieldType).GetComponent(f.FieldType);
-                    if (made is MonoBehaviour) Fill(made);
-                    f.SetValue(c, made);
-                }
-            }
-    }
-
-    /// <summary>
-    /// A prefab as Unity keeps one: active itself, outside every scene (under an inactive shelf), so
-    /// that its copies wake. Built and filled by the base class's Prefab.
-    /// </summary>
-    GameObject shelf;
-
-    GameObject Asset(string path, Type component)
-    {
-        if (shelf == null)
-        {
-            shelf = new GameObject("PrefabShelf");
-            UnityEngine.Object.DontDestroyOnLoad(shelf);
-            shelf.SetActive(false);
-        }
-        GameObject go = Prefab(path, component);
-        go.transform.SetParent(shelf.transform, false);
-        go.SetActive(true);
-        return go;
-    }
-
-    /// <summary>
-    /// Guest login, then enters the machine as the lobby does; the scene gets the content GameScene
-    /// looks up by name (reel tiles, reel container, shade and win prefabs, symbol prefab, control panel).
-    /// </summary>
-    GameScene EnterMachine()
-    {
-        Asset("GlobalShade", typeof(SpriteRenderer));
-        Child(Asset("NormalWin", typeof(Animator)), "coinText", typeof(TextMesh));
-        GameObject general = Asset("GeneralSymbol", typeof(GeneralSymbol));
-        Child(general, "Symbol", typeof(SpriteRenderer));
-        var effect = Child(general, "Effect", typeof(SymbolEffectController)).GetComponent<SymbolEffectController>();
-        effect.stopLayers = effect.idleLayers = effect.hitLayers = effect.activeLayers = new GameObject[0];
-        GameObject symbol = Asset("Symbol", typeof(NewSymbol));
-        symbol.GetComponent<NewSymbol>().symbolPrefabs = Enumerable.Repeat(general, 47).ToArray();
-        GameObject payLine = Asset("HighlightLine", typeof(HighlightLineTag));
-        payLine.AddComponent<LineRenderer>();
-
-        Prefab("Common/Pop_LevelUp", typeof(LevelUpPopup));
-        Prefab("Common/Pop_UnlockSlot", typeof(PopUp_UnlockSlot));
-
-        // The sound front the game's first scene carries, with a clip for each effect.
-        Engine.CreateSceneRoot<SoundHelper>().soundEffectClip =
-            Enumerable.Range(0, (int)SoundHelper.FX_ID.SOUND_EFFECT_SIZE).Select(_ => new AudioClip()).ToArray();
-
-        // Scene objects GameScene finds by name as it wakes.
-        GameObject back = new GameObject("SlotBack");
-        for (int i = 0; i < 15; i++) Child(back, "Tile" + i.ToString("D2"));
-        foreach (GameObject go in new[] { back, new GameObject("ReelObjects"), new GameObject("EffectPanel") })
-            UnityEngine.Object.DontDestroyOnLoad(go);
-
-        Action<string> fill = name =>
-        {
-            if (name != Machine) return;
-            GameScene scene = GameScene.CurrentGameScene;
-            scene.symbolPrefab = symbol;
-            scene.highlightLinePrefab = payLine;
-            scene.colorTable.highlightLineColors = Enumerable.Repeat(Color.yellow, 25).ToArray();
-            Get<GameObject>(PopupManager.Instance, "PopBackCover").AddComponent<Image>();
-            PopupManager.Instance.gameObject.AddComponent<Canvas>();
-
-            GameObject holder = new GameObject("SlotUI");
-            holder.SetActive(false);
-            GameObject panel = Child(holder, "SlotControlPanel");
-            Child(panel, "TotalBetCoinsPanel/TotalBetCoinsText", typeof(Text));
-            Child(panel, "WinCoinsPanel/WinCoinsText", typeof(Text));
-            Child(panel, "AutoSpinButton", typeof(Button));
-            Child(panel, "AutoSpinButton/AutoSpinIcon");
-            Child(panel, "AutoSpinButton/SpinCountText", typeof(Text));
-            Child(panel, "AutoSpineButton2", typeof(Button));
-            Child(panel, "SpinCountPanel");
-            Child(panel, "SpinButton", typeof(Button));
-            Child(panel, "StopAutoButton", typeof(Button));
-            Child(panel, "PayTableButton", typeof(Button));
-            Fill(panel.AddComponent<SlotControlPanel>());
-            holder.SetActive(true);
-        };
-        Engine.SceneLoaded += fill;
-        try
-        {
-            GuestLoginToLobby();
-            lock (Log) Log.Clear();   // the lobby's own faults are its jobs' tests' concern
-            SceneLoader.Instance.SelectSlotMachineWithID(Machine);
-            StepUntil(() => ActiveScene == Machine);
-        }
-        finally
-        {
-            Engine.SceneLoaded -= fill;
-        }
-        Steps(30);
-        return GameScene.CurrentGameScene;
-    }
-
     static SlotControlPanel Panel => UnityEngine.Object.FindObjectOfType<SlotControlPanel>();
     static string PanelText(string path) => Panel.transform.FindChild(path).GetComponent<Text>().text;
     static ReelState.STATE State(GameScene scene) => Get<ReelState>(scene, "reelState").State;
@@ -152,7 +26,7 @@ public class SlotPlayTests : GameTest
     [Fact]
     public void SpinStopsOnTheServersWindowCountsTheWinUpAndCreditsIt()
     {
-        GameScene scene = EnterMachine();
+        GameScene scene = EnterMachine(Machine);
         Assert.Equal(ReelState.STATE.WAIT, State(scene));
         var user = Server.UserByToken(AccountManager.Instance.token);
         long before = user.coins;
@@ -182,7 +56,7 @@ public class SlotPlayTests : GameTest
     [Fact]
     public void BetLinesAutoSpinAndTheContinueOfferWhenCoinsRunShort()
     {
-        GameScene scene = EnterMachine();
+        GameScene scene = EnterMachine(Machine);
         SlotMachine slot = Slot(scene);
         var user = Server.UserByToken(AccountManager.Instance.token);
 
