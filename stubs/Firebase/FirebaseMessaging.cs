@@ -19,6 +19,13 @@ namespace Firebase.Messaging
                 handler(null, new TokenReceivedEventArgs(token));
         }
 
+        /// <summary>Not Firebase API: drops the handlers of earlier worlds' objects (for tests).</summary>
+        public static void Reset()
+        {
+            TokenReceived = null;
+            MessageReceived = null;
+        }
+
         /// <summary>Not Firebase API: a test's call standing in for a push message with this data.</summary>
         public static void RaiseMessageReceivedForTest(IDictionary<string, string> data)
         {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using BestHTTP.SocketIO;
+using Firebase.Messaging;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -44,6 +45,33 @@ public class NoticeTests : GameTest
 
         WWWManager.Instance.NoticeSocketClose();
         Assert.Empty(NoticeHub.Connected);
+    }
+
+    [Fact]
+    public void ServiceNoticesShowOneAtATime()
+    {
+        GameObject prefab = Prefab("ServiceNotice", typeof(Text)); // Awake reads the copy while inactive: only its root is searched
+        prefab.AddComponent<Animator>();
+        GuestLoginToLobby();
+        foreach (string message in new[] { "Maintenance at 3", "Back at 4" })
+            NoticeHub.Push("service_notice_s2c", Notice(new Dictionary<string, object> { { "message", message } }));
+        Steps(1);
+        Text shown = PopupManager.Instance.GetComponentInChildren<ServiceNoticePanel>().GetComponentInChildren<Text>();
+        Assert.Equal("Maintenance at 3", shown.text);
+        StepUntil(() => shown.text == "Back at 4", 400);
+        Assert.True(shown.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void PushTokenReachesTheAppEventsLogger()
+    {
+        FirebaseMessaging.Reset();
+        GuestLoginToLobby();
+        AndroidJavaObject.StaticCalls.Clear();
+        FirebaseMessaging.RaiseTokenReceivedForTest("push-7");
+        var call = Assert.Single(AndroidJavaObject.StaticCalls);
+        Assert.Equal("com.facebook.appevents.AppEventsLogger.setPushNotificationsRegistrationId", call.Key);
+        Assert.Equal(new object[] { "push-7" }, call.Value);
     }
 
     [Fact]
