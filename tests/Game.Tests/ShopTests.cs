@@ -15,11 +15,8 @@ public class ShopTests : GameTest
     /// <summary>UnityIAPHelper keeps the store in static fields; each test is a fresh start of the app.</summary>
     public ShopTests()
     {
-        foreach (string field in new[] { "controller", "extensions", "Initializing", "initCallback" })
-        {
-            var info = typeof(UnityIAPHelper).GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            info.SetValue(null, info.FieldType == typeof(bool) ? (object)false : null);
-        }
+        foreach (var field in typeof(UnityIAPHelper).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            field.SetValue(null, null);
     }
 
     static T Popup<T>(string name) where T : Component => Prefab("Common/" + name, typeof(T)).GetComponent<T>();
@@ -27,12 +24,15 @@ public class ShopTests : GameTest
     static T Shown<T>() where T : Component =>
         Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 
-    void PopupsReady()
+    /// <summary>Guest login; the test's own checks start from the lobby.</summary>
+    void Lobby()
     {
+        GuestLoginToLobby();
         lock (Log) Log.Clear();
     }
 
-    static GameObject Child(Component parent, System.Type component)
+    /// <summary>A part of a popup as its scene holds it: an object with the component, its fields filled.</summary>
+    static GameObject Part(Component parent, System.Type component)
     {
         GameObject go = Engine.CreateSceneRoot(component);
         go.transform.SetParent(parent.transform, false);
@@ -43,24 +43,31 @@ public class ShopTests : GameTest
 
     static GameObject Led(Component parent)
     {
-        GameObject led = Child(parent, typeof(LedDigit));
-        foreach (string name in Segments) new GameObject(name).transform.SetParent(led.transform, false);
+        GameObject led = Part(parent, typeof(LedDigit));
+        foreach (string name in Segments) Child(led, name);
         return led;
     }
 
     static bool Lit(GameObject led, string segment) => led.transform.FindChild(segment).gameObject.activeSelf;
+
+    /// <summary>The server's next vault table gives every row this product (0: none).</summary>
+    void VaultTable(int productId, long coinsSaved)
+    {
+        JsonData table = JsonMapper.ToObject(System.IO.File.ReadAllText(System.IO.Path.Combine(Server.DataDir, "vault.json")))["table"];
+        foreach (JsonData row in table) { row["productId"] = productId; row["price"] = productId > 0 ? 1.99 : 0.0; }
+        Server.QueueReply("/vault/table", JsonMapper.ToObject("{\"coinsSaved\":" + coinsSaved + ",\"table\":" + table.ToJson() + "}"));
+    }
 
     StandIn.GameServer.Server.User User => Server.UserByToken(AccountManager.Instance.token);
 
     [Fact]
     public void TheProductTablesFillTheShopRows()
     {
-        GuestLoginToLobby();
-        PopupsReady();
+        Lobby();
         CashShopPopup prefab = Popup<CashShopPopup>("Pop_CashShop");
-        Set(prefab, "Items", new List<CashItemPanel> { Child(prefab, typeof(CashItemPanel)).GetComponent<CashItemPanel>(), Child(prefab, typeof(CashItemPanel)).GetComponent<CashItemPanel>() });
-        Set(prefab, "Bt_Coins", Child(prefab, typeof(UiTabButton)));
-        Set(prefab, "Bt_Coins_Begin", Child(prefab, typeof(UiTabButton)));
+        Set(prefab, "Items", new List<CashItemPanel> { Part(prefab, typeof(CashItemPanel)).GetComponent<CashItemPanel>(), Part(prefab, typeof(CashItemPanel)).GetComponent<CashItemPanel>() });
+        Set(prefab, "Bt_Coins", Part(prefab, typeof(UiTabButton)));
+        Set(prefab, "Bt_Coins_Begin", Part(prefab, typeof(UiTabButton)));
         GameObject normal = Prefab("Shop/SubItemPanel_normal", typeof(SubscriptionItemPanel));
         normal.AddComponent<LayoutElement>();
         foreach (string field in new[] { "totalDurationText", "extendBonusText" })
@@ -85,8 +92,7 @@ public class ShopTests : GameTest
     [Fact]
     public void APaidPurchaseIsTransferredAndShowsTheResult()
     {
-        GuestLoginToLobby();
-        PopupsReady();
+        Lobby();
         Popup<PopUp_PurchaseResult>("Pop_PurchaseResult");
         long credit = AccountManager.Instance.credit;
         StandInStore.PayNextPurchase(Receipt);
@@ -108,8 +114,7 @@ public class ShopTests : GameTest
     [Fact]
     public void SpecialOffersOpenAndABuyEndsUnpaid()
     {
-        GuestLoginToLobby();
-        PopupsReady();
+        Lobby();
         PopUp_CashShopTimeLimit timeLimit = Popup<PopUp_CashShopTimeLimit>("Pop_CashShopTimeLimit");
         Set(timeLimit, "timeLeftLedDigit10", Led(timeLimit));
         Set(timeLimit, "timeLeftLedDigit1", Led(timeLimit));
@@ -144,8 +149,7 @@ public class ShopTests : GameTest
     [Fact]
     public void ContinueOfferListsItsProducts()
     {
-        GuestLoginToLobby();
-        PopupsReady();
+        Lobby();
         List<Table.Product.Item> offered = null;
 
         CashShopManager.Instance.RequestContinueOffer(list => offered = list);
@@ -158,8 +162,7 @@ public class ShopTests : GameTest
     [Fact]
     public void PendingPaymentsAreTransferredAtLobbyStart()
     {
-        GuestLoginToLobby();
-        PopupsReady();
+        Lobby();
         Server.AcceptPayments(true);
         var order = new StandIn.GameServer.Server.Order { uuid = "u1", productId = 101, paid = true };
         User.orders[order.uuid] = order;
@@ -177,11 +180,8 @@ public class ShopTests : GameTest
     [InlineData(101)]   // a product: the purchase, which the store leaves unpaid
     public void VaultUpgradeTakesTheFreePathOrAnUnpaidPurchase(int productId)
     {
-        JsonData table = JsonMapper.ToObject(System.IO.File.ReadAllText(System.IO.Path.Combine(Server.DataDir, "vault.json")))["table"];
-        foreach (JsonData row in table) { row["productId"] = productId; row["price"] = productId > 0 ? 1.99 : 0.0; }
-        Server.QueueReply("/vault/table", JsonMapper.ToObject("{\"coinsSaved\":0,\"table\":" + table.ToJson() + "}"));
-        GuestLoginToLobby();
-        PopupsReady();
+        VaultTable(productId, 0);
+        Lobby();
         PopUp_VaultInfo prefab = Popup<PopUp_VaultInfo>("Pop_VaultInfo");
         var sprites = Enumerable.Range(0, 6).Select(_ => new Sprite()).ToList();
         Set(prefab, "Grade_Images", sprites);
@@ -199,6 +199,65 @@ public class ShopTests : GameTest
         Assert.Equal(AccountManager.Instance.vaultGrade, User.vaultLevel);
         Assert.Equal(productId > 0 ? 1 : 0, User.orders.Count);
         Assert.DoesNotContain("/shop/purchasePayment", Server.RequestLog);
+        Assert.Empty(Errors());
+    }
+
+    [Theory]
+    [InlineData(0)]     // no product: the free server reset
+    [InlineData(101)]   // a product: the purchase, which the store leaves unpaid
+    public void VaultUnlockCreditsTheSavingsAndResetCoolTimeIsFreeOrUnpaid(int productId)
+    {
+        Lobby();
+        User.vaultCoins = 5000;
+        VaultTable(productId, 5000);
+        PopUp_Vault prefab = Popup<PopUp_Vault>("Pop_Vault");
+        var sprites = Enumerable.Range(0, 6).Select(_ => new Sprite()).ToList();
+        Set(prefab, "Grade_Images", sprites);
+        Set(prefab, "Grade_Text_Images", sprites);
+        Child(prefab.gameObject, "Body/Bt_Upgrade", typeof(Button));
+        Get<Button>(prefab, "coolingTimeResetButton").gameObject.AddComponent<Image>();
+        PopupManager.Instance.PopupShow("Pop_Vault");
+        StepUntil(() => Shown<PopUp_Vault>() != null);
+        PopUp_Vault vault = Shown<PopUp_Vault>();
+        long credit = AccountManager.Instance.credit;
+
+        vault.Unlock();
+        StepUntil(() => AccountManager.Instance.vaultCoolEndTime > 0);
+        Steps(5);
+
+        Assert.Equal(credit + 5000, AccountManager.Instance.credit);
+        Assert.Equal(User.coins, AccountManager.Instance.credit);
+        Assert.Matches("^Unlocks in (04 : 00 : 00|03 : 59 : 5.)$", Get<Text>(vault, "CoolingTimeText").text);
+
+        vault.ResetCoolTime();
+        StepUntil(() => Server.RequestLog.Contains(productId > 0 ? "/shop/purchaseOrder" : "/vault/resetCoolTime"));
+        Steps(10);
+
+        Assert.Equal(productId == 0, Get<GameObject>(vault, "CoolEndGroup").activeSelf);
+        Assert.Equal(productId > 0 ? 1 : 0, User.orders.Count);
+        Assert.DoesNotContain("/shop/purchasePayment", Server.RequestLog);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void ASubscriptionDayDeliveredOpensTheDailyVipPopup()
+    {
+        Lobby();
+        Popup<PopUp_DailyVip>("Pop_DailyVip");
+        Prefab("Common/RewardSlotBig", typeof(RewardSlotBig)).GetComponent<RectTransform>().sizeDelta = new Vector2(200, 100);
+        long now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), sec = now / 1000;
+        // The server delivered product 201's day at this answer's time; ten days (and an hour) are left.
+        Server.QueueReply("/user/data", "{\"timestamp\":" + now + ",\"subscriptions\":{\"201\":{\"purchased\":" + (sec - 20 * 86400)
+            + ",\"transferred\":" + sec + ",\"reserved\":0,\"expired\":" + (sec + 10 * 86400 + 3600) + "}}}");
+
+        CashShopManager.Instance.RequestSubscriptionData();
+        StepUntil(() => Shown<PopUp_DailyVip>() != null);
+
+        PopUp_DailyVip vip = Shown<PopUp_DailyVip>();
+        Assert.Equal("10", Get<Text>(vip, "leftDaysText").text);
+        Transform rewards = Get<Transform>(vip, "rewardRoot");
+        Assert.Equal(1, rewards.childCount);
+        Assert.Equal("10,000 + ", rewards.GetChild(0).GetComponent<RewardSlotBig>().rewardText.text);
         Assert.Empty(Errors());
     }
 }
