@@ -58,6 +58,7 @@ namespace UnityEngine.StandIn
             Scenes.Clear();
             Web.Clear();
             PlayerPrefs.Clear();
+            AudioListener.volume = 1f;
             s_Prefabs.Clear();
             s_KeysDown = new HashSet<KeyCode>();
             s_KeysNext = new HashSet<KeyCode>();
