@@ -100,4 +100,40 @@ public class SlotPlayTests : GameTest
         Assert.Equal(1, user.coins);
         AssertNoErrors();
     }
+
+    // ---- J16 ----
+
+    [Fact]
+    public void FreeGamesRunThroughFreeSpinAndTheResultPopupCreditsTheirTotal()
+    {
+        GameScene scene = EnterMachine(Machine);
+        var user = Server.UserByToken(AccountManager.Instance.token);
+        Child(Prefab("FreeSpinText", typeof(Transform)), "Count", typeof(TextMesh));
+        Prefab("Freegame_cover", typeof(Animator));
+        PopUp_Result result = Prefab("Common/Pop_Result", typeof(PopUp_Result)).GetComponent<PopUp_Result>();
+        Fill(result);
+        Child(result.gameObject, "CoinText", typeof(Text));
+        Set(result, "freeGameParts", new PopUp_Result_Display { coinDuration = 1f, closeDelay = 2f });
+
+        // Three scatters start two free games (the reply's count); the first free spin wins P1 x3, the last loses.
+        Server.QueueSpinReply("{\"detail\":{\"window\":[[1,11,12],[1,13,14],[1,15,11],[12,7,13],[14,8,15]]},\"gameData\":{\"reward\":{\"freeGame\":{\"value\":2}}}}");
+        QueueWindow(new[] { new[] { 11, 6, 12 }, new[] { 13, 6, 14 }, new[] { 15, 6, 11 }, new[] { 12, 7, 13 }, new[] { 14, 8, 15 } });
+        QueueWindow(Losing);
+        scene.OnSpinButton();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null && PopupManager.Instance.CurShowPopUp.name == "Pop_Result", 3000);
+        Assert.Equal(2, Server.RequestLog.Count(p => p == "/game/freeGame"));
+        long total = 50 * Slot(scene).bet;
+        Assert.Equal(total, Slot(scene).totalWinCoins);
+
+        PopUp_Result shown = PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_Result>();
+        shown.BgClick();
+        Assert.Equal(DisplayTextUtil.InsertComma(total.ToString(), 0), Get<NumberSynchronizing>(shown, "CoinText").GetComponent<Text>().text);
+        // The popup closes itself (the default setting) after its close delay, crediting the total.
+        Assert.Equal(AccountManager.Instance.credit, Get<long>(scene, "creditCoin"));
+        Assert.True(user.coins > AccountManager.Instance.credit);
+        StepUntil(() => PopupManager.Instance.CurShowPopUp == null, 120);
+        StepUntil(() => State(scene) == ReelState.STATE.WAIT, 300);
+        Assert.Equal(user.coins, AccountManager.Instance.credit);
+        AssertNoErrors();
+    }
 }
