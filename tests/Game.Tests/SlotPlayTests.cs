@@ -136,4 +136,36 @@ public class SlotPlayTests : GameTest
         Assert.Equal(user.coins, AccountManager.Instance.credit);
         AssertNoErrors();
     }
+
+    // ---- J21 ----
+
+    [Fact]
+    public void LevelUpCreditsItsRewardOnCloseAndTheUnlockedMachineOpensFromItsPopup()
+    {
+        GameScene scene = EnterMachine(Machine);
+        var user = Server.UserByToken(AccountManager.Instance.token);
+        Fill(Prefab("Common/Pop_LevelUp", typeof(LevelUpPopup)).GetComponent<LevelUpPopup>());
+        Fill(Prefab("Common/Pop_UnlockSlot", typeof(PopUp_UnlockSlot)).GetComponent<PopUp_UnlockSlot>());
+
+        // One level a spin: level 2, then level 3, which unlocks ChicagoGangsters (its minLevel).
+        foreach (int level in new[] { 2, 3 })
+            Server.QueueSpinReply("{\"detail\":{\"window\":" + LitJson.JsonMapper.ToJson(Losing) + "},\"level\":{\"level\":" + level + ",\"levelup\":1,\"exp\":" + (level * 10000) +
+                ",\"rewards\":[{\"level\":" + level + ",\"reward\":[{\"type\":\"coin\",\"value\":7000}]}]}}");
+        scene.OnSpinButton();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null, 600);
+        StepUntil(() => PopupManager.Instance.CurShowPopUp == null && State(scene) == ReelState.STATE.WAIT, 600);
+        scene.OnSpinButton();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null, 600);
+        Assert.Equal("Pop_LevelUp", PopupManager.Instance.CurShowPopUp.name);
+        LevelUpPopup levelUp = PopupManager.Instance.CurShowPopUp.GetComponent<LevelUpPopup>();
+        Assert.Equal("3", Get<Text>(levelUp, "levelText").text);
+        Assert.Equal("7,000", Get<Text>(levelUp, "coinText").text);
+        Assert.Equal(user.coins - 7000, AccountManager.Instance.credit);
+
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null && PopupManager.Instance.CurShowPopUp.name == "Pop_UnlockSlot", 300);
+        Assert.Equal(user.coins, AccountManager.Instance.credit);
+        PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_UnlockSlot>().StartGame();
+        StepUntil(() => ActiveScene == "ChicagoGangsters", 600);
+        Assert.Contains("/contest/takeBreak", Server.RequestLog);
+    }
 }
