@@ -14,55 +14,40 @@ public class LobbyTests : GameTest
 
     int Requests(string path) { lock (Server.RequestLog) return Server.RequestLog.Count(r => r == path); }
 
-    static T Child<T>(GameObject parent, string name = "child") where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
-    }
-
-    /// <summary>Prefabs are active assets in Unity, so their copies are too.</summary>
-    static GameObject LivePrefab(string path, Type component)
-    {
-        GameObject go = Prefab(path, component);
-        go.SetActive(true);
-        return go;
-    }
-
     /// <summary>Guest login into the Lobby with the lobby's prefabs, and its time bonus panel as the scene holds it.</summary>
     void EnterLobby()
     {
-        LivePrefab("Lobby/GameButtonPage", typeof(GridLayoutGroup));
-        LivePrefab("Lobby/Toggle", typeof(Toggle));
-        GameObject body = LivePrefab("Lobby/Banner_Body", typeof(LobbyBanner));
-        Set(body.GetComponent<LobbyBanner>(), "BannerIndexBts", new[] { Child<Image>(body), Child<Image>(body), Child<Image>(body) });
-        LivePrefab("Lobby/Banner_content", typeof(LobbyBannerContent));
-        LivePrefab("Lobby/RoomButton", typeof(RoomButton));
-        LivePrefab("Lobby/RoomButtonJackpot", typeof(NumberSynchronizing)).AddComponent<Text>();
+        Prefab("Lobby/GameButtonPage", typeof(GridLayoutGroup));
+        Prefab("Lobby/Toggle", typeof(Toggle));
+        GameObject body = Prefab("Lobby/Banner_Body", typeof(LobbyBanner));
+        Set(body.GetComponent<LobbyBanner>(), "BannerIndexBts", Enumerable.Range(0, 3).Select(i => Child(body, "Index" + i, typeof(Image)).GetComponent<Image>()).ToArray());
+        Prefab("Lobby/Banner_content", typeof(LobbyBannerContent));
+        Prefab("Lobby/RoomButton", typeof(RoomButton));
+        Prefab("Lobby/RoomButtonJackpot", typeof(NumberSynchronizing)).AddComponent<Text>();
+        // The special offers the lobby checks wait in the queue behind the daily bonus.
+        Prefab("Common/Pop_CashShopTimeLimit", typeof(PopUp_CashShopTimeLimit));
+        Prefab("Common/Pop_CashShopSpecial", typeof(PopUp_CashShopSpecial));
+        Prefab("Common/Pop_BeginnerPack", typeof(PopUp_BeginnerPack));
         GameObject daily = Prefab("Common/Pop_DailyBonus", typeof(DailyBonus));
         daily.AddComponent<Animator>();
-        DailyBonusResult result = Engine.CreateSceneRoot<DailyBonusResult>();
-        Set(result, "vipCrownSprites", new Sprite[10]);
-        result.transform.SetParent(daily.transform, false);
-        GameObject wheel = Child<DailyBonusRoulette>(daily, "wheel").gameObject;
+        Set(Part<DailyBonusResult>(daily.transform), "vipCrownSprites", new Sprite[10]);
+        GameObject wheel = Part<DailyBonusRoulette>(daily.transform).gameObject;
         for (int i = 0; i < 8; i++)
         {
-            GameObject item = new GameObject("item");
-            item.transform.SetParent(wheel.transform, false);
-            Child<Text>(item);
-            item.AddComponent<RouletteItem>();
+            Child(wheel, "item" + i + "/text", typeof(Text));
+            Child(wheel, "item" + i, typeof(RouletteItem));
         }
         WhenSceneLoads(name =>
         {
+            if (name == "Title") Set(UnityEngine.Object.FindObjectOfType<LoadingProgress>(), "messages", new[] { "Loading" });
             if (name != "Lobby") return;
             timeBonus = Engine.CreateSceneRoot<TimeBonus>();
-            GameObject panel = new GameObject("TimeBonusOrderPanel");
-            panel.transform.SetParent(timeBonus.transform, false);
-            foreach (string n in new[] { "1st", "2nd", "3rd", "4th" }) Child<RectTransform>(panel, "TimeBonus" + n + "Panel");
+            foreach (string n in new[] { "1st", "2nd", "3rd", "4th" })
+                Child(timeBonus.gameObject, "TimeBonusOrderPanel/TimeBonus" + n + "Panel", typeof(RectTransform));
             WinCoinPath path = Get<WinCoinPath>(timeBonus, "CoinMovePath");
             Set(path, "coinImageEffect", Get<GameObject>(path, "CoinImage").AddComponent<ParticleSystem>());
             Set(path, "coinMoveEndHitEffect", Get<GameObject>(path, "CoinMoveEndHit").AddComponent<ParticleSystem>());
-            Set(path, "PathList", new[] { Child<RectTransform>(path.gameObject).transform, Child<RectTransform>(path.gameObject).transform });
+            Set(path, "PathList", new[] { Child(path.gameObject, "p0", typeof(RectTransform)).transform, Child(path.gameObject, "p1", typeof(RectTransform)).transform });
             LobbyScene scene = UnityEngine.Object.FindObjectOfType<LobbyScene>();
             scene.timeBonusCanvas = timeBonus.gameObject;
             scene.TogglePanel.AddComponent<ToggleGroup>();
@@ -70,6 +55,16 @@ public class LobbyTests : GameTest
         GuestLoginToLobby();
         lobby = UnityEngine.Object.FindObjectOfType<LobbyScene>();
     }
+
+    /// <summary>A filled scene part placed under a prefab.</summary>
+    static T Part<T>(Component parent) where T : Component
+    {
+        T part = Engine.CreateSceneRoot<T>();
+        part.transform.SetParent(parent.transform, false);
+        return part;
+    }
+
+    static string Notice() => Get<Text>(PopupManager.Instance.CurShowPopUp.GetComponent<NoticePopup>(), "secondText").text;
 
     RoomButton[] Cells(int page) => lobby.gameButtonPanel[page].GetComponentsInChildren<RoomButton>(true);
 
@@ -159,12 +154,14 @@ public class LobbyTests : GameTest
     [Fact]
     public void DailyBonusWheelCreditsTheServersRewardOnceAndASecondCollectIsRefused()
     {
+        Prefab("Common/NoticePopup", typeof(NoticePopup));
         EnterLobby();
         var user = Server.UserByToken(AccountManager.Instance.token);
+        long before = AccountManager.Instance.credit;
         DailyBonus popup = UnityEngine.Object.FindObjectOfType<DailyBonus>();
         StepUntil(() => Requests("/user/dailyBonus/spinBonus") == 1 && AccountManager.Instance.credit == user.coins);
-        Assert.Equal(100000 + user.coins - 100000, AccountManager.Instance.credit);
-        Assert.Equal(user.coins - 100000, Get<long>(popup, "rewardCoin"));
+        Assert.Equal(user.coins - before, Get<long>(popup, "rewardCoin"));
+        Assert.Equal(DisplayTextUtil.InsertComma((user.coins - before).ToString(), 0), Get<Text>(popup.GetComponentInChildren<DailyBonusResult>(true), "dailyBonusText").text);
         Assert.False(BonusManager.Instance.IsDailyBonusCollectable());
 
         long coins = user.coins;
@@ -173,6 +170,45 @@ public class LobbyTests : GameTest
         Steps(10);
         Assert.Equal(coins, user.coins);
         Assert.Equal(coins, AccountManager.Instance.credit);
+        Assert.Equal("Daily bonus is not ready yet.", Notice());
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void FreeShopBonusIsCheckedCollectedOnceAndCoolsDown()
+    {
+        GuestLoginToLobby();
+        Prefab("Common/NoticePopup", typeof(NoticePopup));
+        Prefab("Common/Pop_BeginnerPack", typeof(PopUp_BeginnerPack));
+        CashShopPopup prefab = Prefab("Common/Pop_CashShop", typeof(CashShopPopup)).GetComponent<CashShopPopup>();
+        Set(prefab, "Items", new List<CashItemPanel> { Part<CashItemPanel>(prefab), Part<CashItemPanel>(prefab) });
+        foreach (string tab in new[] { "Bt_Coins", "Bt_Coins_Begin" }) Set(prefab, tab, Part<UiTabButton>(prefab).gameObject);
+        GameObject normal = Prefab("Shop/SubItemPanel_normal", typeof(SubscriptionItemPanel));
+        normal.AddComponent<LayoutElement>();
+        foreach (string field in new[] { "totalDurationText", "extendBonusText" })
+            Set(normal.GetComponent<SubscriptionItemPanel>(), field, null);   // a row with no subscription has none
+        Set(normal.GetComponent<SubscriptionItemPanel>(), "totalDurationSprite", new List<Sprite> { new Sprite(), new Sprite(), new Sprite() });
+        lock (Log) Log.Clear();
+        var user = Server.UserByToken(AccountManager.Instance.token);
+
+        PopupManager.Instance.PopupShow("Pop_CashShop");
+        CashShopPopup shop = PopupManager.Instance.CurShowPopUp.GetComponent<CashShopPopup>();
+        StepUntil(() => Get<Text>(shop, "Cash_FreeBonusCollectCoin").text == "5,000" && PopupManager.Instance.IsExist("Pop_BeginnerPack"));
+        Assert.True(Get<GameObject>(shop, "Cash_FreeBonusCollect").activeSelf);
+        long before = AccountManager.Instance.credit;
+        shop.OnCash_FreeBonus();
+        StepUntil(() => Requests("/shop/freeShopBonus/recvAttachment") == 1 && AccountManager.Instance.credit == before + 5000);
+        Assert.Equal(user.coins, AccountManager.Instance.credit);
+        Assert.True(Get<GameObject>(shop, "Cash_FreeBonusCooling").activeSelf);
+        Assert.False(Get<GameObject>(shop, "Cash_FreeBonusCollect").activeSelf);
+        Assert.Contains("03:59:5", Get<Text>(shop, "Cash_FreeBonusCoolingTime").text);
+
+        shop.OnCash_FreeBonus();
+        StepUntil(() => Requests("/shop/freeShopBonus/recvAttachment") == 2);
+        Steps(5);
+        Assert.Equal(before + 5000, AccountManager.Instance.credit);
+        Assert.Equal("Free bonus is not ready yet.", Notice());
+        Assert.Empty(Errors());
     }
 
     [Fact]
