@@ -35,7 +35,7 @@ public abstract class GameTest : IDisposable
     /// <summary>
     /// Content the scenes hold, given after each load (and by a test that builds roots itself):
     /// popups sit on a canvas under a cover that is an Image, and Title's effect player has a
-    /// clip for each effect.
+    /// clip for each effect; loading bars have a message.
     /// </summary>
     protected static void SceneContent()
     {
@@ -45,6 +45,9 @@ public abstract class GameTest : IDisposable
             popups.gameObject.AddComponent<Canvas>();
             Get<GameObject>(popups, "PopBackCover").AddComponent<UnityEngine.UI.Image>();
         }
+        foreach (GameObject root in Engine.RootObjects)
+            foreach (LoadingProgress progress in root.GetComponentsInChildren<LoadingProgress>(true))
+                if (Get<string[]>(progress, "messages").Length == 0) Set(progress, "messages", new[] { "Loading" });
         if (SoundHelper._instance != null && SoundHelper._instance.soundEffectClip.Length == 0)
             SoundHelper._instance.soundEffectClip = Enumerable.Range(0, (int)SoundHelper.FX_ID.SOUND_EFFECT_SIZE).Select(_ => new AudioClip()).ToArray();
     }
@@ -94,9 +97,7 @@ public abstract class GameTest : IDisposable
         LoadScene("Title");
         StepUntil(() => ActiveScene == "Login");
         Steps(2);
-        LoginScene login = UnityEngine.Object.FindObjectOfType<LoginScene>();
-        Set(Get<LoadingProgress>(login, "statusText"), "messages", new[] { "Loading" });
-        login.GuestLogin();
+        UnityEngine.Object.FindObjectOfType<LoginScene>().GuestLogin();
         StepUntil(() => ActiveScene == "Lobby");
         Steps(5);
     }

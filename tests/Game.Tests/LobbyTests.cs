@@ -39,7 +39,6 @@ public class LobbyTests : GameTest
         }
         WhenSceneLoads(name =>
         {
-            if (name == "Title") Set(UnityEngine.Object.FindObjectOfType<LoadingProgress>(), "messages", new[] { "Loading" });
             if (name != "Lobby") return;
             timeBonus = Engine.CreateSceneRoot<TimeBonus>();
             foreach (string n in new[] { "1st", "2nd", "3rd", "4th" })

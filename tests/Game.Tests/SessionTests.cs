@@ -97,7 +97,6 @@ public class SessionTests : GameTest
         LoadScene("Login");
         DialogPrefab("Pop_SelectAccount");
         LoginScene login = Object.FindObjectOfType<LoginScene>();
-        Set(Get<LoadingProgress>(login, "statusText"), "messages", new[] { "Loading" });
 
         login.FBLogin();
         StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
