@@ -103,14 +103,19 @@ public class MachineTests : GameTest
         }
     }
 
-    /// <summary>A window on which no line pays (no symbol on the first three reels of a line twice).</summary>
-    const string NoWinWindow = "[[11,12,13],[14,15,11],[12,13,14],[15,11,12],[13,14,15]]";
+    /// <summary>A spin reply on a window where no line pays, with no level-up; `detail` adds to its detail.</summary>
+    string NoWin(string detail = "")
+    {
+        return "{\"level\":{\"level\":" + AccountManager.Instance.level + ",\"levelup\":0},\"detail\":{\"window\":" +
+            "[[11,12,13],[14,15,11],[12,13,14],[15,11,12],[13,14,15]]" + detail + "}}";
+    }
 
     /// <summary>Spins through the machine's own button handler and waits for the spin's end.</summary>
     void SpinOnce(GameScene scene)
     {
+        long spins = Server.UserByToken(AccountManager.Instance.token).spins;
         scene.OnSpinButton();
-        StepUntil(() => !scene.IsPlaying && Server.UserByToken(AccountManager.Instance.token).spins > 0);
+        StepUntil(() => !scene.IsPlaying && Server.UserByToken(AccountManager.Instance.token).spins > spins);
         Steps(60);
     }
 
@@ -119,7 +124,7 @@ public class MachineTests : GameTest
     public void EachMachineLoadsAndSpins(string type)
     {
         GameScene scene = EnterMachine(type);
-        Server.QueueSpinReply("{\"detail\":{\"window\":" + NoWinWindow + "}}");
+        Server.QueueSpinReply(NoWin());
         SpinOnce(scene);
 
         Assert.Empty(Errors());
@@ -130,14 +135,32 @@ public class MachineTests : GameTest
     public void NeverlandTransformsTheServersCellsAtTheEndOfTheSpin()
     {
         GameScene scene = EnterMachine("Neverland");
-        Server.QueueSpinReply("{\"detail\":{\"window\":" + NoWinWindow + ",\"transformSymbol\":{\"transform\":[{\"type\":\"wild\",\"turn\":\"now\"," +
-            "\"transform\":[{\"transformSymbol\":[{\"x\":2,\"y\":1,\"symbol\":0},{\"x\":4,\"y\":0,\"symbol\":0}]}]}]}}}");
+        Server.QueueSpinReply(NoWin(",\"transformSymbol\":{\"transform\":[{\"type\":\"wild\",\"turn\":\"now\"," +
+            "\"transform\":[{\"transformSymbol\":[{\"x\":2,\"y\":1,\"symbol\":0},{\"x\":4,\"y\":0,\"symbol\":0}]}]}]}"));
         SpinOnce(scene);
 
         ClassicLine[] reels = Get<ClassicLine[]>(scene, "reelLines");
         Assert.Equal(0, reels[2].GetVisibleTile(1).GetComponent<NewSymbol>().type);
         Assert.Equal(0, reels[4].GetVisibleTile(0).GetComponent<NewSymbol>().type);
         Assert.Equal(14, reels[2].GetVisibleTile(2).GetComponent<NewSymbol>().type);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void TripleGoldKeepsTransformedCellsOnlyForTheSpinThatTransformed()
+    {
+        GameScene scene = EnterMachine("TripleGoldScene");
+        Server.QueueSpinReply(NoWin(",\"transformSymbol\":{\"transform\":[{\"type\":\"wild\",\"turn\":\"now\"," +
+            "\"transform\":[{\"transformSymbol\":[{\"x\":1,\"y\":2,\"symbol\":0}]}]}]}"));
+        SpinOnce(scene);
+
+        NewSymbol[][] kept = Get<NewSymbol[][]>(scene, "transformedSymbols");
+        Assert.Same(Get<ClassicLine[]>(scene, "reelLines")[1].GetVisibleTile(2).GetComponent<NewSymbol>(), kept[1][2]);
+        Assert.Equal(1, kept.Sum(r => r.Count(x => x != null)));
+
+        Server.QueueSpinReply(NoWin());
+        SpinOnce(scene);
+        Assert.Null(kept[1][2]);
         Assert.Empty(Errors());
     }
 
