@@ -23,7 +23,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.WriteLog(Text(message));
-        public static void LogWarning(object message) => Engine.WriteLog("Warning: " + Text(message));
         public static void LogError(object message) => Engine.WriteLog("Error: " + Text(message));
         public static void LogException(Exception exception) => Engine.WriteLog("Exception: " + exception);
 

@@ -21,7 +21,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => m_Record?.buildIndex ?? -1;
         public bool isLoaded => m_Record != null && m_Record.loaded;
         public int rootCount => m_Record == null ? 0 : World.RootsOf(m_Record).Length;
-        public bool IsValid() => m_Record != null;
         public GameObject[] GetRootGameObjects() => m_Record == null ? new GameObject[0] : World.RootsOf(m_Record);
     }
 

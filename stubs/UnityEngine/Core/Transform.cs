@@ -119,12 +119,6 @@ namespace UnityEngine
         [Obsolete("FindChild has been deprecated. Use Find instead (UnityUpgradable) -> Find([mscorlib] System.String)", false)]
         public Transform FindChild(string n) => Find(n);
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent) if (ReferenceEquals(t, p)) return true;
-            return false;
-        }
-
         public int GetSiblingIndex() => m_Parent != null ? m_Parent.m_Children.IndexOf(this) : World.RootIndex(m_GameObject);
 
         public void SetSiblingIndex(int index)

@@ -76,8 +76,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject => m_Selected;
 
-        public void SetSelectedGameObject(GameObject selected) => m_Selected = selected;
-
         public bool IsPointerOverGameObject() => false;
     }
 
