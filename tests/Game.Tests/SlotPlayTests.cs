@@ -137,6 +137,80 @@ public class SlotPlayTests : GameTest
         AssertNoErrors();
     }
 
+    // ---- J20 ----
+
+    static Sprite Chart(int height) => Sprite.Create(new Texture2D(300, height), new Rect(0, 0, 300, height), Vector2.zero);
+
+    /// <summary>The scene's pay table: three tab buttons in a tab group, the three panels with their scroll views.</summary>
+    static PayTablePopup PayTableContent(GameScene scene)
+    {
+        GameObject root = new GameObject("PayTablePopup");
+        root.SetActive(false);
+        PayTablePopup popup = root.AddComponent<PayTablePopup>();
+        TabButtonGroup group = root.AddComponent<TabButtonGroup>();
+        Action[] tabs = { popup.payTableTabButtonClicked, popup.paylinesTabButtonClicked, popup.howToPlayTabButtonClicked };
+        string[] names = { "PayTable", "Paylines", "HowtoPlay" };
+        group.elements = names.Select((n, i) =>
+        {
+            var e = new ToggleButtonAction { button = Child(root, n + "TabButton", typeof(ToggleButton)).GetComponent<ToggleButton>(), onToggle = new ToggleEvent() };
+            e.onToggle.AddListener(on => { if (on) tabs[i](); });
+            return e;
+        }).ToArray();
+        GameObject table = Child(root, "PayTablePanel", typeof(PayTablePanel)), lines = Child(root, "PaylinesPanel", typeof(PaylinesPanel)), howto = Child(root, "HowtoPlayPanel", typeof(HowtoPlayPanel));
+        Set(table.GetComponent<PayTablePanel>(), "payTable_Item", Child(table, "PayTableView/Viewport/Content/Item", typeof(Image)));
+        Set(table.GetComponent<PayTablePanel>(), "payTable_BellClassic_Sprite", Chart(900));
+        Set(howto.GetComponent<HowtoPlayPanel>(), "payTable_Item", Child(howto, "HowtoPlayView/Viewport/Content/Item", typeof(Image)));
+        Set(howto.GetComponent<HowtoPlayPanel>(), "howtoPlay_BellClassic_Sprite", Chart(1200));
+        Child(lines, "PaylinesView/Viewport/Content");
+        Set(popup, "payTablePanelObject", table);
+        Set(popup, "paylinesPanelObject", lines);
+        Set(popup, "howtoPlayPanelObject", howto);
+        scene.gameObject.name = "Controller";
+        scene.payTable = root;
+        return popup;
+    }
+
+    [Fact]
+    public void PayTableOpensOnTheChartWithTheMachinesPaylinesAndGoesBackToItWhenClosed()
+    {
+        GameObject slotPrefab = Prefab("PayTable/PaylineSlot", typeof(PaylineSlot));
+        Child(slotPrefab, "BackgroundImage/IdText", typeof(Text));
+        Child(slotPrefab, "BackgroundImage", typeof(Image));
+        Sprite on = new Sprite();
+        Set(slotPrefab.GetComponent<PaylineSlot>(), "onSymbolSprite", on);
+        PayTablePopup popup = null;
+        GameScene scene = EnterMachine("BellClassic", s => popup = PayTableContent(s));
+        SlotMachine slot = Slot(scene);
+        Func<string, bool> shown = name => popup.transform.FindChild(name).gameObject.activeSelf;
+
+        Panel.OnPayTableButtonClicked();
+        Steps(2);
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.True(shown("PayTablePanel") && !shown("PaylinesPanel") && !shown("HowtoPlayPanel"));
+        Assert.Equal(900f, popup.transform.FindChild("PayTablePanel/PayTableView/Viewport/Content").GetComponent<RectTransform>().sizeDelta.y);
+        Assert.Equal(1200f, popup.transform.FindChild("HowtoPlayPanel/HowtoPlayView/Viewport/Content").GetComponent<RectTransform>().sizeDelta.y);
+
+        // One slot per pay line, numbered from 1, lighting the line's row on each reel.
+        Transform content = popup.transform.FindChild("PaylinesPanel/PaylinesView/Viewport/Content");
+        Assert.Equal(slot.payLineCount, content.childCount);
+        for (int i = 0; i < slot.payLineCount; i++)
+        {
+            Transform background = content.GetChild(i).FindChild("BackgroundImage");
+            Assert.Equal((i + 1).ToString(), background.FindChild("IdText").GetComponent<Text>().text);
+            int[] lit = background.Cast<Transform>().Skip(1).Select((t, k) => t.GetComponent<Image>().sprite == on ? k : -1).Where(k => k >= 0).ToArray();
+            Assert.Equal(Enumerable.Range(0, slot.totalReel).Select(reel => slot.payLine[i, reel] * slot.totalReel + reel).OrderBy(k => k), lit);
+        }
+
+        popup.transform.FindChild("PaylinesTabButton").GetComponent<ToggleButton>().OnPointerDown(null);
+        Assert.True(!shown("PayTablePanel") && shown("PaylinesPanel") && !shown("HowtoPlayPanel"));
+        popup.CloseButtonClicked();
+        Panel.OnPayTableButtonClicked();
+        Steps(2);
+        Assert.True(shown("PayTablePanel") && !shown("PaylinesPanel"));
+        Assert.True(popup.transform.FindChild("PayTableTabButton").GetComponent<ToggleButton>().IsOn());
+        AssertNoErrors();
+    }
+
     // ---- J21 ----
 
     [Fact]
