@@ -222,7 +222,7 @@ public class ContestRoom : MonoBehaviour
             }
             else
             {
-                displayingRankers = displayingRankers.GetRange(findIndex - (maxCount / 2), maxCount);
+                displayingRankers = displayingRankers.GetRange(Math.Min(Math.Max(findIndex - (maxCount / 2), 0), displayingRankers.Count - maxCount), maxCount);
             }
         }
         return displayingRankers;

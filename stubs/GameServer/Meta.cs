@@ -503,7 +503,7 @@ namespace StandIn.GameServer
 
         List<User> Ranked(User me)
         {
-            return usersByUid.Values.Where(x => x == me || (x.userId != null && x.userId.StartsWith("npc"))).OrderByDescending(x => x.contestPoints).ToList();
+            return usersByUid.Values.Where(x => (x == me && me.contestPoints > 0) || (x.userId != null && x.userId.StartsWith("npc"))).OrderByDescending(x => x.contestPoints).ToList();
         }
 
         JsonData Ranking(User u, int place, JsonData contest)

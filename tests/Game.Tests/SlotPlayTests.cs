@@ -242,4 +242,51 @@ public class SlotPlayTests : GameTest
         StepUntil(() => ActiveScene == "ChicagoGangsters", 600);
         Assert.Contains("/contest/takeBreak", Server.RequestLog);
     }
+
+    // ---- J22 ----
+
+    [Fact]
+    public void ContestRoomShowsThePlacesAroundThePlayerAndOpensContestMore()
+    {
+        GameObject self = Prefab("Contest/ContestPlaceSelf", typeof(ContestPlace)), other = Prefab("Contest/ContestPlaceOther", typeof(ContestPlace));
+        self.name = "ContestPlaceSelf";   // the assets' names
+        other.name = "ContestPlaceOther";
+        foreach (GameObject place in new[] { self, other })
+            foreach (string path in new[] { "PointsText", "RankingText", "DetailPanel/ScoreText", "DetailPanel/PointsText" }) Child(place, path, typeof(Text));
+        PopUp_ContestMore more = Prefab("Common/Pop_ContestMore", typeof(PopUp_ContestMore)).GetComponent<PopUp_ContestMore>();
+        Fill(more);
+        Set(more, "placesContent", null);   // its top list is J33's (MetaTests)
+        ContestRoom room = null;
+        EnterMachine("BellClassic", scene =>
+        {
+            // 8th of 9: between npc6 (10,000 points) and npc7 (5,000).
+            Server.UserByToken(AccountManager.Instance.token).contestPoints = 7000;
+            GameObject root = new GameObject("ContestRoom");
+            root.SetActive(false);
+            Child(root, "OnGoingPanel/Content");
+            foreach (string path in new[] { "ToggleButton/Open", "ToggleButton/Close" }) Child(root, path, typeof(Button));
+            foreach (string path in new[] { "OnGoingPanel/PrizePool/PrizeText", "OnGoingPanel/PrizePool/StatusText", "NonGoingPanel/StatusText" }) Child(root, path, typeof(Text));
+            Fill(Child(root, "OnGoingPanel/TimeGauge", typeof(ContestTimeStatus)).GetComponent<ContestTimeStatus>());
+            room = root.AddComponent<ContestRoom>();
+            Set(room, "RankingDisplayCount", 5);   // the scene's: its content is cut in fifths
+            root.SetActive(true);
+        });
+        StepUntil(() => room.transform.FindChild("OnGoingPanel").gameObject.activeSelf, 300);
+        Assert.Contains("/contest/getCurrentState", Server.RequestLog);
+        Assert.Equal("<b>9/50</b>", room.transform.FindChild("OnGoingPanel/PrizePool/StatusText").GetComponent<Text>().text);
+
+        // Five places around the player's own (from the self prefab): the window stops at the last place.
+        var places = Get<System.Collections.Generic.List<ContestPlace>>(room, "placePanels");
+        Assert.Equal(new[] { "uid90004", "uid90005", "uid90006", AccountManager.Instance.uid, "uid90007" }, places.Select(p => p.UserInfo.uid));
+        Assert.Equal(new[] { "5", "6", "7", "8", "9" }, places.Select(p => Get<Text>(p, "rankingText").text.Substring(0, 1)));
+        Assert.Equal(new[] { "ContestPlaceOther", "ContestPlaceSelf" }, new[] { places[2].name, places[3].name }.Select(n => n.Replace("(Clone)", "")));
+        Assert.Equal(5, room.transform.FindChild("OnGoingPanel/Content").childCount);
+
+        room.MoreButtonClicked();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null, 300);
+        Assert.Equal("Pop_ContestMore", PopupManager.Instance.CurShowPopUp.name);
+        Text myPlace = Get<Text>(PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_ContestMore>(), "myPlaceText");
+        StepUntil(() => myPlace.text == "8", 300);
+        AssertNoErrors();
+    }
 }
