@@ -137,6 +137,80 @@ public class SlotPlayTests : GameTest
         AssertNoErrors();
     }
 
+    // ---- J20 ----
+
+    static Sprite Chart(int height) => Sprite.Create(new Texture2D(300, height), new Rect(0, 0, 300, height), Vector2.zero);
+
+    /// <summary>The scene's pay table: three tab buttons in a tab group, the three panels with their scroll views.</summary>
+    static PayTablePopup PayTableContent(GameScene scene)
+    {
+        GameObject root = new GameObject("PayTablePopup");
+        root.SetActive(false);
+        PayTablePopup popup = root.AddComponent<PayTablePopup>();
+        TabButtonGroup group = root.AddComponent<TabButtonGroup>();
+        Action[] tabs = { popup.payTableTabButtonClicked, popup.paylinesTabButtonClicked, popup.howToPlayTabButtonClicked };
+        string[] names = { "PayTable", "Paylines", "HowtoPlay" };
+        group.elements = names.Select((n, i) =>
+        {
+            var e = new ToggleButtonAction { button = Child(root, n + "TabButton", typeof(ToggleButton)).GetComponent<ToggleButton>(), onToggle = new ToggleEvent() };
+            e.onToggle.AddListener(on => { if (on) tabs[i](); });
+            return e;
+        }).ToArray();
+        GameObject table = Child(root, "PayTablePanel", typeof(PayTablePanel)), lines = Child(root, "PaylinesPanel", typeof(PaylinesPanel)), howto = Child(root, "HowtoPlayPanel", typeof(HowtoPlayPanel));
+        Set(table.GetComponent<PayTablePanel>(), "payTable_Item", Child(table, "PayTableView/Viewport/Content/Item", typeof(Image)));
+        Set(table.GetComponent<PayTablePanel>(), "payTable_BellClassic_Sprite", Chart(900));
+        Set(howto.GetComponent<HowtoPlayPanel>(), "payTable_Item", Child(howto, "HowtoPlayView/Viewport/Content/Item", typeof(Image)));
+        Set(howto.GetComponent<HowtoPlayPanel>(), "howtoPlay_BellClassic_Sprite", Chart(1200));
+        Child(lines, "PaylinesView/Viewport/Content");
+        Set(popup, "payTablePanelObject", table);
+        Set(popup, "paylinesPanelObject", lines);
+        Set(popup, "howtoPlayPanelObject", howto);
+        scene.gameObject.name = "Controller";
+        scene.payTable = root;
+        return popup;
+    }
+
+    [Fact]
+    public void PayTableOpensOnTheChartWithTheMachinesPaylinesAndGoesBackToItWhenClosed()
+    {
+        GameObject slotPrefab = Prefab("PayTable/PaylineSlot", typeof(PaylineSlot));
+        Child(slotPrefab, "BackgroundImage/IdText", typeof(Text));
+        Child(slotPrefab, "BackgroundImage", typeof(Image));
+        Sprite on = new Sprite();
+        Set(slotPrefab.GetComponent<PaylineSlot>(), "onSymbolSprite", on);
+        PayTablePopup popup = null;
+        GameScene scene = EnterMachine("BellClassic", s => popup = PayTableContent(s));
+        SlotMachine slot = Slot(scene);
+        Func<string, bool> shown = name => popup.transform.FindChild(name).gameObject.activeSelf;
+
+        Panel.OnPayTableButtonClicked();
+        Steps(2);
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.True(shown("PayTablePanel") && !shown("PaylinesPanel") && !shown("HowtoPlayPanel"));
+        Assert.Equal(900f, popup.transform.FindChild("PayTablePanel/PayTableView/Viewport/Content").GetComponent<RectTransform>().sizeDelta.y);
+        Assert.Equal(1200f, popup.transform.FindChild("HowtoPlayPanel/HowtoPlayView/Viewport/Content").GetComponent<RectTransform>().sizeDelta.y);
+
+        // One slot per pay line, numbered from 1, lighting the line's row on each reel.
+        Transform content = popup.transform.FindChild("PaylinesPanel/PaylinesView/Viewport/Content");
+        Assert.Equal(slot.payLineCount, content.childCount);
+        for (int i = 0; i < slot.payLineCount; i++)
+        {
+            Transform background = content.GetChild(i).FindChild("BackgroundImage");
+            Assert.Equal((i + 1).ToString(), background.FindChild("IdText").GetComponent<Text>().text);
+            int[] lit = background.Cast<Transform>().Skip(1).Select((t, k) => t.GetComponent<Image>().sprite == on ? k : -1).Where(k => k >= 0).ToArray();
+            Assert.Equal(Enumerable.Range(0, slot.totalReel).Select(reel => slot.payLine[i, reel] * slot.totalReel + reel).OrderBy(k => k), lit);
+        }
+
+        popup.transform.FindChild("PaylinesTabButton").GetComponent<ToggleButton>().OnPointerDown(null);
+        Assert.True(!shown("PayTablePanel") && shown("PaylinesPanel") && !shown("HowtoPlayPanel"));
+        popup.CloseButtonClicked();
+        Panel.OnPayTableButtonClicked();
+        Steps(2);
+        Assert.True(shown("PayTablePanel") && !shown("PaylinesPanel"));
+        Assert.True(popup.transform.FindChild("PayTableTabButton").GetComponent<ToggleButton>().IsOn());
+        AssertNoErrors();
+    }
+
     // ---- J21 ----
 
     [Fact]
@@ -167,5 +241,52 @@ public class SlotPlayTests : GameTest
         PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_UnlockSlot>().StartGame();
         StepUntil(() => ActiveScene == "ChicagoGangsters", 600);
         Assert.Contains("/contest/takeBreak", Server.RequestLog);
+    }
+
+    // ---- J22 ----
+
+    [Fact]
+    public void ContestRoomShowsThePlacesAroundThePlayerAndOpensContestMore()
+    {
+        GameObject self = Prefab("Contest/ContestPlaceSelf", typeof(ContestPlace)), other = Prefab("Contest/ContestPlaceOther", typeof(ContestPlace));
+        self.name = "ContestPlaceSelf";   // the assets' names
+        other.name = "ContestPlaceOther";
+        foreach (GameObject place in new[] { self, other })
+            foreach (string path in new[] { "PointsText", "RankingText", "DetailPanel/ScoreText", "DetailPanel/PointsText" }) Child(place, path, typeof(Text));
+        PopUp_ContestMore more = Prefab("Common/Pop_ContestMore", typeof(PopUp_ContestMore)).GetComponent<PopUp_ContestMore>();
+        Fill(more);
+        Set(more, "placesContent", null);   // its top list is J33's (MetaTests)
+        ContestRoom room = null;
+        EnterMachine("BellClassic", scene =>
+        {
+            // 8th of 9: between npc6 (10,000 points) and npc7 (5,000).
+            Server.UserByToken(AccountManager.Instance.token).contestPoints = 7000;
+            GameObject root = new GameObject("ContestRoom");
+            root.SetActive(false);
+            Child(root, "OnGoingPanel/Content");
+            foreach (string path in new[] { "ToggleButton/Open", "ToggleButton/Close" }) Child(root, path, typeof(Button));
+            foreach (string path in new[] { "OnGoingPanel/PrizePool/PrizeText", "OnGoingPanel/PrizePool/StatusText", "NonGoingPanel/StatusText" }) Child(root, path, typeof(Text));
+            Fill(Child(root, "OnGoingPanel/TimeGauge", typeof(ContestTimeStatus)).GetComponent<ContestTimeStatus>());
+            room = root.AddComponent<ContestRoom>();
+            Set(room, "RankingDisplayCount", 5);   // the scene's: its content is cut in fifths
+            root.SetActive(true);
+        });
+        StepUntil(() => room.transform.FindChild("OnGoingPanel").gameObject.activeSelf, 300);
+        Assert.Contains("/contest/getCurrentState", Server.RequestLog);
+        Assert.Equal("<b>9/50</b>", room.transform.FindChild("OnGoingPanel/PrizePool/StatusText").GetComponent<Text>().text);
+
+        // Five places around the player's own (from the self prefab): the window stops at the last place.
+        var places = Get<System.Collections.Generic.List<ContestPlace>>(room, "placePanels");
+        Assert.Equal(new[] { "uid90004", "uid90005", "uid90006", AccountManager.Instance.uid, "uid90007" }, places.Select(p => p.UserInfo.uid));
+        Assert.Equal(new[] { "5", "6", "7", "8", "9" }, places.Select(p => Get<Text>(p, "rankingText").text.Substring(0, 1)));
+        Assert.Equal(new[] { "ContestPlaceOther", "ContestPlaceSelf" }, new[] { places[2].name, places[3].name }.Select(n => n.Replace("(Clone)", "")));
+        Assert.Equal(5, room.transform.FindChild("OnGoingPanel/Content").childCount);
+
+        room.MoreButtonClicked();
+        StepUntil(() => PopupManager.Instance.CurShowPopUp != null, 300);
+        Assert.Equal("Pop_ContestMore", PopupManager.Instance.CurShowPopUp.name);
+        Text myPlace = Get<Text>(PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_ContestMore>(), "myPlaceText");
+        StepUntil(() => myPlace.text == "8", 300);
+        AssertNoErrors();
     }
 }
