@@ -249,8 +249,6 @@ public class SlotPlayTests : GameTest
     public void ContestRoomShowsThePlacesAroundThePlayerAndOpensContestMore()
     {
         GameObject self = Prefab("Contest/ContestPlaceSelf", typeof(ContestPlace)), other = Prefab("Contest/ContestPlaceOther", typeof(ContestPlace));
-        self.name = "ContestPlaceSelf";   // the assets' names
-        other.name = "ContestPlaceOther";
         foreach (GameObject place in new[] { self, other })
             foreach (string path in new[] { "PointsText", "RankingText", "DetailPanel/ScoreText", "DetailPanel/PointsText" }) Child(place, path, typeof(Text));
         PopUp_ContestMore more = Prefab("Common/Pop_ContestMore", typeof(PopUp_ContestMore)).GetComponent<PopUp_ContestMore>();

@@ -97,12 +97,14 @@ namespace UnityEngine.StandIn
         public static void RegisterPrefab(string path, GameObject prefab) => s_Prefabs[path] = prefab;
 
         /// Registers a stand-in prefab for the path: an object carrying the script, its fields filled as a
-        /// scene's would be, kept active under an inactive holder as a saved prefab is (no Awake until copied).
+        /// scene's would be, named after its asset and kept active under an inactive holder as a saved prefab is
+        /// (no Awake until copied).
         public static GameObject RegisterPrefab(string path, Type scriptType)
         {
             GameObject holder = new GameObject("Prefab " + path, false);
             Object.DontDestroyOnLoad(holder);
             GameObject prefab = SceneFiller.BuildRoot(scriptType);
+            prefab.name = path.Substring(path.LastIndexOf('/') + 1);
             prefab.transform.SetParent(holder.transform, false);
             prefab.SetActive(true);
             RegisterPrefab(path, prefab);
