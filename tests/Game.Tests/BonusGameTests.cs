@@ -38,4 +38,36 @@ public class BonusGameTests : GameTest
         Assert.Equal(user.coins, AccountManager.Instance.credit);
         Assert.Empty(Errors().Where(e => e.Contains("BG_Mermaid") || e.Contains("UnderTheSea")));
     }
+
+    [Fact]
+    public void SymbolMatchPicksUntilAPrizeShowsThreeTimesThenRevealsTheRestAndCredits()
+    {
+        GameObject result = Prefab("Common/Pop_Result", typeof(PopUp_Result));
+        Get<PopUp_Result_Display>(result.GetComponent<PopUp_Result>(), "bonusGameParts").effect.AddComponent<PopUpEffect>();
+        var scene = (Slot21th)EnterMachine("Slot21th", game => Set(game, "SlotSpinBGSound", new[] { new AudioClip() }));
+        BG_SymbolMatch bonus = Get<BG_SymbolMatch>(scene, "bonusController");
+        var boxes = Enumerable.Range(0, 6).Select(i => Engine.CreateSceneRoot<SecretBox>()).ToList();
+        boxes.ForEach(b => b.gameObject.AddComponent<Collider>());
+        Set(bonus, "boxList", boxes);
+        foreach (string name in new[] { "prizeSprites", "deactiveSprites" }) Set(bonus, name, Enumerable.Range(0, 6).Select(i => Sprite.Create(null, default, default)).ToArray());
+        Set(bonus, "symbolSound", Enumerable.Range(0, 6).Select(i => new AudioClip()).ToArray());
+
+        Server.QueueSpinReply("{\"gameData\":{\"reward\":{\"bonusGame\":{\"value\":1,\"stage\":1}}}}");
+        Server.QueueBonusReply("{\"miniGame\":[\"Nimo\",\"Witch\",\"Nimo\",\"Nimo\",\"Pearl\"],\"winCoins\":5000}");
+        scene.OnSpinButton();
+        StepUntil(() => boxes[0].ClickDelegate != null);
+        long before = AccountManager.Instance.credit;
+        for (int i = 0; i < 5; i++)
+        {
+            boxes[i].Click();
+            StepUntil(() => Get<int>(bonus, "rewardIndex") < 0);
+        }
+        StepUntil(() => !Get<GameObject>(bonus, "selectingObject").activeSelf);
+
+        // Nimo's third show ends the picks at four; the fifth tap does nothing and ShowRemains dims the Pearl.
+        Assert.Equal(new[] { true, true, true, true, true, false }, boxes.Select(b => b.isOpen));
+        Assert.Equal(0, Get<int>(bonus, "triesLeft"));
+        Assert.Equal(Server.UserByToken(AccountManager.Instance.token).coins, AccountManager.Instance.credit);
+        Assert.Empty(Errors().Where(e => e.Contains("BG_SymbolMatch") || e.Contains("Slot21th")));
+    }
 }
