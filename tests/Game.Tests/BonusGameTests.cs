@@ -70,4 +70,38 @@ public class BonusGameTests : GameTest
         Assert.Equal(Server.UserByToken(AccountManager.Instance.token).coins, AccountManager.Instance.credit);
         Assert.Empty(Errors().Where(e => e.Contains("BG_SymbolMatch") || e.Contains("Slot21th")));
     }
+
+    [Fact]
+    public void LuckyWheelTapAsksTheServerStopsOnTheRewardAndPaysRewardTimesBet()
+    {
+        GameObject result = Prefab("Common/Pop_Result", typeof(PopUp_Result));
+        Get<PopUp_Result_Display>(result.GetComponent<PopUp_Result>(), "bonusGameParts").effect.AddComponent<PopUpEffect>();
+        var scene = (LuckyWheelWannaBell)EnterMachine("LuckyWheelWannaBell", game =>
+        {
+            Set(game, "SwitchObjects", Enumerable.Range(0, 3).Select(i => Engine.CreateSceneRoot<LuckyWheelSwitchObject.SwitchObjectPosition>()).ToList());
+            Set(game, "HitLists", Enumerable.Range(0, 4).Select(i => Engine.CreateSceneRoot<HitInfoShowObj>()).ToList());
+        });
+        var flips = Get<System.Collections.Generic.List<LuckyWheelSwitchObject.SwitchObjectPosition>>(scene, "SwitchObjects");
+        LuckyWheelBonusControl wheel = Get<LuckyWheelBonusControl>(scene, "BonusControl");
+        Set(wheel, "BonusValues", new System.Collections.Generic.List<long> { 1, 2, 3, 5, 10, 20, 50 });
+
+        // Symbol 0 on each of the first three reels is what the bonus flips into the wheel's lamps.
+        Server.QueueSpinReply("{\"detail\":{\"window\":[[0,11,12],[13,0,14],[15,11,0]]},\"gameData\":{\"reward\":{\"bonusGame\":{\"value\":1,\"stage\":1}}}}");
+        scene.OnSpinButton();
+        StepUntil(() => flips[2].SwitchActionEndCallBack != null);
+        flips[2].AniEndCall();   // the flip clip's event
+        RayObject button = Get<RayObject>(wheel, "WheelButton");
+        StepUntil(() => button.ClickDelegate != null);
+        long totalBet = Server.UserByToken(AccountManager.Instance.token).lastTotalBet;
+        Server.QueueBonusReply("{\"reward\":10,\"winCoins\":" + 10 * totalBet + "}");
+        button.Click();
+        StepUntil(() => flips[2].SwitchActionEndCallBack.Method.Name == "OnEndBonusGame");   // the result popup closed, the wheel zoomed out
+        flips[2].AniEndCall();   // the flip back
+        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").bonusGameOn);
+
+        Assert.Equal(10 * totalBet, Get<SlotMachine>(scene, "slotMachine").bonusWinCoins);
+        Assert.Equal(360 - 18 * 4, Get<Transform>(wheel, "BrightBody").eulerAngles.z, 3);
+        Assert.Equal(Server.UserByToken(AccountManager.Instance.token).coins, AccountManager.Instance.credit);
+        Assert.DoesNotContain(Errors(), e => e.Contains("LuckyWheel"));
+    }
 }
