@@ -107,4 +107,81 @@ public class MachineFeatureTests : MachineTest
         StepUntil(() => Dancing().All(on => !on) && !scene.IsPlaying);
         Assert.Empty(Errors());
     }
+
+    [Fact]
+    public void LuckyWheelLightsALampPerRewardIdAndHandsTheBonusToTheWheel()
+    {
+        GameScene scene = Enter("LuckyWheelWannaBell");
+        var switches = Enumerable.Range(0, 3).Select(i => Engine.CreateSceneRoot<SwitchObjectPosition>()).ToList();
+        Set(scene, "SwitchObjects", switches);
+        LuckyWheelBonusControl wheel = Get<LuckyWheelBonusControl>(scene, "BonusControl");
+        var lamps = Get<System.Collections.Generic.List<HitInfoShowObj>>(scene, "HitLists");
+        bool Lit(HitInfoShowObj lamp) { Tween t = Get<Tween>(Get<FadeInOutObject>(lamp, "GlowFade"), "FadeTween"); return t != null && t.IsPlaying(); }
+
+        // Its three reels: wheel symbols (0) on the middle row with a bonus game; two line hits with reward ids 1 and 2.
+        string Hit(int line, int symbol, int rewardId) => "{\"hitInfo\":{\"ruleType\":\"ContinuousHit\",\"bettingId\":" + line + ",\"symbols\":{\"" + symbol +
+            "\":3},\"direction\":\"leftmost\"},\"reward\":{\"type\":\"coin\",\"value\":200,\"reelType\":\"base\",\"multiple\":1,\"rewardId\":" + rewardId + "}}";
+        Server.QueueSpinReply("{\"winCoins\":400,\"detail\":{" + Window(new[] { 11, 0, 12 }, new[] { 11, 0, 12 }, new[] { 11, 0, 12 }) +
+            ",\"reward\":{\"coin\":[" + Hit(1, 11, 1) + "," + Hit(2, 12, 2) + "]}},\"gameData\":{\"reward\":{\"bonusGame\":{\"value\":1,\"stage\":1}}}}");
+        scene.OnSpinButton();
+        StepUntil(() => Lit(lamps[1]));
+        Assert.False(Lit(lamps[2]) || Lit(lamps[0]));
+
+        // The bonus flips the three wheel cells; the end of the last flip's clip (its animation event) starts the wheel.
+        StepUntil(() => !Reels(scene)[2].GetVisibleTile(1).activeSelf);
+        for (int r = 0; r < 3; r++)
+        {
+            GameObject cell = Reels(scene)[r].GetVisibleTile(1);
+            Assert.False(cell.activeSelf);
+            Assert.Equal(cell.transform.position, switches[r].transform.position);
+        }
+        switches[2].AniEndCall();
+        StepUntil(() => Get<RayObject>(wheel, "WheelButton").ClickDelegate != null);
+        Assert.True(Get<GameObject>(wheel, "ClickArrow").activeSelf);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void GoldRushRunsItsJackpotInTheAdditiveJackpotSceneAndCreditsIt()
+    {
+        GameScene scene = Enter("GoldRushGameScene");
+        JP_GoldRush jackpotGame = Get<JP_GoldRush>(scene, "jackpotGameController");
+        Assert.False(jackpotGame.gameObject.activeSelf);
+        Prefab("JackpotText", typeof(Transform));
+        Set(scene, "jackpotEffect", Engine.CreateSceneRoot<JackpotEffect>());
+
+        // Four jackpot symbols (5) start the jackpot game; its spin wins the server's jackpot.
+        Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 5, 11, 12 }, new[] { 13, 5, 14 }, new[] { 15, 11, 5 }, new[] { 5, 14, 15 }, new[] { 11, 12, 13 }) + "}}");
+        SpinOnce(scene);
+        StepUntil(() => !scene.IsPlaying && Get<ReelState>(scene, "reelState").State == ReelState.STATE.WAIT);
+        // The jackpot game's spin: no line win, the server's jackpot.
+        Server.QueueJackpotReply("{\"winCoins\":0}");
+        scene.OnSpinButton();
+        long credit = AccountManager.Instance.credit;   // after the jackpot spin's bet; the jackpot is credited when its game ends
+        StepUntil(() => Get<object>(jackpotGame, "gameData") != null, 1500);
+        StepUntil(() => !Slot(scene).jackpotGameOn);
+
+        Assert.Same(Get<JackpotInfo>(scene, "jackpotInfo"), Get<object>(jackpotGame, "gameData"));
+        Assert.True(Slot(scene).jackpotWinCoins > 0);
+        Assert.Equal(credit + Slot(scene).jackpotWinCoins, AccountManager.Instance.credit);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void BellClassicLaysTheJackpotBellsOverTheReelsColumnByColumn()
+    {
+        GameScene scene = Enter("BellClassic");
+        Prefab("JackpotText", typeof(Transform));
+        Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 5, 11, 12 }, new[] { 13, 5, 14 }, new[] { 15, 11, 5 }, new[] { 5, 14, 15 }, new[] { 11, 12, 13 }) + "}}");
+        SpinOnce(scene);
+        ClassicLine[] reels = Reels(scene);
+        StepUntil(() => reels[0].GetVisibleTile(0).GetComponent<NewSymbol>().type == 32);
+
+        // jackpot1 (32) to jackpot15 (46), numbered down each reel: reel 1 row 0 is jackpot4.
+        Assert.Equal(35, reels[1].GetVisibleTile(0).GetComponent<NewSymbol>().type);
+        Assert.Equal(46, reels[4].GetVisibleTile(2).GetComponent<NewSymbol>().type);
+        Assert.Empty(Errors());
+    }
+
+    SlotMachine Slot(GameScene scene) => Get<SlotMachine>(scene, "slotMachine");
 }
