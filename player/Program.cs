@@ -1,6 +1,7 @@
 // The start: a console program standing in for the Unity player. It starts the game server
 // stand-in (or uses GAME_SERVER_URL), points the addresses the code names at it, registers the
-// build list, loads Title and steps frames in real time. Typed lines stand in for taps and keys.
+// build list, loads Title and steps frames in real time, printing what the game logs, scene loads,
+// missing resources and the requests the server stand-in answers. Typed lines stand in for taps and keys.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -74,11 +75,15 @@ public static class Player
 
         var clock = Stopwatch.StartNew();
         double last = 0, waitUntil = 0;
+        int printed = 0;
         while (!Engine.QuitRequested)
         {
             double now = clock.Elapsed.TotalSeconds;
             Engine.Step((float)Math.Min(now - last, 0.1));
             last = now;
+            if (server != null)
+                lock (server.RequestLog)
+                    for (; printed < server.RequestLog.Count; printed++) Console.WriteLine("[server] " + server.RequestLog[printed]);
             if (now >= waitUntil)
             {
                 if (input.IsCompleted) break;
