@@ -263,9 +263,8 @@ namespace StandIn.GameServer
             {
                 JsonData jp = JackpotDraw(totalBet);
                 reply["jackpot"] = jp;
-                long total = win + AsLong(jp["coin"]);
-                reply["winCoins"] = total;
-                reply["totalWinCoins"] = total;
+                // The client counts up winCoins and adds the jackpot's coin itself when the jackpot popup closes.
+                reply["totalWinCoins"] = win + AsLong(jp["coin"]);
                 reply["endJackpotGame"] = true;
                 reply["result"]["hasJackpot"] = true;
                 reply["result"]["list"] = Obj((string)jp["type"], AsLong(jp["coin"]));
@@ -379,8 +378,9 @@ namespace StandIn.GameServer
                 if (vaultRow != null)
                     u.vaultCoins = Math.Min(AsLong(vaultRow["coinLimit"]), u.vaultCoins + (long)(totalBet * AsDouble(vaultRow["saveRatio"])));
             }
+            else if (kind == "jackpotGame") u.coins -= totalBet;   // the client pays the jackpot game's spin (GameScene.OnJackpotGame)
             long win = AsLong(reply["winCoins"]);
-            if (win == 0 && HasKey(reply, "jackpot") && !reply.Keys.Contains("winCoins")) win = AsLong(reply["jackpot"]["coin"]);
+            if (HasKey(reply, "jackpot")) win += AsLong(reply["jackpot"]["coin"]);   // paid beside winCoins
             u.coins += win;
             if (win > 0) { u.wins++; u.totalWin += win; u.topWin = Math.Max(u.topWin, win); }
 

@@ -105,7 +105,7 @@ public class BonusGameTests : GameTest
         Assert.DoesNotContain(Errors(), e => e.Contains("LuckyWheel"));
     }
 
-    [Fact(Skip = "server stand-in: a jackpot game's reply carries winCoins, so the jackpot coin the client credits is not added to the account (client 881000, server 204500)")]
+    [Fact]
     public void JackpotGamePaysTheServersPrizeAndTheWinNoticeReachesTheNoticeSocket()
     {
         Prefab("JackpotText", typeof(Animator));
@@ -114,7 +114,15 @@ public class BonusGameTests : GameTest
         Get<GameObject>(renew.GetComponent<PopUp_ResultRenew>(), "textJackPotTag").AddComponent<Image>();
         foreach (var (name, n) in new[] { ("text_tag", 9), ("JackpotTextImage", 3), ("JackpotPanelImage", 3) })
             Set(renew.GetComponent<PopUp_ResultRenew>(), name, Enumerable.Range(0, n).Select(i => Sprite.Create(null, default, default)).ToArray());
-        var scene = EnterMachine("UnderTheSea", game => Set(game, "SlotSpinBGSound", new[] { new AudioClip() }));
+        Prefab("JackpotNotice", typeof(JackpotNotice));
+        JackpotNoticePanel notices = null;
+        var scene = EnterMachine("UnderTheSea", game =>
+        {
+            Set(game, "SlotSpinBGSound", new[] { new AudioClip() });
+            notices = Engine.CreateSceneRoot<JackpotNoticePanel>();
+            notices.gameObject.name = "JackpotNoticePanel";
+        });
+        AccountManager.Instance.IsJackPotAnnounceOn = true;
         Server.QueueSpinReply("{\"gameData\":{\"reward\":{\"jackpotGame\":{\"value\":1}}}}");
         Server.QueueJackpotReply("{\"jackpot\":{\"type\":\"major\",\"coin\":777000,\"data\":[\"major\",\"minor\",\"major\",\"major\"]}}");
         var user = Server.UserByToken(AccountManager.Instance.token);
@@ -124,8 +132,11 @@ public class BonusGameTests : GameTest
         scene.OnSpinButton();
         StepUntil(() => user.jackpots == 1 && Get<object>(scene, "gameState").ToString() == "ST_GAME_BASE", 3000);
 
+        JackpotNotice shown = null;   // the notice the server pushed, held while the jackpot showed
+        StepUntil(() => (shown = notices.GetComponentInChildren<JackpotNotice>(true)) != null);
+        Assert.Equal(777000, Get<JackpotNotice.NoticeData>(shown, "data").winCoin);
+        Steps(30);   // the jackpot spin's own line win counts up
         Assert.Equal(user.coins, AccountManager.Instance.credit);
-
         Assert.Contains("/game/jackpotGame", Server.RequestLog);
         Assert.DoesNotContain(Errors(), e => e.Contains("GameScene"));
     }
