@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-public class BonusGameTests : GameTest
+public class BonusGameTests : MachineTest
 {
     [Fact]
     public void MermaidChestPicksRevealTheServersKeysAndCreditTheWin()
@@ -105,15 +105,21 @@ public class BonusGameTests : GameTest
         Assert.DoesNotContain(Errors(), e => e.Contains("LuckyWheel"));
     }
 
-    [Fact]
-    public void JackpotGamePaysTheServersPrizeAndTheWinNoticeReachesTheNoticeSocket()
+    /// <summary>The jackpot result popup's prefab with its tag and art.</summary>
+    static void JackpotResultPrefab()
     {
-        Prefab("JackpotText", typeof(Animator));
         GameObject renew = Prefab("Common/Pop_ResultRenew", typeof(PopUp_ResultRenew));
         renew.AddComponent<Animator>();
         Get<GameObject>(renew.GetComponent<PopUp_ResultRenew>(), "textJackPotTag").AddComponent<Image>();
         foreach (var (name, n) in new[] { ("text_tag", 9), ("JackpotTextImage", 3), ("JackpotPanelImage", 3) })
             Set(renew.GetComponent<PopUp_ResultRenew>(), name, Enumerable.Range(0, n).Select(i => Sprite.Create(null, default, default)).ToArray());
+    }
+
+    [Fact]
+    public void JackpotGamePaysTheServersPrizeAndTheWinNoticeReachesTheNoticeSocket()
+    {
+        Prefab("JackpotText", typeof(Animator));
+        JackpotResultPrefab();
         Prefab("JackpotNotice", typeof(JackpotNotice));
         JackpotNoticePanel notices = null;
         var scene = EnterMachine("UnderTheSea", game =>
@@ -139,5 +145,121 @@ public class BonusGameTests : GameTest
         Assert.Equal(user.coins, AccountManager.Instance.credit);
         Assert.Contains("/game/jackpotGame", Server.RequestLog);
         Assert.DoesNotContain(Errors(), e => e.Contains("GameScene"));
+    }
+
+    [Fact]
+    public void MonsterPicnicFreeGameChoiceSendsThePickedModeAndRunsItsFreeGames()
+    {
+        Child(Prefab("FreeSpinText", typeof(Transform)), "Count", typeof(TextMesh));
+        Prefab("Freegame_cover", typeof(Animator));
+        var scene = (MonsterPicnic)Enter("MonsterPicnic");
+        Set(scene, "choiceButtonImage", Enumerable.Range(0, 3).Select(i => Engine.CreateSceneRoot<SpriteRenderer>()).ToArray());
+        GameObject choices = Get<GameObject>(scene, "FreeGameChoiceSelectObj");
+        choices.AddComponent<Animator>();
+        Server.QueueSpinReply("{\"result\":{\"reward\":[{\"type\":\"freeGame_choice\",\"choice\":[{\"type\":\"freeGame_A\",\"value\":5}," +
+            "{\"type\":\"freeGame\",\"value\":8},{\"type\":\"freeGame_C\",\"value\":12}]}]},\"nextGame\":{\"gameType\":\"freeGame_choice\"}}");
+        scene.OnSpinButton();
+        StepUntil(() => choices.activeSelf);
+        var game = Server.UserByToken(AccountManager.Instance.token).game;
+        scene.OnFreeChoiceSecondButton();
+        StepUntil(() => game.freeLeft == 7);   // the chosen mode's first free game ran
+
+        SlotMachine machine = Get<SlotMachine>(scene, "slotMachine");
+        Assert.Equal(8, machine.freeGameTotal);
+        Assert.Equal(("freeGame", "freeGame"), (Get<string>(scene, "reelType"), Get<string>(scene, "ruleType")));
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void JackpotCountersShowThePoolTimesTheBetAndFollowBetAndPoll()
+    {
+        NumberSynchronizing[] counters = null;
+        var scene = EnterMachine("UnderTheSea", game =>
+        {
+            Set(game, "SlotSpinBGSound", new[] { new AudioClip() });
+            counters = new[] { "grand", "major" }.Select(n => Child(Engine.CreateSceneRoot<Transform>().gameObject, n, typeof(TextMesh), typeof(NumberSynchronizing)).GetComponent<NumberSynchronizing>()).ToArray();
+            Set(Get<JackpotNumberTexts>(game, "jackpotNumberTextManager"), "JackPotTextList", counters.ToList());
+        });
+        SlotMachine machine = Get<SlotMachine>(scene, "slotMachine");
+        string Shown(int i) => counters[i].GetComponent<TextMesh>().text;
+        Assert.Equal(new[] { DisplayTextUtil.InsertComma((1000 * machine.totalBet).ToString()), DisplayTextUtil.InsertComma((200 * machine.totalBet).ToString()) }, new[] { Shown(0), Shown(1) });
+
+        scene.PlusBet();   // rescaled at once
+        Assert.Equal(DisplayTextUtil.InsertComma((1000 * machine.totalBet).ToString()), Shown(0));
+        for (int i = 0; i < 3; i++) Server.QueueReply("/game/jackpot", "{\"hasJackpot\":true,\"list\":{\"grand\":{\"accPrize\":\"1500000\",\"unit\":\"coin\"}}}");
+        StepUntil(() => Shown(0) == "1,500,000", 1500);   // the ten-second poll, then a count-up
+        Assert.Equal("0", Shown(1));
+    }
+
+    /// <summary>GoldRushGameScene with its jackpot effect; the next spin wins a major jackpot.</summary>
+    GameScene GoldRushJackpot()
+    {
+        GameObject effect = new GameObject("JackpotEffect");
+        Fill(effect.AddComponent<JackpotEffect>());
+        UnityEngine.Object.DontDestroyOnLoad(effect);
+        GameScene scene = Enter("GoldRushGameScene");
+        string spin = NoWin();
+        Server.QueueSpinReply(spin.Substring(0, spin.Length - 1) + ",\"jackpot\":{\"type\":\"major\",\"coin\":400000,\"data\":[\"major\",\"minor\",\"major\",\"major\"]}}");
+        scene.OnSpinButton();
+        return scene;
+    }
+
+    [Fact]
+    public void GoldRushHandsItsJackpotToTheAdditiveJP_GoldRushSceneAndCreditsItsEnd()
+    {
+        GameScene scene = GoldRushJackpot();
+        var user = Server.UserByToken(AccountManager.Instance.token);
+        var extra = UnityEngine.SceneManagement.SceneManager.GetSceneByName("JP_GoldRush");
+        StepUntil(() => extra.isLoaded && Get<SlotMachine>(scene, "slotMachine").jackpotGameOn);
+        Assert.False(extra.GetRootGameObjects().Single().activeSelf);   // JP_GoldRush waits hidden
+        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").jackpotGameOn, 600);   // the shake and shade, then JP_GoldRush ends at once
+        Steps(60);   // the win counts up
+        Assert.Equal(user.coins, AccountManager.Instance.credit);
+        Assert.Equal(1, user.jackpots);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
+    public void MatchingGameChestsHandedOnByGoldRushRevealTheServersPicksAndEndInTheResult()
+    {
+        JackpotResultPrefab();
+        // The jackpot scene's content here: the matching game with its twelve chests.
+        Engine.RegisterScene("JP_GoldRush", typeof(MatchingGame.MatchingGame));
+        var chests = new System.Collections.Generic.List<MatchingGame.JackpotChest>();
+        Sprite[] prizes = Enumerable.Range(0, 4).Select(i => Sprite.Create(null, default, default)).ToArray();
+        WhenSceneLoads(name =>
+        {
+            if (name != "JP_GoldRush") return;
+            var game = UnityEngine.Object.FindObjectOfType<MatchingGame.MatchingGame>();
+            for (int i = 0; i < 12; i++)
+            {
+                GameObject go = Child(game.gameObject, "Chest" + i);
+                Child(go, "PrizeImage", typeof(SpriteRenderer), typeof(Animator));
+                Child(go, "ChestButton", typeof(Button));
+                Child(go, "Selected", typeof(SpriteRenderer)).SetActive(false);
+                var chest = go.AddComponent<MatchingGame.JackpotChest>();
+                chest.controller = game;
+                Fill(chest);
+                go.SetActive(false);   // each shows as the game starts
+                chests.Add(chest);
+            }
+            Set(game, "JackpotController", game.gameObject);   // StartGame shows the root GoldRush hid
+            Set(game, "chestArray", chests.Select(c => c.gameObject).ToList());
+            Set(game, "prizeSprites", prizes);
+            Set(game, "WinMovePos", Enumerable.Range(0, 3).Select(i => Child(game.gameObject, "Win" + i).transform).ToArray());
+        });
+        GameScene scene = GoldRushJackpot();
+        var user = Server.UserByToken(AccountManager.Instance.token);
+        StepUntil(() => chests.Count == 12 && chests.All(c => c.gameObject.activeSelf), 600);
+        foreach (int i in new[] { 3, 0, 7, 5 }) chests[i].ButtonClicked();
+
+        Assert.Equal(new[] { prizes[2], prizes[1], prizes[2], prizes[2] }, new[] { 3, 0, 7, 5 }.Select(i => chests[i].transform.FindChild("PrizeImage").GetComponent<SpriteRenderer>().sprite));
+        StepUntil(() => PopupManager.Instance.GetComponentInChildren<PopUp_ResultRenew>() != null, 300);
+        Assert.Equal(new[] { 0 }, chests.Where(c => c.transform.FindChild("Selected").gameObject.activeSelf).Select(c => chests.IndexOf(c)));   // the picked minor: not the jackpot
+        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").jackpotGameOn, 600);   // the result closes, the game quits
+        Steps(60);
+        Assert.All(chests, c => Assert.False(c.gameObject.activeSelf));
+        Assert.Equal(user.coins, AccountManager.Instance.credit);
+        Assert.Empty(Errors());
     }
 }
