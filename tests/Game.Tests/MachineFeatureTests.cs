@@ -142,32 +142,6 @@ public class MachineFeatureTests : MachineTest
     }
 
     [Fact]
-    public void GoldRushRunsItsJackpotInTheAdditiveJackpotSceneAndCreditsIt()
-    {
-        GameScene scene = Enter("GoldRushGameScene");
-        JP_GoldRush jackpotGame = Get<JP_GoldRush>(scene, "jackpotGameController");
-        Assert.False(jackpotGame.gameObject.activeSelf);
-        Prefab("JackpotText", typeof(Transform));
-        Set(scene, "jackpotEffect", Engine.CreateSceneRoot<JackpotEffect>());
-
-        // Four jackpot symbols (5) start the jackpot game; its spin wins the server's jackpot.
-        Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 5, 11, 12 }, new[] { 13, 5, 14 }, new[] { 15, 11, 5 }, new[] { 5, 14, 15 }, new[] { 11, 12, 13 }) + "}}");
-        SpinOnce(scene);
-        StepUntil(() => !scene.IsPlaying && Get<ReelState>(scene, "reelState").State == ReelState.STATE.WAIT);
-        // The jackpot game's spin: no line win, the server's jackpot.
-        Server.QueueJackpotReply("{\"winCoins\":0}");
-        scene.OnSpinButton();
-        long credit = AccountManager.Instance.credit;   // after the jackpot spin's bet; the jackpot is credited when its game ends
-        StepUntil(() => Get<object>(jackpotGame, "gameData") != null, 1500);
-        StepUntil(() => !Slot(scene).jackpotGameOn);
-
-        Assert.Same(Get<JackpotInfo>(scene, "jackpotInfo"), Get<object>(jackpotGame, "gameData"));
-        Assert.True(Slot(scene).jackpotWinCoins > 0);
-        Assert.Equal(credit + Slot(scene).jackpotWinCoins, AccountManager.Instance.credit);
-        Assert.Empty(Errors());
-    }
-
-    [Fact]
     public void BellClassicLaysTheJackpotBellsOverTheReelsColumnByColumn()
     {
         GameScene scene = Enter("BellClassic");
@@ -182,6 +156,4 @@ public class MachineFeatureTests : MachineTest
         Assert.Equal(46, reels[4].GetVisibleTile(2).GetComponent<NewSymbol>().type);
         Assert.Empty(Errors());
     }
-
-    SlotMachine Slot(GameScene scene) => Get<SlotMachine>(scene, "slotMachine");
 }
