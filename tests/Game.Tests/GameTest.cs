@@ -199,6 +199,18 @@ public abstract class GameTest : IDisposable
         return GameScene.CurrentGameScene;
     }
 
+    /// <summary>The free games' prefabs: the spin count text, the cover and the result popup.</summary>
+    protected static PopUp_Result FreeGamePrefabs()
+    {
+        Child(Prefab("FreeSpinText", typeof(Transform)), "Count", typeof(TextMesh));
+        Prefab("Freegame_cover", typeof(Animator));
+        PopUp_Result result = Prefab("Common/Pop_Result", typeof(PopUp_Result)).GetComponent<PopUp_Result>();
+        Fill(result);
+        Child(result.gameObject, "CoinText", typeof(Text));
+        Set(result, "freeGameParts", new PopUp_Result_Display { coinDuration = 1f, closeDelay = 2f });
+        return result;
+    }
+
     /// <summary>Sets a serialized field as the scene would have.</summary>
     protected static void Set(object target, string field, object value)
     {

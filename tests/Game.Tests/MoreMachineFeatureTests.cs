@@ -10,7 +10,7 @@ public class MoreMachineFeatureTests : MachineTest
     public void ManOfJungleKeepsItsWildsThroughFreeGamesAndDropsThemAfter()
     {
         GameScene scene = Enter("ManOfJungle");
-        FreeGameArt();
+        FreeGamePrefabs();
         Server.QueueSpinReply(FreeGames(3));
         Server.QueueSpinReply(NoWin(Transforms(0, (1, 0))));
         Server.QueueSpinReply(NoWin(Transforms(0, (1, 0), (3, 2))));
@@ -33,7 +33,7 @@ public class MoreMachineFeatureTests : MachineTest
     public void MonsterPicnicCopiesCrossSymbolsAndFillsThePumpkinMeterInFreeGames()
     {
         GameScene scene = Enter("MonsterPicnic");
-        FreeGameArt();
+        FreeGamePrefabs();
         Server.QueueSpinReply(FreeGames(1));
         Server.QueueSpinReply(NoWin(Transforms(31, (0, 1), (4, 2))));
         scene.OnSpinButton();
@@ -127,7 +127,7 @@ public class MoreMachineFeatureTests : MachineTest
     public void WildWestMovesItsWildColumnToAFullyWildReelInFreeGames()
     {
         GameScene scene = Enter("WildWest");
-        FreeGameArt();
+        FreeGamePrefabs();
         GameObject[] backs = { new GameObject("Normal"), new GameObject("Free") };
         Set(scene, "backGround", backs);
         Set(scene, "Skins", new[] { new GameObject("Normal"), new GameObject("Free") });
@@ -142,17 +142,6 @@ public class MoreMachineFeatureTests : MachineTest
         Assert.True(backs[1].activeSelf && !backs[0].activeSelf);
         StepUntil(() => backs[0].activeSelf);
         Assert.Empty(Errors());
-    }
-
-    /// <summary>The free games' prefabs: the spin count text, the cover and the result popup.</summary>
-    static void FreeGameArt()
-    {
-        Child(Prefab("FreeSpinText", typeof(Transform)), "Count", typeof(TextMesh));
-        Prefab("Freegame_cover", typeof(Animator));
-        PopUp_Result result = Prefab("Common/Pop_Result", typeof(PopUp_Result)).GetComponent<PopUp_Result>();
-        Fill(result);
-        Child(result.gameObject, "CoinText", typeof(Text));
-        Set(result, "freeGameParts", new PopUp_Result_Display { coinDuration = 1f, closeDelay = 2f });
     }
 
     /// <summary>Three scatters starting `count` free games.</summary>

@@ -108,12 +108,7 @@ public class SlotPlayTests : GameTest
     {
         GameScene scene = EnterMachine(Machine);
         var user = Server.UserByToken(AccountManager.Instance.token);
-        Child(Prefab("FreeSpinText", typeof(Transform)), "Count", typeof(TextMesh));
-        Prefab("Freegame_cover", typeof(Animator));
-        PopUp_Result result = Prefab("Common/Pop_Result", typeof(PopUp_Result)).GetComponent<PopUp_Result>();
-        Fill(result);
-        Child(result.gameObject, "CoinText", typeof(Text));
-        Set(result, "freeGameParts", new PopUp_Result_Display { coinDuration = 1f, closeDelay = 2f });
+        PopUp_Result result = FreeGamePrefabs();
 
         // Three scatters start two free games (the reply's count); the first free spin wins P1 x3, the last loses.
         Server.QueueSpinReply("{\"detail\":{\"window\":[[1,11,12],[1,13,14],[1,15,11],[12,7,13],[14,8,15]]},\"gameData\":{\"reward\":{\"freeGame\":{\"value\":2}}}}");
