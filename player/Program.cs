@@ -79,11 +79,11 @@ public static class Player
         while (!Engine.QuitRequested)
         {
             double now = clock.Elapsed.TotalSeconds;
-            Engine.Step((float)Math.Min(now - last, 0.1));
-            last = now;
             if (server != null)
                 lock (server.RequestLog)
                     for (; printed < server.RequestLog.Count; printed++) Console.WriteLine("[server] " + server.RequestLog[printed]);
+            Engine.Step((float)Math.Min(now - last, 0.1));
+            last = now;
             if (now >= waitUntil)
             {
                 if (input.IsCompleted) break;
