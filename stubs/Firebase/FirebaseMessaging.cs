@@ -1,6 +1,6 @@
 // Stand-in for Firebase.Messaging (Firebase Cloud Messaging for Unity), a push service, plain:
 // nothing raises TokenReceived or MessageReceived by itself; only a test's own call
-// (RaiseTokenReceivedForTest / RaiseMessageReceivedForTest) does, on the caller's thread.
+// (RaiseTokenReceivedForTest) does, on the caller's thread.
 using System;
 using System.Collections.Generic;
 
@@ -25,14 +25,6 @@ namespace Firebase.Messaging
             TokenReceived = null;
             MessageReceived = null;
         }
-
-        /// <summary>Not Firebase API: a test's call standing in for a push message with this data.</summary>
-        public static void RaiseMessageReceivedForTest(IDictionary<string, string> data)
-        {
-            EventHandler<MessageReceivedEventArgs> handler = MessageReceived;
-            if (handler != null)
-                handler(null, new MessageReceivedEventArgs(new FirebaseMessage(data)));
-        }
     }
 
     public sealed class TokenReceivedEventArgs : EventArgs
@@ -47,21 +39,11 @@ namespace Firebase.Messaging
 
     public sealed class MessageReceivedEventArgs : EventArgs
     {
-        public MessageReceivedEventArgs(FirebaseMessage message)
-        {
-            Message = message;
-        }
-
         public FirebaseMessage Message { get; private set; }
     }
 
     public sealed class FirebaseMessage
     {
-        internal FirebaseMessage(IDictionary<string, string> data)
-        {
-            Data = data != null ? new Dictionary<string, string>(data) : new Dictionary<string, string>();
-        }
-
         public IDictionary<string, string> Data { get; private set; }
     }
 }

@@ -164,11 +164,6 @@ namespace StandIn.GameServer
             lock (gate) { Session s; return token != null && sessions.TryGetValue(token, out s) ? s.User : null; }
         }
 
-        public User UserByUid(string uid)
-        {
-            lock (gate) { User u; return uid != null && usersByUid.TryGetValue(uid, out u) ? u : null; }
-        }
-
         public User UserByUserId(string userId)
         {
             lock (gate) { return FindUserId(userId); }

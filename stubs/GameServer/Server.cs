@@ -25,7 +25,6 @@ namespace StandIn.GameServer
 
         /// <summary>Base address, e.g. "http://127.0.0.1:40123" (no trailing slash).</summary>
         public string Url { get; private set; }
-        public int Port { get; private set; }
         public string DataDir { get; private set; }
 
         /// <summary>Every request path the server answered, in order (for tests).</summary>
@@ -38,7 +37,6 @@ namespace StandIn.GameServer
         readonly Dictionary<string, Queue<JsonData>> queued = new Dictionary<string, Queue<JsonData>>();
         readonly Dictionary<string, int> failures = new Dictionary<string, int>();
         bool acceptPayments;
-        TimeSpan clockOffset = TimeSpan.Zero;
 
         Server(string dataDir, int seed)
         {
@@ -97,9 +95,6 @@ namespace StandIn.GameServer
         /// <summary>Only a test's own call makes purchasePayment/purchaseTransfer pay.</summary>
         public void AcceptPayments(bool accept) { lock (gate) acceptPayments = accept; }
 
-        /// <summary>Moves the server clock (bonus timers, cool times) forward.</summary>
-        public void AdvanceClock(TimeSpan span) { lock (gate) clockOffset += span; }
-
         /// <summary>Pushes a notice to the connected sockets, as the notice server would.</summary>
         void PushNotice(string eventName, params object[] args)
         {
@@ -128,7 +123,6 @@ namespace StandIn.GameServer
                     continue;
                 }
                 listener = l;
-                Port = port;
                 Url = "http://127.0.0.1:" + port;
                 break;
             }
@@ -365,7 +359,7 @@ namespace StandIn.GameServer
             return queued.TryGetValue("#" + kind, out q) && q.Count > 0 ? q.Dequeue() : null;
         }
 
-        long NowMs { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + (long)clockOffset.TotalMilliseconds; } }
+        long NowMs { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }
         long NowSec { get { return NowMs / 1000; } }
 
         string Encrypt(string text, string token)
