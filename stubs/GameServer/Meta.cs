@@ -187,13 +187,6 @@ namespace StandIn.GameServer
             });
             OnSession("/friend/accept", (req, s) => MakeFriends(s.User, req.Str("userId"), true));
             OnSession("/friend/join", (req, s) => MakeFriends(s.User, req.Str("userId"), false));
-            OnSession("/friend/deny", (req, s) =>
-            {
-                string id = req.Str("userId") ?? "";
-                s.User.friends.Remove(id);
-                s.User.invitedBy.Remove(id);
-                return Ok();
-            });
             OnSession("/friend/delete", (req, s) =>
             {
                 string id = req.Str("userId") ?? "";

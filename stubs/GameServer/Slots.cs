@@ -19,7 +19,6 @@ namespace StandIn.GameServer
         void SlotRoutes()
         {
             OnSession("/game/slotMachine/list", (req, s) => Ok(Copy(machines)));
-            OnSession("/game/slotMachine/select", SelectMachine);
             OnSession("/game/slotMachine", SelectMachine);
             OnSession("/game/spin", (req, s) => Spin(req, s, "base"));
             OnSession("/game/freeGame", (req, s) => Spin(req, s, "freeGame"));
