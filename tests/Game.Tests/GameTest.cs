@@ -199,6 +199,23 @@ public abstract class GameTest : IDisposable
         return GameScene.CurrentGameScene;
     }
 
+    /// <summary>A stand-in prefab for a dialog popup carrying the project's NoticePopup, buttons with captions.</summary>
+    protected static void DialogPrefab(string name)
+    {
+        SceneContent();
+        NoticePopup popup = Prefab("Common/" + name, typeof(NoticePopup)).GetComponent<NoticePopup>();
+        foreach (string field in new[] { "okButton", "closeButton" })
+        {
+            GameObject button = Get<GameObject>(popup, field);
+            button.AddComponent<Button>();
+            new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
+        }
+    }
+
+    protected static NoticePopup Dialog => PopupManager.Instance.CurShowPopUp.GetComponent<NoticePopup>();
+    protected static string DialogText(string field) => Get<Text>(Dialog, field).text;
+    protected static void Press(string button) => Get<GameObject>(Dialog, button).GetComponent<Button>().onClick.Invoke();
+
     /// <summary>The free games' prefabs: the spin count text, the cover and the result popup.</summary>
     protected static PopUp_Result FreeGamePrefabs()
     {

@@ -63,4 +63,17 @@ public class SceneTests : GameTest
         Steps(2);
         Assert.True(PopupManager.Instance.IsExist("Pop_Quit"));
     }
+
+    [Fact]
+    public void BackInAMachineAsksToLeaveAndOkReturnsToTheLobby()
+    {
+        EnterMachine("ClassicGameScene");
+        DialogPrefab("NoticePopup");
+
+        Engine.PressKey(KeyCode.Escape);
+        Steps(2);
+        Assert.Equal("Are you sure to leave?", DialogText("firstText"));
+        Press("okButton");
+        StepUntil(() => ActiveScene == "Lobby");
+    }
 }

@@ -22,23 +22,6 @@ public class SessionTests : GameTest
         Assert.True(SlotMachineManager.Instance.numberOfMachines > 0);
     }
 
-    /// <summary>A stand-in prefab for a dialog popup carrying the project's NoticePopup, buttons with captions.</summary>
-    static void DialogPrefab(string name)
-    {
-        SceneContent();
-        NoticePopup popup = Prefab("Common/" + name, typeof(NoticePopup)).GetComponent<NoticePopup>();
-        foreach (string field in new[] { "okButton", "closeButton" })
-        {
-            GameObject button = Get<GameObject>(popup, field);
-            button.AddComponent<Button>();
-            new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
-        }
-    }
-
-    static NoticePopup Dialog => PopupManager.Instance.CurShowPopUp.GetComponent<NoticePopup>();
-    static string DialogText(string field) => Get<Text>(Dialog, field).text;
-    static void Press(string button) => Get<GameObject>(Dialog, button).GetComponent<Button>().onClick.Invoke();
-
     void SignInAsGuest()
     {
         Engine.CreateSceneRoot(typeof(PopupManager));
