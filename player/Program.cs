@@ -13,7 +13,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
-public static class Player
+public static partial class Player
 {
     /// <summary>The machine scenes, each named after its main script.</summary>
     public static readonly string[] Machines =
@@ -25,18 +25,31 @@ public static class Player
     };
 
     /// <summary>
-    /// Scene name -> its main script, PopupManager where the scene reaches it, and SoundHelper, the
-    /// effect player that Title leaves for every later scene.
+    /// Scene name -> its main script, PopupManager where the scene reaches it, SoundHelper, the
+    /// effect player that Title leaves for every later scene, and CommonUiCanvas, the shared canvas
+    /// that holds the jackpot notices; each scene with the content it holds, and each prefab the game loads.
     /// </summary>
     public static void RegisterBuildList()
     {
-        Engine.RegisterScene("Title", typeof(Title), typeof(PopupManager), typeof(SoundHelper));
-        Engine.RegisterScene("Login", typeof(LoginScene), typeof(PopupManager));
+        Engine.RegisterScene("Title", TitleContent, typeof(Title), typeof(PopupManager), typeof(SoundHelper));
+        Engine.RegisterScene("Login", roots => { PopupContent(roots); LoadingBars(roots, "Loading"); }, typeof(LoginScene), typeof(PopupManager));
         Engine.RegisterScene("Loading", typeof(LoadingScene), typeof(ProgressBar));
-        Engine.RegisterScene("Lobby", typeof(LobbyScene), typeof(PopupManager));
+        Engine.RegisterScene("Lobby", roots =>
+        {
+            PopupContent(roots);
+            LobbyContent(roots);
+            ShopLobbyContent(roots);
+            MetaLobbyContent(roots);
+        }, typeof(LobbyScene), typeof(PopupManager), typeof(CommonUiCanvas));
         foreach (string machine in Machines)
-            Engine.RegisterScene(machine, typeof(Game).Assembly.GetType(machine), typeof(PopupManager));
-        Engine.RegisterScene("JP_GoldRush", typeof(JP_GoldRush));
+            Engine.RegisterScene(machine, roots => { PopupContent(roots); MachineContent(machine, roots); },
+                typeof(Game).Assembly.GetType(machine), typeof(PopupManager), typeof(CommonUiCanvas));
+        Engine.RegisterScene("JP_GoldRush", roots => MachineContent("JP_GoldRush", roots), typeof(JP_GoldRush));
+        SessionPrefabs();
+        LobbyPrefabs();
+        MachinePrefabs();
+        ShopPrefabs();
+        MetaPrefabs();
     }
 
     /// <summary>Points the addresses the code names at the game server stand-in.</summary>

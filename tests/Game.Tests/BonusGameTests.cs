@@ -120,14 +120,8 @@ public class BonusGameTests : MachineTest
     {
         Prefab("JackpotText", typeof(Animator));
         JackpotResultPrefab();
-        Prefab("JackpotNotice", typeof(JackpotNotice));
-        JackpotNoticePanel notices = null;
-        var scene = EnterMachine("UnderTheSea", game =>
-        {
-            Set(game, "SlotSpinBGSound", new[] { new AudioClip() });
-            notices = Engine.CreateSceneRoot<JackpotNoticePanel>();
-            notices.gameObject.name = "JackpotNoticePanel";
-        });
+        var scene = EnterMachine("UnderTheSea", game => Set(game, "SlotSpinBGSound", new[] { new AudioClip() }));
+        JackpotNoticePanel notices = UnityEngine.Object.FindObjectOfType<JackpotNoticePanel>();
         AccountManager.Instance.IsJackPotAnnounceOn = true;
         Server.QueueSpinReply("{\"gameData\":{\"reward\":{\"jackpotGame\":{\"value\":1}}}}");
         Server.QueueJackpotReply("{\"jackpot\":{\"type\":\"major\",\"coin\":777000,\"data\":[\"major\",\"minor\",\"major\",\"major\"]}}");

@@ -28,28 +28,6 @@ public abstract class GameTest : IDisposable
         Player.MapAddresses(Server.Url);
         Player.RegisterBuildList();
         Engine.LogWritten += OnLog;
-        Prefab("Common/Pop_Loading", typeof(PopUp_Loading));
-        WhenSceneLoads(name => SceneContent());
-    }
-
-    /// <summary>
-    /// Content the scenes hold, given after each load (and by a test that builds roots itself):
-    /// popups sit on a canvas under a cover that is an Image, and Title's effect player has a
-    /// clip for each effect; loading bars have a message.
-    /// </summary>
-    protected static void SceneContent()
-    {
-        PopupManager popups = PopupManager.Instance;
-        if (popups != null && popups.GetComponent<Canvas>() == null)
-        {
-            popups.gameObject.AddComponent<Canvas>();
-            Get<GameObject>(popups, "PopBackCover").AddComponent<UnityEngine.UI.Image>();
-        }
-        foreach (GameObject root in Engine.RootObjects)
-            foreach (LoadingProgress progress in root.GetComponentsInChildren<LoadingProgress>(true))
-                if (Get<string[]>(progress, "messages").Length == 0) Set(progress, "messages", new[] { "Loading" });
-        if (SoundHelper._instance != null && SoundHelper._instance.soundEffectClip.Length == 0)
-            SoundHelper._instance.soundEffectClip = Enumerable.Range(0, (int)SoundHelper.FX_ID.SOUND_EFFECT_SIZE).Select(_ => new AudioClip()).ToArray();
     }
 
     readonly List<Action<string>> sceneHooks = new List<Action<string>>();
@@ -102,43 +80,9 @@ public abstract class GameTest : IDisposable
         Steps(5);
     }
 
-    /// <summary>
-    /// Registers a stand-in prefab for a Resources path (prefabs are not in the source): an
-    /// object carrying the given component, its serialized fields filled as a scene's would be.
-    /// </summary>
-    protected static GameObject Prefab(string path, Type component) => Engine.RegisterPrefab(path, component);
-
-    /// <summary>Finds or makes the child at an "A/B" path, with the given components.</summary>
-    protected static GameObject Child(GameObject parent, string path, params Type[] components)
-    {
-        Transform t = parent.transform;
-        foreach (string name in path.Split('/'))
-        {
-            Transform c = t.FindChild(name);
-            if (c == null) { c = new GameObject(name).transform; c.SetParent(t, false); }
-            t = c;
-        }
-        foreach (Type type in components) if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
-        return t.gameObject;
-    }
-
-    /// <summary>Gives each unset serialized object field a blank child, as a scene's placeholder would be.</summary>
-    protected static void Fill(Component c)
-    {
-        for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-            {
-                if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-                if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
-                else if (typeof(Transform).IsAssignableFrom(f.FieldType)) f.SetValue(c, Child(c.gameObject, f.Name).transform);
-                else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(MonoBehaviour))
-                {
-                    Component made = Child(c.gameObject, f.Name, f.FieldType).GetComponent(f.FieldType);
-                    if (made is MonoBehaviour) Fill(made);
-                    f.SetValue(c, made);
-                }
-            }
-    }
+    protected static GameObject Prefab(string path, Type component) => Player.Prefab(path, component);
+    protected static GameObject Child(GameObject parent, string path, params Type[] components) => Player.Child(parent, path, components);
+    protected static void Fill(Component c) => Player.Fill(c);
 
     /// <summary>
     /// Guest login, then enters the machine as the lobby does; the scene gets the content GameScene
@@ -199,19 +143,6 @@ public abstract class GameTest : IDisposable
         return GameScene.CurrentGameScene;
     }
 
-    /// <summary>A stand-in prefab for a dialog popup carrying the project's NoticePopup, buttons with captions.</summary>
-    protected static void DialogPrefab(string name)
-    {
-        SceneContent();
-        NoticePopup popup = Prefab("Common/" + name, typeof(NoticePopup)).GetComponent<NoticePopup>();
-        foreach (string field in new[] { "okButton", "closeButton" })
-        {
-            GameObject button = Get<GameObject>(popup, field);
-            button.AddComponent<Button>();
-            new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
-        }
-    }
-
     protected static NoticePopup Dialog => PopupManager.Instance.CurShowPopUp.GetComponent<NoticePopup>();
     protected static string DialogText(string field) => Get<Text>(Dialog, field).text;
     protected static void Press(string button) => Get<GameObject>(Dialog, button).GetComponent<Button>().onClick.Invoke();
@@ -228,26 +159,8 @@ public abstract class GameTest : IDisposable
         return result;
     }
 
-    /// <summary>Sets a serialized field as the scene would have.</summary>
-    protected static void Set(object target, string field, object value)
-    {
-        var type = target.GetType();
-        System.Reflection.FieldInfo info = null;
-        for (; info == null && type != null; type = type.BaseType)
-            info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-        Assert.NotNull(info);
-        info.SetValue(target, value);
-    }
-
-    protected static T Get<T>(object target, string field)
-    {
-        var type = target.GetType();
-        System.Reflection.FieldInfo info = null;
-        for (; info == null && type != null; type = type.BaseType)
-            info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-        Assert.NotNull(info);
-        return (T)info.GetValue(target);
-    }
+    protected static void Set(object target, string field, object value) => Player.Set(target, field, value);
+    protected static T Get<T>(object target, string field) => Player.Get<T>(target, field);
 
     protected string[] Errors()
     {

@@ -9,14 +9,6 @@ using Xunit;
 
 public class NoticeTests : GameTest
 {
-    static GameObject WithText(GameObject go)
-    {
-        GameObject text = new GameObject("Text");
-        text.transform.SetParent(go.transform);
-        text.AddComponent<Text>();
-        return go;
-    }
-
     static Dictionary<string, object> Notice(Dictionary<string, object> data) =>
         new Dictionary<string, object> { { "code", 0 }, { "data", data } };
 
@@ -24,15 +16,12 @@ public class NoticeTests : GameTest
     public void NoticeSocketRegistersTheUserAndCarriesWinNotices()
     {
         GuestLoginToLobby();
-        Prefab("JackpotNotice", typeof(JackpotNotice));
         var hello = NoticeHub.Received.Single(m => m.EventName == "create_c2s");
         Assert.Contains("\"uid\":\"" + AccountManager.Instance.uid + "\"", (string)hello.Args[0]);
         Assert.Contains("\"userId\":\"" + AccountManager.Instance.userId + "\"", (string)hello.Args[0]);
 
         AccountManager.Instance.IsJackPotAnnounceOn = true;
-        var panel = Engine.CreateSceneRoot<JackpotNoticePanel>();
-        panel.gameObject.name = "JackpotNoticePanel";
-        Steps(1);
+        var panel = Object.FindObjectOfType<JackpotNoticePanel>();
         string slot = SlotMachineManager.Instance.GetMachineInfoAtIndex(0).id;
         PopupManager.Instance.PauseAnnounce(slot);
         NoticeHub.Push("win_notice_s2c", Notice(new Dictionary<string, object> { { "slotId", slot }, { "multiple", 20 }, { "winCoin", 1000000L } }));
@@ -50,8 +39,6 @@ public class NoticeTests : GameTest
     [Fact]
     public void ServiceNoticesShowOneAtATime()
     {
-        GameObject prefab = Prefab("ServiceNotice", typeof(Text)); // Awake reads the copy while inactive: only its root is searched
-        prefab.AddComponent<Animator>();
         GuestLoginToLobby();
         foreach (string message in new[] { "Maintenance at 3", "Back at 4" })
             NoticeHub.Push("service_notice_s2c", Notice(new Dictionary<string, object> { { "message", message } }));
@@ -118,15 +105,10 @@ public class NoticeTests : GameTest
     public void PopupsQueueStackAndReturnAndLoadingHidesById()
     {
         GuestLoginToLobby();
-        NoticePopup prefab = Prefab("Common/NoticePopup", typeof(NoticePopup)).GetComponent<NoticePopup>();
-        foreach (string button in new[] { "okButton", "closeButton" })
-            WithText(Get<GameObject>(prefab, button)).AddComponent<Button>();
-        Prefab("Common/Pop_A", typeof(PopUpCommon));
-        Prefab("Common/Pop_B", typeof(PopUpCommon));
         PopupManager popups = PopupManager.Instance;
 
-        popups.PopupShow("Pop_A");
-        popups.PopupShow("Pop_B");
+        popups.PopupShow("Pop_ComingSoon");
+        popups.PopupShow("Pop_LogOut");
         bool ok = false;
         popups.PopupMessageDialog("Sure?", "Yes", () => ok = true, "No", null);
         Assert.Equal("NoticePopup", popups.CurShowPopUp.name);
@@ -135,9 +117,9 @@ public class NoticeTests : GameTest
         Get<GameObject>(notice, "okButton").GetComponent<Button>().onClick.Invoke();
         notice.OkButtonClicked();
         Assert.True(ok);
-        Assert.Equal("Pop_A", popups.CurShowPopUp.name);
+        Assert.Equal("Pop_ComingSoon", popups.CurShowPopUp.name);
         popups.CurShowPopUp.GetComponent<PopUpCommon>().ClosePopup();
-        Assert.Equal("Pop_B", popups.CurShowPopUp.name);
+        Assert.Equal("Pop_LogOut", popups.CurShowPopUp.name);
 
         popups.HideLoadingPopUp(); // the lobby without its prefabs left "slotlist" up
         popups.ShowLoadingPopUp("one");

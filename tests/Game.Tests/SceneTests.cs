@@ -68,7 +68,6 @@ public class SceneTests : GameTest
     public void BackInAMachineAsksToLeaveAndOkReturnsToTheLobby()
     {
         EnterMachine("ClassicGameScene");
-        DialogPrefab("NoticePopup");
 
         Engine.PressKey(KeyCode.Escape);
         Steps(2);

@@ -24,8 +24,7 @@ public class SessionTests : GameTest
 
     void SignInAsGuest()
     {
-        Engine.CreateSceneRoot(typeof(PopupManager));
-        DialogPrefab("NoticePopup");
+        LoadScene("Login");
         AccountManager.Instance.GuestLogin();
         StepUntil(() => AccountManager.Instance.hasSession);
     }
@@ -44,11 +43,11 @@ public class SessionTests : GameTest
     public void OneSceneBuildDownloadsEachBundleWithProgressTo100()
     {
         Engine.Reset();
-        Engine.RegisterScene("Title", typeof(Title), typeof(PopupManager));
-        Title title = Engine.CreateSceneRoot<Title>();
-        Set(title, "AssetNames", new System.Collections.Generic.List<string> { "common", "emblems" });
+        Player.RegisterOneSceneBuild();
+        SceneManager.LoadScene("Title");
+        StepUntil(() => Object.FindObjectOfType<Title>() != null);
+        Title title = Object.FindObjectOfType<Title>();
         LoadingProgress progress = Get<LoadingProgress>(title, "progressBar");
-        Set(progress, "messages", new[] { "Loading" });
 
         StepUntil(() => Get<Text>(title, "ButtonText").text == "TOUCH THE SCREEN");
 
@@ -61,11 +60,9 @@ public class SessionTests : GameTest
     public void NewVersionShowsTheUpdateDialogAndStops()
     {
         Server.QueueReply("/version", "{\"code\":4,\"code_msg\":\"new version\",\"data\":null}");
-        Engine.CreateSceneRoot(typeof(PopupManager));
-        DialogPrefab("NoticePopup");
-        Engine.CreateSceneRoot(typeof(Title));
+        SceneManager.LoadScene("Title");
 
-        StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
+        StepUntil(() => PopupManager.Instance?.CurShowPopUp != null);
         Steps(30);
 
         Assert.Equal("There is a newer version available for update.", DialogText("firstText"));
@@ -78,7 +75,6 @@ public class SessionTests : GameTest
         Server.QueueReply("/user/login/facebook", "{\"code\":204,\"code_msg\":\"\",\"data\":{" +
             "\"guestUserData\":{\"level\":3,\"coin\":1500,\"vipLevel\":0},\"facebookUserData\":{\"level\":12,\"coin\":2000000,\"vipLevel\":1}}}");
         LoadScene("Login");
-        DialogPrefab("Pop_SelectAccount");
         LoginScene login = Object.FindObjectOfType<LoginScene>();
 
         login.FBLogin();
@@ -100,9 +96,12 @@ public class SessionTests : GameTest
         string token = AccountManager.Instance.token;
 
         if (fromTopUI)
-            Engine.CreateSceneRoot<TopUI>().OnLogoutButton();
+            Object.FindObjectOfType<TopUI>().OnLogoutButton();
         else
-            Engine.CreateSceneRoot<PopUp_LogOut>().LogOut();
+        {
+            PopupManager.Instance.PopupShow("Pop_LogOut", true, null);
+            PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_LogOut>().LogOut();
+        }
         StepUntil(() => ActiveScene == "Login");
         Steps(10);
 
@@ -113,18 +112,17 @@ public class SessionTests : GameTest
     [Fact]
     public void TransportFailureRetriesThenOffersRetry()
     {
-        Engine.CreateSceneRoot(typeof(PopupManager));
-        DialogPrefab("NoticePopup");
+        LoadScene("Login");
         Server.FailNext("/user/login/guest", 3);
 
         AccountManager.Instance.GuestLogin();
         StepUntil(() => PopupManager.Instance.CurShowPopUp != null);
         Assert.Equal("Network error! Would you like to try again?", DialogText("firstText"));
-        Assert.Equal(3, Server.RequestLog.Count);
+        Assert.Equal(3, Server.RequestLog.Count(p => p == "/user/login/guest"));
 
         Press("okButton");
         StepUntil(() => AccountManager.Instance.hasSession);
-        Assert.Equal(4, Server.RequestLog.Count);
+        Assert.Equal(4, Server.RequestLog.Count(p => p == "/user/login/guest"));
     }
 
     [Theory]

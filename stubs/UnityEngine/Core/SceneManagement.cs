@@ -60,6 +60,9 @@ namespace UnityEngine.StandIn
     internal static class Scenes
     {
         internal static readonly List<(string name, Type[] roots)> BuildList = new List<(string, Type[])>();
+        internal static readonly Dictionary<string, Action<GameObject[]>> Content = new Dictionary<string, Action<GameObject[]>>();
+        /// Objects a scene's content makes while the scene is built; activated with its roots.
+        internal static List<GameObject> Building;
         static readonly List<(string name, int index, LoadSceneMode mode, AsyncOperation op)> s_Pending = new List<(string, int, LoadSceneMode, AsyncOperation)>();
 
         internal static void Register(string name, Type[] roots)
@@ -116,10 +119,17 @@ namespace UnityEngine.StandIn
             try
             {
                 foreach (Type t in roots) made.Add(SceneFiller.BuildRoot(t));
+                if (Content.TryGetValue(sceneName, out Action<GameObject[]> content))
+                {
+                    Building = new List<GameObject>();
+                    content(made.ToArray());
+                    made.AddRange(Building);
+                }
             }
             finally
             {
                 World.CreationScene = before;
+                Building = null;
             }
             foreach (GameObject go in made) if (go != null) go.SetActive(true);
 
@@ -131,6 +141,7 @@ namespace UnityEngine.StandIn
         internal static void Clear()
         {
             BuildList.Clear();
+            Content.Clear();
             s_Pending.Clear();
         }
     }

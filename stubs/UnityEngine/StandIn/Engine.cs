@@ -93,6 +93,22 @@ namespace UnityEngine.StandIn
         /// Adds a scene to the build list (in order) with the script types its root objects carry.
         public static void RegisterScene(string name, params Type[] rootScripts) => Scenes.Register(name, rootScripts);
 
+        /// Adds a scene whose content is built with it: content gets the roots, built and filled but not yet
+        /// awake, and may add children and further roots (SceneObject); all wake together, as Unity loads a scene whole.
+        public static void RegisterScene(string name, Action<GameObject[]> content, params Type[] rootScripts)
+        {
+            Scenes.Register(name, rootScripts);
+            Scenes.Content[name] = content;
+        }
+
+        /// An inactive root object: while a scene is built, it belongs to that scene and wakes with its roots.
+        public static GameObject SceneObject(string name)
+        {
+            GameObject go = new GameObject(name, false);
+            Scenes.Building?.Add(go);
+            return go;
+        }
+
         /// The object Resources.Load returns for a GameObject path.
         public static void RegisterPrefab(string path, GameObject prefab) => s_Prefabs[path] = prefab;
 
