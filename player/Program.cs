@@ -6,10 +6,12 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 
@@ -135,6 +137,7 @@ public static partial class Player
                 GameObject target = Engine.RootObjects.Select(r => FindActive(r.transform, words[1])).FirstOrDefault(t => t != null);
                 if (target == null) Console.WriteLine("[player] no active object " + words[1]);
                 else if (words.Length > 3) target.SendMessage(words[2], words[3]);
+                else if (TakesPointerData(target, words[2])) target.SendMessage(words[2], new PointerEventData(null));
                 else target.SendMessage(words[2]);
                 break;
             default:
@@ -144,9 +147,22 @@ public static partial class Player
         return true;
     }
 
+    /// <summary>Whether a handler of the object takes pointer event data, as a tap hands it.</summary>
+    static bool TakesPointerData(GameObject target, string method) =>
+        target.GetComponents<MonoBehaviour>().Select(c => c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            .Any(m => m != null && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsAssignableFrom(typeof(PointerEventData)));
+
+    /// <summary>The active object of that name, or at that "A/B/C" path, in the hierarchy under t.</summary>
     static GameObject FindActive(Transform t, string name)
     {
         if (!t.gameObject.activeInHierarchy) return null;
+        int slash = name.IndexOf('/');
+        if (slash > 0)
+        {
+            if (t.name != name.Substring(0, slash)) return t.Cast<Transform>().Select(c => FindActive(c, name)).FirstOrDefault(g => g != null);
+            Transform found = t.Find(name.Substring(slash + 1));
+            return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
+        }
         if (t.name == name || t.name == name + " singleton") return t.gameObject;
         foreach (Transform child in t)
         {
