@@ -85,12 +85,12 @@ public static partial class Player
         return button;
     }
 
-    /// <summary>A dialog popup carrying the project's NoticePopup: its buttons with captions.</summary>
+    /// <summary>A dialog popup carrying the project's NoticePopup: its buttons with captions, each closing it.</summary>
     static void Dialog(string name)
     {
         NoticePopup popup = Prefab("Common/" + name, typeof(NoticePopup)).GetComponent<NoticePopup>();
-        foreach (string field in new[] { "okButton", "closeButton" })
-            CaptionedButton(Get<GameObject>(popup, field));
+        CaptionedButton(Get<GameObject>(popup, "okButton")).GetComponent<Button>().onClick.AddPersistentListener(popup.OkButtonClicked);
+        CaptionedButton(Get<GameObject>(popup, "closeButton")).GetComponent<Button>().onClick.AddPersistentListener(popup.ClosePopup);
     }
 
     /// <summary>

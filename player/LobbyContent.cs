@@ -10,7 +10,7 @@ public static partial class Player
 {
     /// <summary>
     /// The Lobby's bottom panel stands where ApplicationFlowManager looks for it: "Canvas", then
-    /// "Canvas/LobbyBottomPanel".
+    /// "Canvas/LobbyBottomPanel", its tournaments panel closed.
     /// </summary>
     static partial void LobbyContent(GameObject[] roots)
     {
@@ -18,5 +18,7 @@ public static partial class Player
         GameObject canvas = Engine.SceneObject("Canvas");
         lobby.lobbyBottom.name = "LobbyBottomPanel";
         lobby.lobbyBottom.transform.SetParent(Child(canvas, "Canvas").transform, false);
+        // The tournaments panel opens on demand (OnTournamentShow).
+        Get<Transform>(lobby.lobbyBottom, "tournamentsContent").gameObject.SetActive(false);
     }
 }

@@ -21,6 +21,21 @@ public static partial class Player
             .Select(i => new AudioClip { name = ((SoundHelper.FX_ID)i).ToString() }).ToArray();
     }
 
+    /// <summary>
+    /// The bundle panel: its fields' placeholders are their defaults, the common bundle at the
+    /// resource server's address.
+    /// </summary>
+    static void AssetBundleBtContent(GameObject[] roots)
+    {
+        TELVINIX.AssetBundleBt panel = Root<TELVINIX.AssetBundleBt>(roots);
+        foreach ((string field, string value) in new[] { ("url", "https://game.example/AssetBundle/Common/Ver1/"), ("bundleName", "common"), ("assetName", "Pop_Loading") })
+        {
+            InputField input = Get<InputField>(panel, field);
+            input.placeholder = Child(input.gameObject, "Placeholder", typeof(Text)).GetComponent<Text>();
+            ((Text)input.placeholder).text = value;
+        }
+    }
+
     /// <summary>A build of the Title scene alone, as a build that preloads its asset bundles is made.</summary>
     public static void RegisterOneSceneBuild()
     {

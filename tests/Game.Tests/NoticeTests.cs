@@ -84,21 +84,19 @@ public class NoticeTests : GameTest
     }
 
     [Fact]
-    public void AssetBundleDownloadsIsCachedFoundAndUnloaded()
+    public void BundlePanelDownloadsIntoTheCacheWithItsProgressAndClearsIt()
     {
-        GuestLoginToLobby();
-        AssetBundleLoader.assetSaveUrl = AccountManager.Instance.resourceUrl; // as Title does; one server per run
-        string url = AssetBundleLoader.assetSaveUrl + "bundles/standin";
-        int progress = -1;
-        var loader = new GameObject("loader").AddComponent<AssetBundleLoaderObj>();
-        loader.DownLoadSlot(AssetBundleLoader.assetSaveUrl + "bundles/", 7, "standin", p => progress = p);
-        StepUntil(() => progress == 100);
-        Assert.Equal(100, loader.GetDownLoadingCallBack("standin").GetProgrees);
-        Assert.True(Caching.IsVersionCached(url, 7));
-        Assert.NotNull(AssetBundleLoader.getAssetBundle("bundles/standin", 7));
+        LoadScene("AssetBundleBt");
+        var panel = Object.FindObjectOfType<TELVINIX.AssetBundleBt>();
+        string url = "https://game.example/AssetBundle/Common/Ver1/common";
 
-        AssetBundleLoader.unLoad(url, 7, true);
-        Assert.Null(AssetBundleLoader.getAssetBundle("bundles/standin", 7));
+        panel.AssetBundleDownload();
+        StepUntil(() => Get<Text>(panel, "progressText").text == "100");
+        Assert.True(Caching.IsVersionCached(url, 1));
+        Assert.Contains("/AssetBundle/Common/Ver1/common", Server.RequestLog);
+
+        panel.ClearAssets();
+        Assert.False(Caching.IsVersionCached(url, 1));
     }
 
     [Fact]

@@ -5,31 +5,12 @@ using Xunit;
 
 public class SceneTests : GameTest
 {
-    /// <summary>
-    /// Signs in, then supplies the Lobby's bottom panel where the flow manager looks for it
-    /// (Canvas, then "Canvas/LobbyBottomPanel"), kept across loads as the scene would hold it.
-    /// </summary>
-    Transform SignInWithLobbyPanel()
-    {
-        AccountManager.Instance.GuestLogin();
-        StepUntil(() => AccountManager.Instance.hasSession);
-        GameObject canvas = new GameObject("Canvas");
-        Object.DontDestroyOnLoad(canvas);
-        GameObject inner = new GameObject("Canvas");
-        inner.transform.SetParent(canvas.transform);
-        GameObject panel = Engine.CreateSceneRoot(typeof(LobbyBottomPanel));
-        panel.name = "LobbyBottomPanel";
-        Get<LobbyScene>(panel.GetComponent<LobbyBottomPanel>(), "LinkLobbyScene").gameObject.SetActive(false);
-        panel.transform.SetParent(inner.transform);
-        Transform tournaments = Get<Transform>(panel.GetComponent<LobbyBottomPanel>(), "tournamentsContent");
-        tournaments.gameObject.SetActive(false);
-        return tournaments;
-    }
+    static Transform Tournaments => Get<Transform>(Object.FindObjectOfType<LobbyBottomPanel>(), "tournamentsContent");
 
     [Fact]
     public void OpenLiveContestGoesThroughLoadingToTheLobbyAndOpensTournaments()
     {
-        Transform tournaments = SignInWithLobbyPanel();
+        EnterMachine("ClassicGameScene");   // ContestRoom opens the live contest from a machine
         var loaded = new List<string>();
         Engine.SceneLoaded += loaded.Add;
         try
@@ -42,17 +23,17 @@ public class SceneTests : GameTest
 
         Assert.Equal(new[] { "Loading", "Lobby" }, loaded);
         Assert.Equal(100, SceneLoader.Instance.progress);
-        Assert.True(tournaments.gameObject.activeSelf);
+        Assert.True(Tournaments.gameObject.activeSelf);
         Assert.True(ApplicationFlowManager.Instance.ExistsRemovableObject());
     }
 
     [Fact]
     public void BackClosesTheTournamentPanelThenAsksToQuit()
     {
-        Transform tournaments = SignInWithLobbyPanel();
-        Prefab("Common/Pop_Quit", typeof(PopUp_Quit));
+        EnterMachine("ClassicGameScene");
         ApplicationFlowManager.Instance.OpenLiveContest();
-        StepUntil(() => ActiveScene == "Lobby" && tournaments.gameObject.activeSelf);
+        StepUntil(() => ActiveScene == "Lobby" && Tournaments.gameObject.activeSelf);
+        Transform tournaments = Tournaments;
 
         Engine.PressKey(KeyCode.Escape);
         Steps(2);

@@ -1,8 +1,9 @@
 // Stand-in for Unity's engine (UnityEngine.Events): UnityAction delegates and UnityEvent, whose
-// Invoke runs the listeners added at run time (scenes are not loaded, so there are no persistent
-// listeners).
+// Invoke runs the persistent listeners a scene or prefab is saved with (a target and its method's
+// name, re-pointed in a copy), then the listeners added at run time.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -11,9 +12,17 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+    }
+
+    [Serializable]
     public class UnityEvent
     {
         [NonSerialized] List<UnityAction> m_Listeners = new List<UnityAction>();
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         List<UnityAction> Listeners => m_Listeners ??= new List<UnityAction>();
 
@@ -21,10 +30,27 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => Listeners.Remove(call);
 
-        /// Runs a snapshot of the listeners, so a listener may add or remove listeners.
+        /// What the editor saves when a listener is wired in a scene or prefab: the call's target and method.
+        public void AddPersistentListener(UnityAction call) =>
+            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
+
+        /// Runs the persistent calls, then the listeners, from a snapshot taken first, so a call may add or remove listeners.
         public void Invoke()
         {
-            foreach (UnityAction call in Listeners.ToArray()) call();
+            UnityAction[] listeners = Listeners.ToArray();
+            foreach (PersistentCall p in m_PersistentCalls.ToArray())
+            {
+                if (p.target == null) continue;
+                try
+                {
+                    p.target.GetType().GetMethod(p.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(p.target, null);
+                }
+                catch (TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+            foreach (UnityAction call in listeners) call();
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine (UnityEngine.UI): Selectable, Button, Toggle/ToggleGroup, InputField
-// and Dropdown as state holders. Button.onClick.Invoke runs its listeners; a Toggle raises
+// and Dropdown as state holders. Button.onClick.Invoke (or a tap, OnPointerClick) runs its listeners; a Toggle raises
 // onValueChanged when isOn changes, and its ToggleGroup keeps at most one toggle on.
 using System;
 using System.Collections.Generic;
@@ -44,6 +44,12 @@ namespace UnityEngine.UI
         ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick => m_OnClick ??= new ButtonClickedEvent();
+
+        /// A tap: onClick runs while the button is active and interactable.
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
     }
 
     public class Toggle : Selectable
