@@ -10,7 +10,8 @@ public static partial class Player
 {
     /// <summary>
     /// The Lobby's bottom panel stands where ApplicationFlowManager looks for it: "Canvas", then
-    /// "Canvas/LobbyBottomPanel".
+    /// "Canvas/LobbyBottomPanel"; its top panel carries the name the missions find it by. The page
+    /// toggles share a group, and the time bonus canvas holds its TimeBonus.
     /// </summary>
     static partial void LobbyContent(GameObject[] roots)
     {
@@ -18,5 +19,99 @@ public static partial class Player
         GameObject canvas = Engine.SceneObject("Canvas");
         lobby.lobbyBottom.name = "LobbyBottomPanel";
         lobby.lobbyBottom.transform.SetParent(Child(canvas, "Canvas").transform, false);
+        Get<TopUI>(lobby.lobbyBottom, "lobbyTopPanel").name = "LobbyTopPanel";
+        lobby.TogglePanel.AddComponent<ToggleGroup>();
+        TimeBonusPanel(Child(lobby.timeBonusCanvas, "TimeBonus", typeof(TimeBonus)).GetComponent<TimeBonus>());
+    }
+
+    /// <summary>
+    /// The time bonus: its four order markers found by path, and the coin path its reward flies
+    /// along, with the effects it takes from the coin and the hit.
+    /// </summary>
+    static void TimeBonusPanel(TimeBonus timeBonus)
+    {
+        Fill(timeBonus);
+        foreach (string order in new[] { "1st", "2nd", "3rd", "4th" })
+            Child(timeBonus.gameObject, "TimeBonusOrderPanel/TimeBonus" + order + "Panel");
+        WinCoinPath path = Get<WinCoinPath>(timeBonus, "CoinMovePath");
+        Get<GameObject>(path, "CoinImage").AddComponent<ParticleSystem>();
+        Get<GameObject>(path, "CoinMoveEndHit").AddComponent<ParticleSystem>();
+        Set(path, "PathList", new[] { Child(path.gameObject, "From").transform, Child(path.gameObject, "To").transform });
+    }
+
+    /// <summary>
+    /// The lobby's grid page, page toggle, banner body and banner, room button with its jackpot
+    /// counter and badges; the daily bonus popup and the special offers queued behind it.
+    /// </summary>
+    static partial void LobbyPrefabs()
+    {
+        Prefab("Lobby/GameButtonPage", typeof(GridLayoutGroup));
+        Prefab("Lobby/Toggle", typeof(Toggle));
+        GameObject body = Prefab("Lobby/Banner_Body", typeof(LobbyBanner));
+        Set(body.GetComponent<LobbyBanner>(), "BannerIndexBts",
+            Enumerable.Range(0, 3).Select(i => Child(body, "Index" + i, typeof(Image)).GetComponent<Image>()).ToArray());
+        Prefab("Lobby/Banner_content", typeof(LobbyBannerContent));
+        Prefab("Lobby/RoomButton", typeof(RoomButton));
+        Prefab("Lobby/RoomButtonJackpot", typeof(NumberSynchronizing)).AddComponent<Text>();
+        foreach (string badge in new[] { "OpenToAll", "NewSlot", "HotSlot", "CommingSoon" })
+            Prefab("Lobby/" + badge, typeof(RectTransform));
+        DailyBonusPopup();
+        FreeBonusShop();
+        Prefab("Common/Pop_CashShopSpecial", typeof(PopUp_CashShopSpecial));
+        Prefab("Common/Pop_BeginnerPack", typeof(PopUp_BeginnerPack));
+        PopUp_CashShopTimeLimit timeLimit = Prefab("Common/Pop_CashShopTimeLimit", typeof(PopUp_CashShopTimeLimit)).GetComponent<PopUp_CashShopTimeLimit>();
+        foreach (string digit in new[] { "timeLeftLedDigit10", "timeLeftLedDigit1" })
+        {
+            GameObject led = Get<GameObject>(timeLimit, digit);
+            led.AddComponent<LedDigit>();
+            foreach (string segment in new[] { "LeftTopImage", "TopImage", "RightTopImage", "CenterImage", "LeftBottomImage", "BottomImage", "RightBottomImage" })
+                Child(led, segment);
+        }
+    }
+
+    /// <summary>
+    /// The daily bonus: its animator, the wheel with an item (a value text) per reward of the daily
+    /// bonus table, and the result panel with a crown per VIP grade.
+    /// </summary>
+    static void DailyBonusPopup()
+    {
+        GameObject daily = Prefab("Common/Pop_DailyBonus", typeof(DailyBonus));
+        daily.AddComponent<Animator>();
+        DailyBonusResult result = Child(daily, "Result", typeof(DailyBonusResult)).GetComponent<DailyBonusResult>();
+        Fill(result);
+        foreach (string list in new[] { "loginGauges", "loginSmallGauges", "loginGaugeText", "unitKeyFames" })
+            Set(result, list, Array.CreateInstance(Field(result, list).FieldType.GetElementType(), 0));
+        foreach (string counter in new[] { "likeCountText", "friendCountText", "missingCountText", "totalCoinText" })
+            Get<NumberSynchronizing>(result, counter).gameObject.AddComponent<Text>();
+        Set(result, "vipCrownSprites", Enumerable.Range(0, 14).Select(i => new Sprite()).ToArray());
+        DailyBonusRoulette wheel = Child(daily, "Roulette", typeof(DailyBonusRoulette)).GetComponent<DailyBonusRoulette>();
+        Fill(wheel);
+        Set(wheel, "animationCurve", new AnimationCurve());
+        for (int i = 0; i < 8; i++)
+            Child(Child(wheel.gameObject, "item" + i, typeof(RouletteItem)), "value", typeof(Text));
+    }
+
+    /// <summary>
+    /// The cash shop as far as its free bonus (J12) reaches it: a panel per coin package on its grid,
+    /// its two coin tabs under one tab group, and the row a subscription product takes while unbought.
+    /// </summary>
+    static void FreeBonusShop()
+    {
+        CashShopPopup shop = Prefab("Common/Pop_CashShop", typeof(CashShopPopup)).GetComponent<CashShopPopup>();
+        Set(shop, "Items", Enumerable.Range(0, 6).Select(i => Child(shop.gameObject, "Item" + i, typeof(CashItemPanel)).GetComponent<CashItemPanel>()).ToList());
+        shop.GetComponentsInChildren<CashItemPanel>(true).ToList().ForEach(Fill);
+        UiTabButtonCenter tabs = Child(shop.gameObject, "Tabs", typeof(UiTabButtonCenter)).GetComponent<UiTabButtonCenter>();
+        foreach (string field in new[] { "Bt_Coins_Begin", "Bt_Coins" })
+        {
+            GameObject tab = Get<GameObject>(shop, field);
+            tab.transform.SetParent(tabs.transform, false);
+            Set(tab.AddComponent<UiTabButton>(), "Center", tabs);
+            Set(tabs, "StartTab", tab.GetComponent<UiTabButton>());
+        }
+        SubscriptionItemPanel row = Prefab("Shop/SubItemPanel_normal", typeof(SubscriptionItemPanel)).GetComponent<SubscriptionItemPanel>();
+        row.gameObject.AddComponent<LayoutElement>();
+        Set(row, "totalDurationText", null);
+        Set(row, "extendBonusText", null);
+        Set(row, "totalDurationSprite", Enumerable.Range(0, 3).Select(i => new Sprite()).ToList());
     }
 }
