@@ -35,9 +35,8 @@ public class LobbyBannerContent : MonoBehaviour, IPointerEnterHandler, IPointerE
 		if (_time > 0)
 		{
 			DateTime convertTime = DateTimeUtil.UnixTimeStampToDateTime(_time);
-			// Remaining time is currentTime minus the given time, so a stamp already passed gives
-			// a positive span counted down by UpdateTime.
-			BannerTime = DateTimeUtil.currentTime - convertTime;
+			// Remaining time until the given end, counted down by UpdateTime.
+			BannerTime = convertTime - DateTimeUtil.currentTime;
 
 			TimeText.text = DisplayTextUtil.MakeTimeText(BannerTime, false);
 

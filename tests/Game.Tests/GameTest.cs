@@ -78,6 +78,17 @@ public abstract class GameTest : IDisposable
         UnityEngine.Object.FindObjectOfType<LoginScene>().GuestLogin();
         StepUntil(() => ActiveScene == "Lobby");
         Steps(5);
+        // A new account's Lobby opens on the daily bonus wheel, the special offers queued behind it: the wheel credits its coins, then the user closes them.
+        StepUntil(() => Server.RequestLog.Contains("/shop/getSpecialOffer") && (!PopupManager.Instance.IsExist("Pop_DailyBonus") || !BonusManager.Instance.IsDailyBonusCollectable() && AccountManager.Instance.credit == Server.UserByToken(AccountManager.Instance.token).coins));
+        Steps(2);
+        ClosePopupsBefore(null);
+    }
+
+    /// <summary>The user closes the popups shown in front of the named one (all of them for null).</summary>
+    protected static void ClosePopupsBefore(string name)
+    {
+        while (PopupManager.Instance.CurShowPopUp != null && PopupManager.Instance.CurShowPopUp.name != name)
+            PopupManager.Instance.CurShowPopUp.GetComponent<PopUpCommon>().ClosePopup();
     }
 
     protected static GameObject Prefab(string path, Type component) => Player.Prefab(path, component);

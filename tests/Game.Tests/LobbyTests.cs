@@ -10,57 +10,14 @@ using Xunit;
 public class LobbyTests : GameTest
 {
     LobbyScene lobby;
-    TimeBonus timeBonus;
 
     int Requests(string path) { lock (Server.RequestLog) return Server.RequestLog.Count(r => r == path); }
 
-    /// <summary>Guest login into the Lobby with the lobby's prefabs, and its time bonus panel as the scene holds it.</summary>
+    /// <summary>Guest login into the Lobby as the build list holds it.</summary>
     void EnterLobby()
     {
-        Prefab("Lobby/GameButtonPage", typeof(GridLayoutGroup));
-        Prefab("Lobby/Toggle", typeof(Toggle));
-        GameObject body = Prefab("Lobby/Banner_Body", typeof(LobbyBanner));
-        Set(body.GetComponent<LobbyBanner>(), "BannerIndexBts", Enumerable.Range(0, 3).Select(i => Child(body, "Index" + i, typeof(Image)).GetComponent<Image>()).ToArray());
-        Prefab("Lobby/Banner_content", typeof(LobbyBannerContent));
-        Prefab("Lobby/RoomButton", typeof(RoomButton));
-        Prefab("Lobby/RoomButtonJackpot", typeof(NumberSynchronizing)).AddComponent<Text>();
-        // The special offers the lobby checks wait in the queue behind the daily bonus.
-        Prefab("Common/Pop_CashShopTimeLimit", typeof(PopUp_CashShopTimeLimit));
-        Prefab("Common/Pop_CashShopSpecial", typeof(PopUp_CashShopSpecial));
-        Prefab("Common/Pop_BeginnerPack", typeof(PopUp_BeginnerPack));
-        GameObject daily = Prefab("Common/Pop_DailyBonus", typeof(DailyBonus));
-        daily.AddComponent<Animator>();
-        Set(Part<DailyBonusResult>(daily.transform), "vipCrownSprites", new Sprite[10]);
-        GameObject wheel = Part<DailyBonusRoulette>(daily.transform).gameObject;
-        for (int i = 0; i < 8; i++)
-        {
-            Child(wheel, "item" + i + "/text", typeof(Text));
-            Child(wheel, "item" + i, typeof(RouletteItem));
-        }
-        WhenSceneLoads(name =>
-        {
-            if (name != "Lobby") return;
-            timeBonus = Engine.CreateSceneRoot<TimeBonus>();
-            foreach (string n in new[] { "1st", "2nd", "3rd", "4th" })
-                Child(timeBonus.gameObject, "TimeBonusOrderPanel/TimeBonus" + n + "Panel", typeof(RectTransform));
-            WinCoinPath path = Get<WinCoinPath>(timeBonus, "CoinMovePath");
-            Set(path, "coinImageEffect", Get<GameObject>(path, "CoinImage").AddComponent<ParticleSystem>());
-            Set(path, "coinMoveEndHitEffect", Get<GameObject>(path, "CoinMoveEndHit").AddComponent<ParticleSystem>());
-            Set(path, "PathList", new[] { Child(path.gameObject, "p0", typeof(RectTransform)).transform, Child(path.gameObject, "p1", typeof(RectTransform)).transform });
-            LobbyScene scene = UnityEngine.Object.FindObjectOfType<LobbyScene>();
-            scene.timeBonusCanvas = timeBonus.gameObject;
-            scene.TogglePanel.AddComponent<ToggleGroup>();
-        });
         GuestLoginToLobby();
         lobby = UnityEngine.Object.FindObjectOfType<LobbyScene>();
-    }
-
-    /// <summary>A filled scene part placed under a prefab.</summary>
-    static T Part<T>(Component parent) where T : Component
-    {
-        T part = Engine.CreateSceneRoot<T>();
-        part.transform.SetParent(parent.transform, false);
-        return part;
     }
 
     static string Notice() => Get<Text>(PopupManager.Instance.CurShowPopUp.GetComponent<NoticePopup>(), "secondText").text;
@@ -113,7 +70,7 @@ public class LobbyTests : GameTest
 
         Server.UserByToken(AccountManager.Instance.token).coins += 777;
         long expected = Server.UserByToken(AccountManager.Instance.token).coins;
-        Engine.CreateSceneRoot<TopUI>().OnLobbyButton();
+        Get<TopUI>(UnityEngine.Object.FindObjectOfType<GameScene>(), "topUI").OnLobbyButton();
         StepUntil(() => ActiveScene == "Lobby" && AccountManager.Instance.credit == expected);
         Assert.Equal(1, Requests("/contest/takeBreak"));
     }
@@ -141,6 +98,7 @@ public class LobbyTests : GameTest
     public void TimeBonusCollectCreditsTheRewardAndStartsTheNextCountdown()
     {
         EnterLobby();
+        TimeBonus timeBonus = lobby.timeBonusCanvas.GetComponentInChildren<TimeBonus>();
         Assert.True(timeBonus.IsTimeBonusCollectable());
         timeBonus.CollectButtonClicked();
         var user = Server.UserByToken(AccountManager.Instance.token);
@@ -153,14 +111,14 @@ public class LobbyTests : GameTest
     [Fact]
     public void DailyBonusWheelCreditsTheServersRewardOnceAndASecondCollectIsRefused()
     {
-        Prefab("Common/NoticePopup", typeof(NoticePopup));
-        EnterLobby();
+        EnterLobby();   // the wheel spins as the Lobby opens
         var user = Server.UserByToken(AccountManager.Instance.token);
-        long before = AccountManager.Instance.credit;
-        DailyBonus popup = UnityEngine.Object.FindObjectOfType<DailyBonus>();
-        StepUntil(() => Requests("/user/dailyBonus/spinBonus") == 1 && AccountManager.Instance.credit == user.coins);
-        Assert.Equal(user.coins - before, Get<long>(popup, "rewardCoin"));
-        Assert.Equal(DisplayTextUtil.InsertComma((user.coins - before).ToString(), 0), Get<Text>(popup.GetComponentInChildren<DailyBonusResult>(true), "dailyBonusText").text);
+        DailyBonus popup = PopupManager.Instance.GetComponentInChildren<DailyBonus>(true);
+        long reward = Get<long>(popup, "rewardCoin");
+        Assert.Equal(1, Requests("/user/dailyBonus/spinBonus"));
+        Assert.True(reward > 0);
+        Assert.Equal(DisplayTextUtil.InsertComma(reward.ToString(), 0), Get<Text>(popup.GetComponentInChildren<DailyBonusResult>(true), "dailyBonusText").text);
+        Assert.Equal(user.coins, AccountManager.Instance.credit);
         Assert.False(BonusManager.Instance.IsDailyBonusCollectable());
 
         long coins = user.coins;
@@ -176,21 +134,11 @@ public class LobbyTests : GameTest
     [Fact]
     public void FreeShopBonusIsCheckedCollectedOnceAndCoolsDown()
     {
-        GuestLoginToLobby();
-        Prefab("Common/NoticePopup", typeof(NoticePopup));
-        Prefab("Common/Pop_BeginnerPack", typeof(PopUp_BeginnerPack));
-        CashShopPopup prefab = Prefab("Common/Pop_CashShop", typeof(CashShopPopup)).GetComponent<CashShopPopup>();
-        Set(prefab, "Items", new List<CashItemPanel> { Part<CashItemPanel>(prefab), Part<CashItemPanel>(prefab) });
-        foreach (string tab in new[] { "Bt_Coins", "Bt_Coins_Begin" }) Set(prefab, tab, Part<UiTabButton>(prefab).gameObject);
-        GameObject normal = Prefab("Shop/SubItemPanel_normal", typeof(SubscriptionItemPanel));
-        normal.AddComponent<LayoutElement>();
-        foreach (string field in new[] { "totalDurationText", "extendBonusText" })
-            Set(normal.GetComponent<SubscriptionItemPanel>(), field, null);   // a row with no subscription has none
-        Set(normal.GetComponent<SubscriptionItemPanel>(), "totalDurationSprite", new List<Sprite> { new Sprite(), new Sprite(), new Sprite() });
+        EnterLobby();
         lock (Log) Log.Clear();
         var user = Server.UserByToken(AccountManager.Instance.token);
 
-        PopupManager.Instance.PopupShow("Pop_CashShop");
+        Get<TopUI>(lobby.lobbyBottom, "lobbyTopPanel").OnCreditChargeButton();
         CashShopPopup shop = PopupManager.Instance.CurShowPopUp.GetComponent<CashShopPopup>();
         StepUntil(() => Get<Text>(shop, "Cash_FreeBonusCollectCoin").text == "5,000" && PopupManager.Instance.IsExist("Pop_BeginnerPack"));
         Assert.True(Get<GameObject>(shop, "Cash_FreeBonusCollect").activeSelf);

@@ -91,11 +91,14 @@ public class MetaTests : GameTest
         WWWManager.Instance.RequestPost(WWWManager.URL_REEL_SPIN, param, data => reply = data["data"].ToJson());
         StepUntil(() => reply != null);
         game.ParseSpinResult(reply);   // as its SpinCallback does
-        long before = AccountManager.Instance.credit;
 
         LoadScene("Lobby");   // leaving the machine hands the spin's mission progress on (Game.OnDisable)
+        StepUntil(() => AccountManager.Instance.credit == user.coins);   // the Lobby reloads the server's coins (LOBBY_OUT)
+        long before = AccountManager.Instance.credit;
         var streak = default(PopUp_StreakMissionComplete);
-        StepUntil(() => (streak = UnityEngine.Object.FindObjectOfType<PopUp_StreakMissionComplete>()) != null, 3000);
+        StepUntil(() => PopupManager.Instance.IsExist("Pop_StreakMissionComplete"), 3000);
+        ClosePopupsBefore("Pop_StreakMissionComplete");   // the lobby's offers come first
+        streak = PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_StreakMissionComplete>();
         Assert.Equal(before + 2000, AccountManager.Instance.credit);   // the mission's reward, once; the streak's on close
         Assert.True(DailyMissionManager.Instance.missionData.mission.dailyMission.Single(m => m.id == "m1").isCompleted);
 

@@ -80,7 +80,7 @@ public class NoticeTests : GameTest
         textures.SetSpriteByUrl(picture, second);
         StepUntil(() => second.sprite != null && Server.RequestLog.Contains("/texture/portrait_2.png"));
         textures.SetSpriteByUrl(picture, first);
-        Assert.Equal(3, Server.RequestLog.Count(p => p.StartsWith("/texture/")));
+        Assert.Equal(3, Server.RequestLog.Count(p => new[] { "/texture/emblem_3.png", "/texture/banner_1.png", "/texture/portrait_2.png" }.Contains(p)));
     }
 
     [Fact]
