@@ -101,13 +101,13 @@ public static partial class Player
         Set(shop, "Items", Enumerable.Range(0, 6).Select(i => Child(shop.gameObject, "Item" + i, typeof(CashItemPanel)).GetComponent<CashItemPanel>()).ToList());
         shop.GetComponentsInChildren<CashItemPanel>(true).ToList().ForEach(Fill);
         UiTabButtonCenter tabs = Child(shop.gameObject, "Tabs", typeof(UiTabButtonCenter)).GetComponent<UiTabButtonCenter>();
-        foreach (string field in new[] { "Bt_Coins_Begin", "Bt_Coins" })
+        foreach (string field in new[] { "Bt_Coins", "Bt_Coins_Begin" })
         {
             GameObject tab = Get<GameObject>(shop, field);
             tab.transform.SetParent(tabs.transform, false);
             Set(tab.AddComponent<UiTabButton>(), "Center", tabs);
-            Set(tabs, "StartTab", tab.GetComponent<UiTabButton>());
         }
+        Set(tabs, "StartTab", Get<GameObject>(shop, "Bt_Coins").GetComponent<UiTabButton>());
         SubscriptionItemPanel row = Prefab("Shop/SubItemPanel_normal", typeof(SubscriptionItemPanel)).GetComponent<SubscriptionItemPanel>();
         row.gameObject.AddComponent<LayoutElement>();
         Set(row, "totalDurationText", null);

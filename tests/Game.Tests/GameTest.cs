@@ -78,7 +78,8 @@ public abstract class GameTest : IDisposable
         UnityEngine.Object.FindObjectOfType<LoginScene>().GuestLogin();
         StepUntil(() => ActiveScene == "Lobby");
         Steps(5);
-        // A new account's Lobby opens on the daily bonus wheel, the special offers queued behind it: the wheel credits its coins, then the user closes them.
+        // A new account's Lobby opens on the daily bonus wheel, the special offers queued behind it:
+        // the wheel credits its coins, then the user closes them.
         StepUntil(() => Server.RequestLog.Contains("/shop/getSpecialOffer") && (!PopupManager.Instance.IsExist("Pop_DailyBonus") || !BonusManager.Instance.IsDailyBonusCollectable() && AccountManager.Instance.credit == Server.UserByToken(AccountManager.Instance.token).coins));
         Steps(2);
         ClosePopupsBefore(null);

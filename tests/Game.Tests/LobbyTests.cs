@@ -1,9 +1,6 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -49,7 +46,7 @@ public class LobbyTests : GameTest
         lobby.ToggleGroup[1].isOn = true;
         Assert.Equal(1, lobby.Page);
 
-        // The slot banner enters its machine.
+        // The slot banner, seconds after the lobby opened and days before its end, enters its machine.
         banners.Single(b => Get<string>(b, "BannerType") == "slot").ClickBanner();
         StepUntil(() => ActiveScene == "NeonSeven");
         Assert.Equal("NeonSeven", AccountManager.Instance.lastMachineType);
@@ -137,6 +134,7 @@ public class LobbyTests : GameTest
         EnterLobby();
         lock (Log) Log.Clear();
         var user = Server.UserByToken(AccountManager.Instance.token);
+        Assert.True(Get<GameObject>(lobby, "freeShopBonusNotice").activeSelf);   // checked as the daily bonus closed
 
         Get<TopUI>(lobby.lobbyBottom, "lobbyTopPanel").OnCreditChargeButton();
         CashShopPopup shop = PopupManager.Instance.CurShowPopUp.GetComponent<CashShopPopup>();
