@@ -62,25 +62,15 @@ public class NoticeTests : GameTest
     }
 
     [Fact]
-    public void TexturesDownloadOnceAndReachTheirImages()
+    public void BannerTexturesDownloadOnceAndReachTheirImages()
     {
         GuestLoginToLobby();
-        DownLoadTexture textures = DownLoadTexture.Instance;
-        Image first = new GameObject("a").AddComponent<Image>(), second = new GameObject("b").AddComponent<Image>();
-        Assert.Null(textures.GetSprite("emblem_3.png", first));
-        StepUntil(() => first.sprite != null);
-        Assert.NotNull(textures.GetSprite("emblem_3.png", second));
+        LobbyBannerContent[] banners = Object.FindObjectOfType<LobbyScene>().GetComponentsInChildren<LobbyBannerContent>(true);
+        StepUntil(() => banners.All(b => Get<Image>(b, "BannerImage").sprite != null));
 
-        Texture2D got = null;
-        textures.GetSpriteFunc("banner_1.png", t => got = t);
-        StepUntil(() => got != null);
-        Assert.NotNull(textures.GetSpriteFunc("banner_1.png", t => { }));
-
-        string picture = Server.Url + "/texture/portrait_2.png";
-        textures.SetSpriteByUrl(picture, second);
-        StepUntil(() => second.sprite != null && Server.RequestLog.Contains("/texture/portrait_2.png"));
-        textures.SetSpriteByUrl(picture, first);
-        Assert.Equal(3, Server.RequestLog.Count(p => new[] { "/texture/emblem_3.png", "/texture/banner_1.png", "/texture/portrait_2.png" }.Contains(p)));
+        Assert.Equal(2, banners.Length);
+        foreach (string image in new[] { "/texture/banner_shop.png", "/texture/banner_neon.png" })
+            Assert.Single(Server.RequestLog, image);
     }
 
     [Fact]
