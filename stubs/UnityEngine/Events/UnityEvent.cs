@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine.Events): UnityAction delegates and UnityEvent, whose
-// Invoke runs the listeners added at run time (scenes are not loaded, so there are no persistent
-// listeners).
+// Invoke runs the listeners a scene or prefab holds (persistent: a method of an object, by name, re-pointed
+// by Instantiate), then those added at run time.
 using System;
 using System.Collections.Generic;
 
@@ -37,9 +37,27 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => Listeners.Add(call);
 
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        /// A listener as a scene or prefab holds it (set in Unity's editor; here by the start's content).
+        public void AddPersistentListener(Object target, string methodName) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+
         public void Invoke(T0 arg0)
         {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+                if (call.target != null)
+                    try { call.target.GetType().GetMethod(call.methodName, new[] { typeof(T0) }).Invoke(call.target, new object[] { arg0 }); }
+                    catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             foreach (UnityAction<T0> call in Listeners.ToArray()) call(arg0);
         }
+    }
+
+    /// One listener a scene or prefab holds: the object and the name of its method.
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
     }
 }

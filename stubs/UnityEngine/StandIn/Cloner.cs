@@ -100,7 +100,9 @@ namespace UnityEngine.StandIn
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
             Type t = v.GetType();
-            if (t.IsValueType || v is string || v is Delegate) return v;
+            // A project's [Serializable] struct is copied field by field, so references inside it are re-pointed too.
+            bool projectStruct = t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.IsSerializable && !Serialization.IsEngineType(t) && t.Assembly != typeof(object).Assembly;
+            if ((t.IsValueType && !projectStruct) || v is string || v is Delegate) return v;
             if (depth > MaxDepth) return v;
             if (v is Array a)
             {
@@ -119,7 +121,7 @@ namespace UnityEngine.StandIn
             }
             bool deep = Serialization.IsEngineType(t)
                 || (t.IsSerializable && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System"));
-            if (!deep || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) return v;
+            if (!deep || (!t.IsValueType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)) return v;
             object clone = Serialization.NewInstance(t);
             if (clone == null) return v;
             CopyFields(v, clone, map, depth + 1);
