@@ -16,26 +16,10 @@ public class AccountTests : GameTest
         lock (Log) Log.Clear();
     }
 
-    static T Popup<T>(string name) where T : Component => Prefab("Common/" + name, typeof(T)).GetComponent<T>();
-
     static T Shown<T>() where T : Component =>
         Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 
-    static List<Sprite> Grades() => Enumerable.Range(0, 5).Select(_ => new Sprite()).ToList();
-
-    /// <summary>The VIP popup as its prefab holds it: a sprite per grade and an achievement row prefab.</summary>
-    static PopUp_VIP VipPrefab()
-    {
-        PopUp_VIP vip = Popup<PopUp_VIP>("Pop_VIP");
-        Set(vip, "GradeImages", Grades());
-        Set(vip, "GradeTextImages", Grades());
-        GameObject row = Prefab("AchieveItem", typeof(UiAchieveItem));
-        Child(row, "rightRect/ActionButton");
-        Set(vip, "Achievement_Emblem_Prefab", row);
-        return vip;
-    }
-
-    static void NoticePrefab() => Child(Get<GameObject>(Popup<NoticePopup>("NoticePopup"), "okButton"), "Text", typeof(Text));
+    static TopUI Top => Object.FindObjectOfType<TopUI>();
 
     static string Notice()
     {
@@ -54,12 +38,8 @@ public class AccountTests : GameTest
         LoggedIn();
         Assert.Empty(TableManager.Instance.VipDic);
         User.spins = 1234;
-        VipPrefab();
-        PopUp_Benefit benefit = Popup<PopUp_Benefit>("Pop_Benefit");
-        Set(benefit, "GradeImages", Grades());
-        Set(benefit, "GradeTextImages", Grades());
 
-        PopupManager.Instance.PopupShow("Pop_VIP");
+        Top.OnVipShowButton();
         StepUntil(() => Shown<PopUp_VIP>() != null && Get<Text>(Shown<PopUp_VIP>(), "Profile_TotalSpinCount").text == "1,234");
         PopUp_VIP vip = Shown<PopUp_VIP>();
         Assert.Equal(5, TableManager.Instance.VipDic.Count);
@@ -80,27 +60,23 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void AReplyThatRaisesTheVipGradeShowsTheUpgrade()
+    public void APurchaseThatRaisesTheVipGradeShowsTheUpgrade()
     {
         LoggedIn();
-        Popup<PopUp_PurchaseResult>("Pop_PurchaseResult");
-        Sprite[] grades = Grades().ToArray();
-        PopUp_VipUpgrade prefab = Popup<PopUp_VipUpgrade>("Pop_VipUpgrade");
-        foreach (string field in new[] { "gradeImages", "gradeTextImages" }) Set(prefab, field, grades);
-        User.vipPoint = 98;
+        User.vipPoint = 95;
         Server.AcceptPayments(true);
-        var order = new StandIn.GameServer.Server.Order { uuid = "u1", productId = 101, paid = true };
+        var order = new StandIn.GameServer.Server.Order { uuid = "u1", productId = 201, paid = true };   // 5 VIP points: grade 0 -> 1
         User.orders[order.uuid] = order;
 
-        CashShopManager.Instance.TransferPayments();   // 2 VIP points: grade 0 -> 1
-        StepUntil(() => Shown<PopUp_PurchaseResult>() != null);
-        Shown<PopUp_PurchaseResult>().ClosePopup();
+        CashShopManager.Instance.TransferPayments();
+        StepUntil(() => Shown<PopUp_VipUpgrade>() != null);
         PopUp_VipUpgrade upgrade = Shown<PopUp_VipUpgrade>();
         Steps(40);
 
         Assert.Equal(1, AccountManager.Instance.vipGrade);
+        Sprite[] grades = Get<Sprite[]>(upgrade, "gradeImages");
         Assert.Same(grades[1], Get<Image>(upgrade, "gradeImage").sprite);
-        Assert.Same(grades[1], Get<Image>(upgrade, "descriptionTextImage").sprite);
+        Assert.Same(Get<Sprite[]>(upgrade, "gradeTextImages")[1], Get<Image>(upgrade, "descriptionTextImage").sprite);
         Assert.Empty(Errors());
     }
 
@@ -109,11 +85,9 @@ public class AccountTests : GameTest
     {
         LoggedIn();
         User.spins = 10;
-        VipPrefab();
-        NoticePrefab();
         long credit = AccountManager.Instance.credit;
 
-        PopupManager.Instance.PopupShow("Pop_VIP");
+        Top.OnVipShowButton();
         PopUp_VIP vip = Shown<PopUp_VIP>();
         StepUntil(() => Rows(vip).Any(r => r.Achieve_ID == 1));
         UiAchieveItem spin = Rows(vip).Single(r => r.Achieve_ID == 1);
@@ -141,8 +115,7 @@ public class AccountTests : GameTest
     public void ChoosingAnAchievementTypeShowsOnlyItsRowsAndGeneralShowsAll()
     {
         LoggedIn();
-        Set(VipPrefab(), "Achievement_Sort_Text_Button_Prefab", Prefab("SortButton", typeof(UiButtonWithText)));
-        PopupManager.Instance.PopupShow("Pop_VIP");
+        Top.OnVipShowButton();
         PopUp_VIP vip = Shown<PopUp_VIP>();
         StepUntil(() => Rows(vip).Length == 4);
 
@@ -160,21 +133,10 @@ public class AccountTests : GameTest
         Assert.Empty(Errors());
     }
 
-    /// <summary>The profile popup as its prefab holds it: icon prefabs and a grid for the lists.</summary>
-    static void ProfilePrefab()
-    {
-        PopUp_Profile profile = Popup<PopUp_Profile>("Pop_Profile");
-        GameObject icon = Prefab("EmblemIcon", typeof(UiAchieveEmblemIcon));
-        Set(profile, "portraitPrefab", icon);
-        Set(profile, "emblemPrefab", icon);
-        Get<RectTransform>(profile, "contentTransform").gameObject.AddComponent<GridLayoutGroup>().constraintCount = 4;
-    }
-
     [Fact]
     public void ProfileSavesNicknameAndPortraitAndShowsWhatTheServerSaved()
     {
         LoggedIn();
-        ProfilePrefab();
 
         PopupManager.Instance.PopupShow("Pop_Profile");
         PopUp_Profile profile = Shown<PopUp_Profile>();
@@ -201,8 +163,6 @@ public class AccountTests : GameTest
     public void ANicknameTheRulesRefuseIsNotSaved(string nickname, string message)
     {
         LoggedIn();
-        ProfilePrefab();
-        NoticePrefab();
         string before = AccountManager.Instance.userInfo.name;
 
         PopupManager.Instance.PopupShow("Pop_Profile");
@@ -225,11 +185,7 @@ public class AccountTests : GameTest
     {
         LoggedIn();
         User.emblems.Add(2);
-        VipPrefab();
-        PopUp_Emblem prefab = Popup<PopUp_Emblem>("Pop_Emblem");
-        Set(prefab, "emblemPrefab", Prefab("EmblemIcon", typeof(UiAchieveEmblemIcon)));
-        Get<RectTransform>(prefab, "contentTransform").gameObject.AddComponent<GridLayoutGroup>();
-        PopupManager.Instance.PopupShow("Pop_VIP");   // its refresh brings the emblem list
+        Top.OnVipShowButton();   // its refresh brings the emblem list
         StepUntil(() => TableManager.Instance.EmblemDic[2].keep);
         Shown<PopUp_VIP>().ClosePopup();
 
@@ -250,12 +206,7 @@ public class AccountTests : GameTest
     public void SettingsAreSavedOnCloseReadBackAndTurnSoundOff()
     {
         LoggedIn();
-        PopUp_Setting prefab = Popup<PopUp_Setting>("Pop_Setting");
-        UiSideButton[] sides = Enumerable.Range(0, 6).Select(i => Child(prefab.gameObject, "Side" + i, typeof(UiSideButton)).GetComponent<UiSideButton>()).ToArray();
-        foreach (UiSideButton b in sides) Fill(b);
-        Set(prefab, "SideBts", sides);
-
-        PopupManager.Instance.PopupShow("Pop_Setting");
+        Top.OnMenuSettingsButton();
         PopUp_Setting setting = Shown<PopUp_Setting>();
         // A fresh install: every option on but the auto-spin lock.
         Assert.Equal(new[] { true, true, true, false, true, true }, Get<UiSideButton[]>(setting, "SideBts").Select(b => b.IsOn));
@@ -275,30 +226,15 @@ public class AccountTests : GameTest
         Assert.False(SoundManager.Instance.soundOn);
         Assert.Equal(0f, AudioListener.volume);
 
-        PopupManager.Instance.PopupShow("Pop_Setting");
+        Top.OnMenuSettingsButton();
         Assert.Equal(new[] { false, false, true, true, false, false }, Get<UiSideButton[]>(Shown<PopUp_Setting>(), "SideBts").Select(b => b.IsOn));
         Assert.Empty(Errors());
-    }
-
-    /// <summary>The contact popup as its prefab holds it: nine categories, the first with subjects.</summary>
-    static void ContactPrefab()
-    {
-        PopUp_ContactUs contact = Popup<PopUp_ContactUs>("Pop_ContactUs");
-        foreach (string field in new[] { "categoryDropdown", "subjectDropdown" })
-        {
-            Dropdown d = Get<Dropdown>(contact, field);
-            d.captionText = Child(d.gameObject, "Label", typeof(Text)).GetComponent<Text>();
-        }
-        Get<Dropdown>(contact, "categoryDropdown").AddOptions(Enumerable.Range(1, 9).Select(i => i == 1 ? "Payment" : "Other" + i).ToList());
-        Set(contact, "categoryElements", Enumerable.Range(1, 9).Select(i => new SubjectStrings { subjects = i == 1 ? new List<string> { "Not received" } : new List<string>() }).ToArray());
     }
 
     PopUp_ContactUs FillContact(string email, string description)
     {
         LoggedIn();
-        ContactPrefab();
-        NoticePrefab();
-        PopupManager.Instance.PopupShow("Pop_ContactUs");
+        Top.OnMenuContactUsButton();
         PopUp_ContactUs contact = Shown<PopUp_ContactUs>();
         Get<Dropdown>(contact, "categoryDropdown").value = 0;
         contact.OnSelectCategory(0);

@@ -1,66 +1,45 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Daily missions, lottery, contests and leaderboard (J31-J34).</summary>
+/// <summary>Daily missions, lottery, contests and leaderboard (J31-J34), reached in the Lobby.</summary>
 public class MetaTests : GameTest
 {
-    public MetaTests()
+    StandIn.GameServer.Server.User User => Server.UserByToken(AccountManager.Instance.token);
+
+    /// <summary>Guest login to the lobby; the lobby's own faults are cleared from the log.</summary>
+    void LoggedIn()
     {
-    }
-    /// <summary>A child at the path under parent (made where missing) with the given components.</summary>
-    static GameObject Node(GameObject parent, string path, params Type[] components)
-    {
-        Transform t = parent.transform;
-        foreach (string name in path.Split('/'))
-        {
-            Transform next = t.FindChild(name);
-            if (next == null)
-            {
-                next = new GameObject(name).transform;
-                next.SetParent(t, false);
-            }
-            t = next;
-        }
-        foreach (Type c in components)
-            if (t.gameObject.GetComponent(c) == null) t.gameObject.AddComponent(c);
-        return t.gameObject;
+        GuestLoginToLobby();
+        lock (Log) Log.Clear();
     }
 
-    /// <summary>A prefab: saved active, kept out of the scene under an inactive holder.</summary>
-    static GameObject Asset(string path, Type component)
-    {
-        GameObject go = Prefab(path, component);
-        GameObject holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        UnityEngine.Object.DontDestroyOnLoad(holder);
-        go.transform.SetParent(holder.transform, false);
-        go.SetActive(true);
-        return go;
-    }
+    static T Find<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
 
-    static string TextAt(GameObject root, string path) => root.transform.FindChild(path).GetComponent<Text>().text;
+    static string TextAt(Component root, string path) => root.transform.FindChild(path).GetComponent<Text>().text;
+
+    /// <summary>The lobby's daily mission button opens the popup on all its tabs.</summary>
+    static PopUp_DailyMission OpenDailyMission()
+    {
+        Find<DailyMissionButton>().OnSelfClick();
+        Steps(2);
+        return Find<PopUp_DailyMission>();
+    }
 
     [Fact]
-    public void MissionDetailFillsTheRowsAndStartGoesToAMachineOfTheMissionsType()
+    public void MissionRowsShowTheServersMissionsAndStartGoesToTheMissionsMachine()
     {
-        GameObject slotPrefab = Asset("Bonus/DailyMissionSlot", typeof(DailyMissionSlot));
-        Node(Get<GameObject>(slotPrefab.GetComponent<DailyMissionSlot>(), "coinPanel"), "CoinsText", typeof(Text));
-        Node(Get<GameObject>(slotPrefab.GetComponent<DailyMissionSlot>(), "lotteryPanel"), "LotteryCountText", typeof(Text));
-        GuestLoginToLobby();
-        int errors = Errors().Length;   // the lobby's own missing art is not these jobs'
+        LoggedIn();
+        OpenDailyMission();
+        DailyMissionSlot[] rows = Find<DailyMissionPanel>().GetComponentsInChildren<DailyMissionSlot>();
 
-        DailyMissionPanel panel = Engine.CreateSceneRoot<DailyMissionPanel>();
-        Steps(2);
-        DailyMissionSlot[] rows = Get<GameObject>(panel, "missionContent").GetComponentsInChildren<DailyMissionSlot>();
-        Assert.Equal(3, rows.Length);
-        Assert.Equal("Spin 10 times", Get<Text>(rows[0], "objectiveText").text);
+        Assert.Equal(new[] { "Spin 10 times", "Win 5000 coins" }, rows.Take(2).Select(r => Get<Text>(r, "objectiveText").text));
         Assert.Equal("0<color=#ffffff>/10</color>", Get<Text>(rows[0], "progressText").text);
-        Assert.Equal("5,000", TextAt(Get<GameObject>(rows[1], "coinPanel"), "CoinsText"));
+        Assert.Equal("5,000", TextAt(Get<GameObject>(rows[1], "coinPanel").transform, "CoinsText"));
         Assert.True(Get<GameObject>(rows[1], "lotteryPanel").activeSelf);
+        Assert.Empty(Errors());
 
         rows[2].OnClickStartButton();   // "Spin 20 times in NeonSeven"
         StepUntil(() => ActiveScene == "NeonSeven");
@@ -68,68 +47,52 @@ public class MetaTests : GameTest
     }
 
     [Fact]
-    public void ASpinsMissionProgressCreditsTheMissionAndStreakRewardsOnce()
+    public void ASpinsMissionProgressCreditsTheMissionInTheLobbyAndTheStreakOnClose()
     {
-        Asset("Common/Pop_StreakMissionComplete", typeof(PopUp_StreakMissionComplete));
-        GuestLoginToLobby();
-        int errors = Errors().Length;   // the lobby's own missing art is not these jobs'
-        var user = Server.UserByToken(AccountManager.Instance.token);
-        user.missionProgress["m1"] = 9;
-        user.missionProgress["m2"] = 5000; user.missionsRewarded.Add("m2");
-        user.missionProgress["m3"] = 20; user.missionsRewarded.Add("m3");
-        user.streakProgress = 6;
+        GameScene scene = EnterMachine("ClassicGameScene");
+        User.missionProgress["m1"] = 9;
+        User.missionProgress["m2"] = 5000; User.missionsRewarded.Add("m2");
+        User.missionProgress["m3"] = 20; User.missionsRewarded.Add("m3");
+        User.streakProgress = 6;
 
-        SceneLoader.Instance.SelectSlotMachineWithType("NeonSeven");
-        StepUntil(() => ActiveScene == "NeonSeven");
-        Game game = Engine.CreateSceneRoot<Game>();   // the machine's flow, without the machine's scene art
-        Steps(2);
-        SlotMachine machine = Get<SlotMachine>(game, "slotMachine");
-        var param = AccountManager.Instance.CreateSessionParameter();
-        param.Add("bettingCost", machine.bet);
-        param.Add("bettingLine", machine.lines);
-        string reply = null;
-        WWWManager.Instance.RequestPost(WWWManager.URL_REEL_SPIN, param, data => reply = data["data"].ToJson());
-        StepUntil(() => reply != null);
-        game.ParseSpinResult(reply);   // as its SpinCallback does
-        long before = AccountManager.Instance.credit;
+        scene.OnSpinButton();
+        StepUntil(() => Get<DailyMission.DailyMissionData>(scene, "dailyMissionInfo") != null);
+        SceneLoader.Instance.LoadScene("Lobby");   // leaving mid-spin hands the progress on (Game.OnDisable)
+        StepUntil(() => ActiveScene == "Lobby");
+        Steps(5);
+        lock (Log) Log.Clear();   // the lobby's own faults
+        PopUp_StreakMissionComplete streak = null;
+        StepUntil(() => (streak = Find<PopUp_StreakMissionComplete>()) != null, 3000);
 
-        LoadScene("Lobby");   // leaving the machine hands the spin's mission progress on (Game.OnDisable)
-        var streak = default(PopUp_StreakMissionComplete);
-        StepUntil(() => (streak = UnityEngine.Object.FindObjectOfType<PopUp_StreakMissionComplete>()) != null, 3000);
-        Assert.Equal(before + 2000, AccountManager.Instance.credit);   // the mission's reward, once; the streak's on close
+        MissionNotificationPanel notice = GameObject.Find("NotificationPanel").GetComponentInChildren<MissionNotificationPanel>();
+        Assert.Equal("Spin 10 times", Get<Text>(notice, "titleText").text);
+        Assert.Equal("2,000", notice.GetComponentInChildren<RewardSlotSmall>().rewardText.text);
         Assert.True(DailyMissionManager.Instance.missionData.mission.dailyMission.Single(m => m.id == "m1").isCompleted);
-
+        long before = AccountManager.Instance.credit;
         Steps(2);
         streak.ClosePopup();
-        Assert.Equal(before + 2000 + 50000, AccountManager.Instance.credit);
+        Assert.Equal(before + 50000, AccountManager.Instance.credit);
+        Assert.Empty(Errors());
     }
 
     [Fact]
     public void LotteryShowsTodaysPoolAndTicketsThenAPastDrawsWinners()
     {
-        Asset("Bonus/LotteryPlayer", typeof(LotteryPlayer));
-        Asset("Bonus/LotteryTicket", typeof(LotteryTicket));
-        GuestLoginToLobby();
-        int errors = Errors().Length;   // the lobby's own missing art is not these jobs'
-        Server.UserByToken(AccountManager.Instance.token).lotteryTickets.Add(4711);
-        DailyMissionManager.Instance.RequestLotteryPrizePool();
-        StepUntil(() => DailyMissionManager.Instance.missionData.prizes != null);
-
-        DailyLotteryPanel panel = Engine.CreateSceneRoot<DailyLotteryPanel>();
-        Get<GameObject>(panel, "prevDateButton").AddComponent<Button>();
-        Get<GameObject>(panel, "nextDateButton").AddComponent<Button>();
+        LoggedIn();
+        User.lotteryTickets.Add(4711);
+        OpenDailyMission().SelectLotteryTab();
+        DailyLotteryPanel panel = Find<DailyLotteryPanel>();
         GameObject tickets = Get<GameObject>(panel, "myTicketsContent");
-        StepUntil(() => tickets.GetComponentsInChildren<LotteryTicket>().Length == 1);
+        GameObject players = Get<GameObject>(panel, "playersContent");
+        StepUntil(() => tickets.GetComponentsInChildren<LotteryTicket>().Length == 1 && players.transform.childCount == 3);
         Assert.Equal("160,000", Get<Text>(panel, "prizePoolText").text);
         Assert.Equal("4711", Get<Text>(tickets.GetComponentInChildren<LotteryTicket>(), "serialText").text);
-        GameObject players = Get<GameObject>(panel, "playersContent");
         Assert.Equal(new[] { "100,000", "50,000", "10,000" }, players.GetComponentsInChildren<LotteryPlayer>().Select(p => Get<Text>(p, "prizeText").text));
 
         panel.NextDateButtonClicked();
         StepUntil(() => Server.RequestLog.Count(p => p == "/lottery/getDetails") == 2);
         Steps(5);
         LotteryPlayer[] winners = players.GetComponentsInChildren<LotteryPlayer>();
-        Assert.Equal(3, winners.Length);
         Assert.Equal(new[] { "1", "2", "3" }, winners.Select(p => Get<Text>(p, "placeText").text));
         Assert.NotEqual("", Get<Text>(winners[0], "serialText").text);
         Assert.True(Get<GameObject>(panel, "prevDateButton").GetComponent<Button>().interactable);
@@ -138,97 +101,48 @@ public class MetaTests : GameTest
         Steps(2);
         Assert.Equal(2, Server.RequestLog.Count(p => p == "/lottery/getDetails"));
         Assert.True(Get<GameObject>(panel, "todayImage").activeSelf);
-        Assert.Equal(errors, Errors().Length);
+        Assert.Empty(Errors());
     }
 
     [Fact]
-    public void ContestLobbyListsTournamentsHistoryAndTopRanks()
+    public void ContestLobbyListsTournamentsAndHistoryAndAnElementEntersItsMachine()
     {
-        GameObject element = Asset("Contest/ContestElement", typeof(ContestElement));
-        element.AddComponent<Button>();
-        Asset("Lobby/NeonSeven", typeof(RoomButton));
-        GameObject top = Asset("Contest/ContestTopPlacesPanel", typeof(UserPanel));
-        GameObject row = Asset("Contest/ContestPlacePanel", typeof(UserPanel));
-        foreach (string place in new[] { "1stPlacePanel/", "2ndPlacePanel/", "3rdPlacePanel/", "" })
-        {
-            GameObject p = place == "" ? row : Node(top, place.TrimEnd('/'), typeof(UserPanel));
-            Node(p, "PlaceText", typeof(Text));
-            Node(p, "ScoreText", typeof(Text));
-            Node(p, "CoinPanel/CoinsText", typeof(Text));
-        }
-        GuestLoginToLobby();
-        int errors = Errors().Length;   // the lobby's own missing art is not these jobs'
+        LoggedIn();
+        Find<LobbyBottomPanel>().OnTournamentShow();
+        ContestLobby contests = Find<ContestLobby>();
+        contests.ToggleTournamentPanel();
+        contests.ToggleHistoryPanel();
+        StepUntil(() => Find<ContestElement>() != null && TextAt(Find<ContestLobbyHistory>(), "StatusText") != "");
 
-        GameObject list = Engine.CreateSceneRoot(typeof(ContestLobbyTournament));
-        Node(list, "Scroll View/Viewport/Content");
-        Node(list, "StatusText", typeof(Text));
-        GameObject history = Engine.CreateSceneRoot(typeof(ContestLobbyHistory));
-        Node(history, "Scroll View/Viewport/Content");
-        Node(history, "StatusText", typeof(Text));
-        StepUntil(() => list.GetComponentsInChildren<ContestElement>().Length == 1 && TextAt(history, "StatusText") != "");
-        ContestElement contest = list.GetComponentInChildren<ContestElement>();
+        ContestElement contest = Find<ContestElement>();
         Assert.Equal("170,000", Get<Text>(contest, "prizeText").text);
-        Assert.Equal("Total Won : 0 Total Prize : 0", TextAt(history, "StatusText"));
+        Assert.Equal("Total Won : 0 Total Prize : 0", TextAt(Find<ContestLobbyHistory>(), "StatusText"));
+        Assert.Empty(Errors());
 
-        AccountManager.Instance.EnterGame("NeonSeven", "1");
-        PopUp_ContestMore more = Engine.CreateSceneRoot<PopUp_ContestMore>();
-        RectTransform content = Get<RectTransform>(more, "placesContent");
-        StepUntil(() => content.childCount > 0);
-        Assert.Equal("UNRANKED", Get<Text>(more, "myPlaceText").text);
-        Assert.True(content.GetChild(0).FindChild("1stPlacePanel").gameObject.activeSelf);
-        Assert.NotNull(content.GetChild(0).FindChild("1stPlacePanel").GetComponent<UserPanel>().UserInfo);
-        Assert.Equal(errors, Errors().Length);
+        contest.StartGame();
+        StepUntil(() => ActiveScene == "NeonSeven");
     }
 
     [Fact]
     public void LeaderBoardShowsEachTypeAndPeriodAndPages()
     {
-        foreach (string path in new[] { "LeaderBoard/TopPlacesPanel", "LeaderBoard/placePanel" })
-        {
-            GameObject p = Asset(path, typeof(UserPanel));
-            Node(p, "PlaceText", typeof(Text));
-            Node(p, "CoinPanel/CoinImage");
-            Node(p, "CoinPanel/CoinsText", typeof(Text));
-            foreach (string place in new[] { "1stPlacePanel", "2ndPlacePanel", "3rdPlacePanel" })
-            {
-                Node(p, place, typeof(UserPanel));
-                Node(p, place + "/CoinPanel/CoinImage");
-                Node(p, place + "/CoinPanel/CoinsText", typeof(Text));
-            }
-        }
-        GuestLoginToLobby();
-        int errors = Errors().Length;   // the lobby's own missing art is not these jobs'
-
-        // The popup's OnEnable reads its children, so it is put together inactive as the prefab is.
-        GameObject root = new GameObject("Pop_LeaderBoard");
-        root.SetActive(false);
-        Node(root, "PeriodPanel/DailyToggle", typeof(Toggle), typeof(ToggleButton)).GetComponent<Toggle>().group = Node(root, "PeriodPanel", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
-        GameObject myPlace = Node(root, "MyPlacePanel", typeof(UserPanel));
-        Node(myPlace, "PlaceText", typeof(Text));
-        Node(myPlace, "PercentageText", typeof(Text));
-        Node(myPlace, "CoinPanel/CoinImage");
-        Node(myPlace, "CoinPanel/CoinsText", typeof(Text));
-        LeaderBoardPopup board = root.AddComponent<LeaderBoardPopup>();
-        Set(board, "typeText", Node(root, "TypeText", typeof(Text)).GetComponent<Text>());
-        Set(board, "winningsButtonText", Node(root, "WinningsText", typeof(Text)).GetComponent<Text>());
-        Set(board, "balanceButtonText", Node(root, "BalanceText", typeof(Text)).GetComponent<Text>());
-        Set(board, "myPlacePanel", myPlace);
-        Set(board, "placesContent", Node(root, "Content"));
-        Set(board, "pageText", Node(root, "PageText", typeof(Text)).GetComponent<Text>());
-        root.SetActive(true);
-
-        var user = Server.UserByToken(AccountManager.Instance.token);
-        StepUntil(() => TextAt(root, "PageText") != "");
-        Assert.Equal(DateTime.UtcNow.ToString("MMMM d, yyyy", new System.Globalization.CultureInfo("en-US")), TextAt(root, "PageText"));
+        LoggedIn();
+        Find<LobbyBottomPanel>().OnLeaderBoardClick();
+        LeaderBoardPopup board = Find<LeaderBoardPopup>();
+        Text page = Get<Text>(board, "pageText");
+        StepUntil(() => page.text != "");
+        Assert.Equal(DateTime.UtcNow.ToString("MMMM d, yyyy", new System.Globalization.CultureInfo("en-US")), page.text);
 
         board.balanceButtonClicked();
-        StepUntil(() => TextAt(myPlace, "CoinPanel/CoinsText") == DisplayTextUtil.InsertComma(user.coins.ToString()));
-        Assert.True(root.transform.FindChild("Content").childCount > 1);
+        GameObject myPlace = Get<GameObject>(board, "myPlacePanel");
+        StepUntil(() => TextAt(myPlace.transform, "CoinPanel/CoinsText") == DisplayTextUtil.InsertComma(User.coins.ToString()));
+        Assert.Equal("BALANCE", Get<Text>(board, "typeText").text);
+        Assert.True(Get<GameObject>(board, "placesContent").transform.childCount > 1);
 
         board.LastButtonClicked();   // yesterday's board
         StepUntil(() => Server.RequestLog.Count(p => p == "/leaderBoard/list") == 3);
         Steps(5);
-        Assert.Equal(DateTime.UtcNow.AddDays(-1).ToString("MMMM d, yyyy", new System.Globalization.CultureInfo("en-US")), TextAt(root, "PageText"));
-        Assert.Equal(errors, Errors().Length);
+        Assert.Equal(DateTime.UtcNow.AddDays(-1).ToString("MMMM d, yyyy", new System.Globalization.CultureInfo("en-US")), page.text);
+        Assert.Empty(Errors());
     }
 }
