@@ -89,8 +89,8 @@ public static partial class Player
     static void Dialog(string name)
     {
         NoticePopup popup = Prefab("Common/" + name, typeof(NoticePopup)).GetComponent<NoticePopup>();
-        CaptionedButton(Get<GameObject>(popup, "okButton")).GetComponent<Button>().onClick.AddPersistentListener(popup.OkButtonClicked);
-        CaptionedButton(Get<GameObject>(popup, "closeButton")).GetComponent<Button>().onClick.AddPersistentListener(popup.ClosePopup);
+        CaptionedButton(Get<GameObject>(popup, "okButton")).GetComponent<Button>().onClick.AddPersistentListener(popup, nameof(NoticePopup.OkButtonClicked));
+        CaptionedButton(Get<GameObject>(popup, "closeButton")).GetComponent<Button>().onClick.AddPersistentListener(popup, nameof(NoticePopup.ClosePopup));
     }
 
     /// <summary>

@@ -42,8 +42,8 @@ public static partial class Player
     }
 
     /// <summary>
-    /// The lobby's grid page, page toggle, banner body and banner, room button with its jackpot
-    /// counter and badges; the daily bonus popup and the special offers queued behind it.
+    /// The lobby's grid page, page toggle, banner body and banner, room button (each machine's) with its
+    /// jackpot counter and badges; the daily bonus popup and the special offers queued behind it.
     /// </summary>
     static partial void LobbyPrefabs()
     {
@@ -53,7 +53,9 @@ public static partial class Player
         Set(body.GetComponent<LobbyBanner>(), "BannerIndexBts",
             Enumerable.Range(0, 3).Select(i => Child(body, "Index" + i, typeof(Image)).GetComponent<Image>()).ToArray());
         Prefab("Lobby/Banner_content", typeof(LobbyBannerContent));
-        Prefab("Lobby/RoomButton", typeof(RoomButton));
+        GameObject room = Prefab("Lobby/RoomButton", typeof(RoomButton));
+        // Each machine's own button differs only in art: the contests' thumbnails load it by the machine's id.
+        foreach (string machine in Machines) Engine.RegisterPrefab("Lobby/" + machine, room);
         Prefab("Lobby/RoomButtonJackpot", typeof(NumberSynchronizing)).AddComponent<Text>();
         foreach (string badge in new[] { "OpenToAll", "NewSlot", "HotSlot", "CommingSoon" })
             Prefab("Lobby/" + badge, typeof(RectTransform));

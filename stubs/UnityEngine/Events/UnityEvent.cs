@@ -1,6 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine.Events): UnityAction delegates and UnityEvent, whose
-// Invoke runs the persistent listeners a scene or prefab is saved with (a target and its method's
-// name, re-pointed in a copy), then the listeners added at run time.
+// Invoke runs the listeners a scene or prefab holds (persistent: a method of an object, by name, re-pointed
+// by Instantiate), then those added at run time.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -10,13 +10,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
 
     public delegate void UnityAction<T0>(T0 arg0);
-
-    [Serializable]
-    public class PersistentCall
-    {
-        public Object target;
-        public string methodName;
-    }
 
     [Serializable]
     public class UnityEvent
@@ -30,9 +23,9 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => Listeners.Remove(call);
 
-        /// What the editor saves when a listener is wired in a scene or prefab: the call's target and method.
-        public void AddPersistentListener(UnityAction call) =>
-            m_PersistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
+        /// A listener as a scene or prefab holds it (set in Unity's editor; here by the start's content).
+        public void AddPersistentListener(Object target, string methodName) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
 
         /// Runs the persistent calls, then the listeners, from a snapshot taken first, so a call may add or remove listeners.
         public void Invoke()
@@ -63,9 +56,27 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => Listeners.Add(call);
 
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        /// A listener as a scene or prefab holds it (set in Unity's editor; here by the start's content).
+        public void AddPersistentListener(Object target, string methodName) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+
         public void Invoke(T0 arg0)
         {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+                if (call.target != null)
+                    try { call.target.GetType().GetMethod(call.methodName, new[] { typeof(T0) }).Invoke(call.target, new object[] { arg0 }); }
+                    catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
             foreach (UnityAction<T0> call in Listeners.ToArray()) call(arg0);
         }
+    }
+
+    /// One listener a scene or prefab holds: the object and the name of its method.
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
     }
 }
