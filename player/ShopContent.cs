@@ -64,7 +64,10 @@ public static partial class Player
         SubscriptionItemPanel panel = row.GetComponent<SubscriptionItemPanel>();
         Set(panel, "totalDurationSprite", new List<Sprite> { new Sprite(), new Sprite(), new Sprite() });
         foreach (string field in without)
+        {
+            UnityEngine.Object.Destroy(Get<Text>(panel, field).gameObject);
             Set(panel, field, null);
+        }
     }
 
     /// <summary>A picture and a caption for each vault grade, indexed by grade.</summary>

@@ -13,7 +13,7 @@ namespace StandIn.GameServer
         {
             public int id;
             public string type, title, message, sender, senderUid;
-            public JsonData attachment;
+            public JsonData attachment, link;
             public long createTime;
             public bool recvAttachment;
         }
@@ -195,7 +195,10 @@ namespace StandIn.GameServer
             foreach (JsonData e in emblems["owned"]) u.emblems.Add((int)e);
             foreach (JsonData p in portraits["owned"]) u.portraits.Add((int)p);
             foreach (JsonData m in userSeed["welcomeMails"])
+            {
                 AddMail(u, (string)m["type"], (string)m["title"], (string)m["message"], HasKey(m, "sender") ? (string)m["sender"] : "", "", Copy(m["attachment"]));
+                if (HasKey(m, "link")) u.mails.Last().link = Copy(m["link"]);
+            }
             // Two of the other players are friends already, one has invited this account.
             List<User> others = usersByUid.Values.Where(x => x.userId != null && x.userId.StartsWith("npc")).ToList();
             for (int i = 0; i < others.Count && i < 3; i++)

@@ -114,7 +114,7 @@ namespace StandIn.GameServer
                         "senderType", "facebook", "createTime", m.createTime, "expiryTime", m.createTime + 7L * 86400000L,
                         "deleted", false, "recvAttachment", m.recvAttachment, "attachment", Copy(m.attachment),
                         "contents", Obj("message", m.message ?? "", "title", m.title ?? "", "place", 0, "slotId", "", "friendUserId", m.senderUid ?? ""),
-                        "link", Obj("type", "", "value", "", "imageUrl", "")));
+                        "link", m.link != null ? Copy(m.link) : Obj("type", "", "value", "", "imageUrl", "")));
                 }
                 return Ok(list);
             });
