@@ -1,7 +1,6 @@
 // The start's scene content and prefabs for mail, friends, sharing, the shop and the vault (J23-J27):
 // the inbox and its rows, the mail prompts, the reward slots, the lobby's friend list and mail form,
 // the shop with its rows, the purchase result, the daily VIP and continue offers, and the vault popups.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -15,11 +14,16 @@ public static partial class Player
     static partial void ShopPrefabs()
     {
         // The inbox popup makes each mail's row from one row prefab, whatever the mail's type.
+        // MailInbox's rows are the same kind of row.
         GameObject row = Prefab("Common/Row_Mail", typeof(Mail));
         Prefab("Mail/MailPanel", typeof(Mail));
         PopUp_SendGift inbox = Prefab("Common/Pop_SendGift", typeof(PopUp_SendGift)).GetComponent<PopUp_SendGift>();
         foreach (string type in new[] { "Gift", "Collect", "Invite", "Link", "Lottery", "Contest", "OpenToAll", "GamePlay", "LinkCoin" })
             Set(inbox, "InBoxInfoType" + type, row);
+        // Its friend row sizes and places itself: its rect is its own.
+        UiFriendInfo friend = Get<UiFriendInfo>(inbox, "SendGiftInfoObj");
+        UnityEngine.Object.Destroy(Get<RectTransform>(friend, "RectTr").gameObject);
+        Set(friend, "RectTr", friend.GetComponent<RectTransform>());
         Prefab("Common/Pop_MailDelete", typeof(PopUp_MailDelete));
         Prefab("Common/RewardSlotBig", typeof(RewardSlotBig));
         Prefab("Common/RewardSlotSmall", typeof(RewardSlotSmall));
@@ -29,8 +33,12 @@ public static partial class Player
         // subscriptions in their content; its coin tabs are tab buttons.
         CashShopPopup shop = Prefab("Common/Pop_CashShop", typeof(CashShopPopup)).GetComponent<CashShopPopup>();
         Child(shop.gameObject, "Scroll View/Viewport/Content");
-        foreach (string tab in new[] { "Bt_Coins", "Bt_Coins_Begin" })
-            Set(Get<GameObject>(shop, tab).AddComponent<UiTabButton>(), "Center", Child(Get<GameObject>(shop, tab), "Center", typeof(UiTabButtonCenter)).GetComponent<UiTabButtonCenter>());
+        foreach (string field in new[] { "Bt_Coins", "Bt_Coins_Begin" })
+        {
+            GameObject tab = Get<GameObject>(shop, field);
+            Set(tab.AddComponent<UiTabButton>(), "Center", Child(tab, "Center", typeof(UiTabButtonCenter)).GetComponent<UiTabButtonCenter>());
+        }
+        // A category button with its caption, for the shop's category list.
         Child(Prefab("Shop/CategoryItem", typeof(Button)), "Text", typeof(Text));
         Prefab("Shop/ItemPanel", typeof(CashItemPanel));
         SubscriptionRow("SubItemPanel_normal", "totalDurationText", "extendBonusText");
@@ -78,8 +86,8 @@ public static partial class Player
     }
 
     /// <summary>
-    /// The Lobby's bottom panel holds the friend list (its ranking panels in the friends group)
-    /// and, in its gifts, the mail form with its recipient, message and coins fields.
+    /// The Lobby's bottom panel holds the friend list (a page of seven ranking panels in its
+    /// friends group) and, in its gifts, the mail form with its recipient, message and coins fields.
     /// </summary>
     static partial void ShopLobbyContent(GameObject[] roots)
     {
