@@ -217,7 +217,7 @@ namespace StandIn.GameServer
             m.id = to.mails.Count == 0 ? 1 : to.mails.Max(x => x.id) + 1;
             m.type = type; m.title = title; m.message = message; m.sender = sender; m.senderUid = senderUid;
             m.attachment = attachment ?? Arr();
-            m.createTime = NowMs;
+            m.createTime = to.mails.Count == 0 ? NowMs : Math.Max(NowMs, to.mails.Max(x => x.createTime) + 1);   // each later mail is newer
             to.mails.Add(m);
         }
 

@@ -117,6 +117,7 @@ public class ShopTests : GameTest
         Assert.Equal("UPGRADE for $2.99", Get<Text>(info, "upgradePriceText").text);
         info.OnUpgrade();
         StepUntil(() => User.orders.Count == 1);
+        Steps(5);
         info.ClosePopup();
 
         vault.Unlock();

@@ -89,6 +89,7 @@ public class SocialTests : GameTest
         form.SendButtonClicked();
         var receiver = Server.UserByUserId("npc4");
         StepUntil(() => receiver.mails.Count == 1);
+        Steps(1);
 
         Assert.Equal("hello", receiver.mails[0].message);
         Assert.Equal(coins - 500, User.coins);
