@@ -30,7 +30,7 @@ public class ShopTests : GameTest
         int errors = Errors().Length;
 
         Top.OnCreditChargeButton();
-        CashShopPopup shop = Shown<CashShopPopup>();
+        CashShopPopup shop = LobbyPopups.Front<CashShopPopup>();
         Transform rows = shop.transform.Find("Scroll View/Viewport/Content");
         StepUntil(() => rows.childCount == 6);
 
@@ -51,7 +51,7 @@ public class ShopTests : GameTest
         long credit = AccountManager.Instance.credit;
         // As a machine opens it when a spin leaves less than the bet: credit, bet, minimum bet, baby-spin level, lower-bet action.
         PopupManager.Instance.PopupShow("Pop_CashShopContinue", false, new List<object> { 100L, 500L, 50L, 0, new System.Action(() => { }) });
-        PopUp_CashShopContinue offer = Shown<PopUp_CashShopContinue>();
+        PopUp_CashShopContinue offer = LobbyPopups.Front<PopUp_CashShopContinue>();
         StepUntil(() => Get<RectTransform>(offer, "contentPanel").childCount == 1);
         Assert.Equal("LOWER THE BET", Get<GameObject>(offer, "lowerBetButton").GetComponentInChildren<Text>().text);
         CashItemPanel row = Get<RectTransform>(offer, "contentPanel").GetChild(0).GetComponent<CashItemPanel>();
@@ -97,8 +97,7 @@ public class ShopTests : GameTest
         int errors = Errors().Length;
         User.vaultCoins = 5000;
         Top.OnVaultShowButton();
-        StepUntil(() => Shown<PopUp_Vault>() != null);
-        PopUp_Vault vault = Shown<PopUp_Vault>();
+        PopUp_Vault vault = LobbyPopups.Front<PopUp_Vault>();
         long credit = AccountManager.Instance.credit;
 
         vault.Unlock();

@@ -5,6 +5,21 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+/// <summary>The popup a lobby button opens, in front once the player has closed the lobby's own (its offers).</summary>
+static class LobbyPopups
+{
+    public static T Front<T>() where T : Component
+    {
+        Assert.True(UnityEngine.StandIn.Engine.StepUntil(() =>
+        {
+            GameObject current = PopupManager.Instance.CurShowPopUp;
+            if (current != null && current.GetComponent<T>() == null) current.GetComponent<PopUpCommon>().ClosePopup();
+            return current != null && current.GetComponent<T>() != null;
+        }, 1f / 30f, 300), "no " + typeof(T).Name + " in front");
+        return PopupManager.Instance.CurShowPopUp.GetComponent<T>();
+    }
+}
+
 public class SocialTests : GameTest
 {
     static LobbyBottomPanel Bottom => Object.FindObjectOfType<LobbyBottomPanel>();
@@ -20,7 +35,7 @@ public class SocialTests : GameTest
     {
         GuestLoginToLobby();
         Bottom.OnGiftClick();
-        PopUp_SendGift inbox = PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_SendGift>();
+        PopUp_SendGift inbox = LobbyPopups.Front<PopUp_SendGift>();
         StepUntil(() => Rows(inbox).Length == rows);
         return inbox;
     }
@@ -162,7 +177,7 @@ public class SocialTests : GameTest
         GuestLoginToLobby();
         int errors = Errors().Length;
         PopupManager.Instance.PopupShow("Pop_Besocial");
-        PopUp_Besocial besocial = PopupManager.Instance.CurShowPopUp.GetComponent<PopUp_Besocial>();
+        PopUp_Besocial besocial = LobbyPopups.Front<PopUp_Besocial>();
 
         besocial.ShareGame();
         besocial.Facebook();
