@@ -134,7 +134,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void ASubscriptionDayDeliveredOpensTheDailyVipPopup()
+    public void ASubscriptionDayDeliveredOpensTheDailyVipPopupAndTheShopShowsItOngoing()
     {
         GuestLoginToLobby();
         int errors = Errors().Length;
@@ -151,6 +151,13 @@ public class ShopTests : GameTest
         Transform rewards = Get<Transform>(vip, "rewardRoot");
         Assert.Equal(1, rewards.childCount);
         Assert.Equal("10,000 + ", rewards.GetChild(0).GetComponent<RewardSlotBig>().rewardText.text);
+
+        // The shop then shows the subscription as ongoing, with its days left.
+        Top.OnCreditChargeButton();
+        Transform subscriptions = Get<RectTransform>(LobbyPopups.Front<CashShopPopup>(), "subscriptionContent");
+        StepUntil(() => subscriptions.childCount == 1);
+        Assert.StartsWith("SubItemPanel_ongoing", subscriptions.GetChild(0).name);
+        Assert.Equal("<size=40>10</size> <size=32>days left</size>", Get<Text>(subscriptions.GetChild(0).GetComponent<SubscriptionItemPanel>(), "totalDurationText").text);
         Assert.Equal(errors, Errors().Length);
     }
 }
