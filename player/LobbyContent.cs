@@ -60,7 +60,6 @@ public static partial class Player
         foreach (string badge in new[] { "OpenToAll", "NewSlot", "HotSlot", "CommingSoon" })
             Prefab("Lobby/" + badge, typeof(RectTransform));
         DailyBonusPopup();
-        FreeBonusShop();
         Prefab("Common/Pop_CashShopSpecial", typeof(PopUp_CashShopSpecial));
         Prefab("Common/Pop_BeginnerPack", typeof(PopUp_BeginnerPack));
         PopUp_CashShopTimeLimit timeLimit = Prefab("Common/Pop_CashShopTimeLimit", typeof(PopUp_CashShopTimeLimit)).GetComponent<PopUp_CashShopTimeLimit>();
@@ -93,29 +92,5 @@ public static partial class Player
         Set(wheel, "animationCurve", new AnimationCurve());
         for (int i = 0; i < 8; i++)
             Child(Child(wheel.gameObject, "item" + i, typeof(RouletteItem)), "value", typeof(Text));
-    }
-
-    /// <summary>
-    /// The cash shop as far as its free bonus (J12) reaches it: a panel per coin package on its grid,
-    /// its two coin tabs under one tab group, and the row a subscription product takes while unbought.
-    /// </summary>
-    static void FreeBonusShop()
-    {
-        CashShopPopup shop = Prefab("Common/Pop_CashShop", typeof(CashShopPopup)).GetComponent<CashShopPopup>();
-        Set(shop, "Items", Enumerable.Range(0, 6).Select(i => Child(shop.gameObject, "Item" + i, typeof(CashItemPanel)).GetComponent<CashItemPanel>()).ToList());
-        shop.GetComponentsInChildren<CashItemPanel>(true).ToList().ForEach(Fill);
-        UiTabButtonCenter tabs = Child(shop.gameObject, "Tabs", typeof(UiTabButtonCenter)).GetComponent<UiTabButtonCenter>();
-        foreach (string field in new[] { "Bt_Coins", "Bt_Coins_Begin" })
-        {
-            GameObject tab = Get<GameObject>(shop, field);
-            tab.transform.SetParent(tabs.transform, false);
-            Set(tab.AddComponent<UiTabButton>(), "Center", tabs);
-        }
-        Set(tabs, "StartTab", Get<GameObject>(shop, "Bt_Coins").GetComponent<UiTabButton>());
-        SubscriptionItemPanel row = Prefab("Shop/SubItemPanel_normal", typeof(SubscriptionItemPanel)).GetComponent<SubscriptionItemPanel>();
-        row.gameObject.AddComponent<LayoutElement>();
-        Set(row, "totalDurationText", null);
-        Set(row, "extendBonusText", null);
-        Set(row, "totalDurationSprite", Enumerable.Range(0, 3).Select(i => new Sprite()).ToList());
     }
 }
