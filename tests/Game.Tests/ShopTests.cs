@@ -43,6 +43,34 @@ public class ShopTests : GameTest
         Assert.Equal(errors, Errors().Length);
     }
 
+    static bool Lit(GameObject led, string segment) => led.transform.Find(segment).gameObject.activeSelf;
+
+    [Fact]
+    public void SpecialOffersQueueAndATimeLimitBuyEndsUnpaid()
+    {
+        GuestLoginToLobby();
+        CashShopManager.Instance.CheckSpecialOffers();   // as the Lobby does on entry
+        StepUntil(() => PopupManager.Instance.IsExist("Pop_BeginnerPack"));
+        Assert.True(PopupManager.Instance.IsExist("Pop_CashShopSpecial"));
+        PopUp_CashShopTimeLimit shown = Shown<PopUp_CashShopTimeLimit>();
+        GameObject tens = Get<GameObject>(shown, "timeLeftLedDigit10"), ones = Get<GameObject>(shown, "timeLeftLedDigit1");
+        Assert.True(Lit(tens, "CenterImage") && !Lit(tens, "LeftTopImage"));   // 3
+        Assert.True(!Lit(ones, "CenterImage") && Lit(ones, "LeftTopImage"));   // 0
+        Steps(36);
+        Assert.True(Lit(tens, "LeftBottomImage") && !Lit(tens, "LeftTopImage")); // 2
+        Assert.True(Lit(ones, "CenterImage") && !Lit(ones, "LeftBottomImage")); // 9
+        Assert.Equal("BUY NOW <color=#ffff00>FOR <size=32>$2.99</size></color>", Get<Text>(shown, "buyPriceButtonText").text);
+        long credit = AccountManager.Instance.credit;
+
+        shown.Buy();
+        StepUntil(() => Server.RequestLog.Contains("/shop/purchaseOrder"));
+        Steps(10);
+
+        Assert.Single(User.orders.Values, o => o.productId == 401 && !o.paid);
+        Assert.DoesNotContain("/shop/purchasePayment", Server.RequestLog);
+        Assert.Equal(credit, AccountManager.Instance.credit);
+    }
+
     [Fact]
     public void AContinueOfferBoughtAndPaidIsTransferredAndShowsTheResult()
     {
