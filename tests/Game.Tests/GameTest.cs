@@ -85,56 +85,11 @@ public abstract class GameTest : IDisposable
     protected static void Fill(Component c) => Player.Fill(c);
 
     /// <summary>
-    /// Guest login, then enters the machine as the lobby does; the scene gets the content GameScene
-    /// looks up by name (reel tiles, reel container, shade and win prefabs, symbol prefab, pay line,
-    /// control panel). The lobby's own faults are cleared from the log.
+    /// Guest login, then enters the machine as the lobby does, on the scene content of the build list.
+    /// The lobby's own faults are cleared from the log.
     /// </summary>
-    protected GameScene EnterMachine(string machine, Action<GameScene> content = null)
+    protected GameScene EnterMachine(string machine)
     {
-        Prefab("GlobalShade", typeof(SpriteRenderer));
-        Child(Prefab("NormalWin", typeof(Animator)), "coinText", typeof(TextMesh));
-        GameObject general = Prefab("GeneralSymbol", typeof(GeneralSymbol));
-        Child(general, "Symbol", typeof(SpriteRenderer));
-        var effect = Child(general, "Effect", typeof(SymbolEffectController)).GetComponent<SymbolEffectController>();
-        effect.stopLayers = effect.idleLayers = effect.hitLayers = effect.activeLayers = new GameObject[0];
-        GameObject symbol = Prefab("Symbol", typeof(NewSymbol));
-        symbol.GetComponent<NewSymbol>().symbolPrefabs = Enumerable.Repeat(general, 47).ToArray();
-        GameObject payLine = Prefab("HighlightLine", typeof(HighlightLineTag));
-        payLine.AddComponent<LineRenderer>();
-        Prefab("Common/Pop_LevelUp", typeof(LevelUpPopup));
-        Prefab("Common/Pop_UnlockSlot", typeof(PopUp_UnlockSlot));
-
-        // Scene objects GameScene finds by name as it wakes.
-        GameObject back = new GameObject("SlotBack");
-        for (int i = 0; i < 15; i++) Child(back, "Tile" + i.ToString("D2"));
-        foreach (GameObject go in new[] { back, new GameObject("ReelObjects"), new GameObject("EffectPanel") })
-            UnityEngine.Object.DontDestroyOnLoad(go);
-
-        WhenSceneLoads(name =>
-        {
-            if (name != machine) return;
-            GameScene scene = GameScene.CurrentGameScene;
-            scene.symbolPrefab = symbol;
-            scene.highlightLinePrefab = payLine;
-            scene.colorTable.highlightLineColors = Enumerable.Repeat(Color.yellow, 25).ToArray();
-
-            GameObject holder = new GameObject("SlotUI");
-            holder.SetActive(false);
-            GameObject panel = Child(holder, "SlotControlPanel");
-            Child(panel, "TotalBetCoinsPanel/TotalBetCoinsText", typeof(Text));
-            Child(panel, "WinCoinsPanel/WinCoinsText", typeof(Text));
-            Child(panel, "AutoSpinButton", typeof(Button));
-            Child(panel, "AutoSpinButton/AutoSpinIcon");
-            Child(panel, "AutoSpinButton/SpinCountText", typeof(Text));
-            Child(panel, "AutoSpineButton2", typeof(Button));
-            Child(panel, "SpinCountPanel");
-            Child(panel, "SpinButton", typeof(Button));
-            Child(panel, "StopAutoButton", typeof(Button));
-            Child(panel, "PayTableButton", typeof(Button));
-            Fill(panel.AddComponent<SlotControlPanel>());
-            holder.SetActive(true);
-            content?.Invoke(scene);
-        });
         GuestLoginToLobby();
         lock (Log) Log.Clear();
         SceneLoader.Instance.SelectSlotMachineWithID(machine);
@@ -146,18 +101,6 @@ public abstract class GameTest : IDisposable
     protected static NoticePopup Dialog => PopupManager.Instance.CurShowPopUp.GetComponent<NoticePopup>();
     protected static string DialogText(string field) => Get<Text>(Dialog, field).text;
     protected static void Press(string button) => Get<GameObject>(Dialog, button).GetComponent<Button>().onClick.Invoke();
-
-    /// <summary>The free games' prefabs: the spin count text, the cover and the result popup.</summary>
-    protected static PopUp_Result FreeGamePrefabs()
-    {
-        Child(Prefab("FreeSpinText", typeof(Transform)), "Count", typeof(TextMesh));
-        Prefab("Freegame_cover", typeof(Animator));
-        PopUp_Result result = Prefab("Common/Pop_Result", typeof(PopUp_Result)).GetComponent<PopUp_Result>();
-        Fill(result);
-        Child(result.gameObject, "CoinText", typeof(Text));
-        Set(result, "freeGameParts", new PopUp_Result_Display { coinDuration = 1f, closeDelay = 2f });
-        return result;
-    }
 
     protected static void Set(object target, string field, object value) => Player.Set(target, field, value);
     protected static T Get<T>(object target, string field) => Player.Get<T>(target, field);

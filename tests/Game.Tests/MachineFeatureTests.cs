@@ -18,7 +18,7 @@ public class MachineFeatureTests : MachineTest
     [Fact]
     public void ClassicGameSceneWeighsBonusSymbolsAndFeversTheReelsAfterFour()
     {
-        GameScene scene = Enter("ClassicGameScene");
+        GameScene scene = EnterMachine("ClassicGameScene");
         // bonus3 (3) on reel 0, bonus1 (1) on reel 1: four by reel 1, so reels 2 to 4 run in fever.
         Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 4, 11, 12 }, new[] { 13, 2, 14 }, new[] { 15, 11, 12 }, new[] { 13, 14, 15 }, new[] { 11, 12, 13 }) + "}}");
         SpinOnce(scene);
@@ -30,7 +30,7 @@ public class MachineFeatureTests : MachineTest
     [Fact]
     public void DazzlingCoinFeversTheReelsAfterDoubleWildsOnOnePayLine()
     {
-        GameScene scene = Enter("DazzlingCoin");
+        GameScene scene = EnterMachine("DazzlingCoin");
         // wild_double (17) on line 0 (the middle row) of reels 0 and 1; none on reel 2 ends the line.
         Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 11, 17, 12 }, new[] { 13, 17, 14 }, new[] { 15, 11, 12 }, new[] { 13, 14, 15 }, new[] { 11, 12, 13 }) + "}}");
         SpinOnce(scene);
@@ -42,11 +42,8 @@ public class MachineFeatureTests : MachineTest
     [Fact]
     public void ChicagoGangstersRaisesItsMultiplierInFreeGames()
     {
-        GameScene scene = Enter("ChicagoGangsters");
-        Child(Prefab("FreeSpinText", typeof(Transform)), "Count", typeof(TextMesh));
-        Prefab("Freegame_cover", typeof(Animator));
+        GameScene scene = EnterMachine("ChicagoGangsters");
         TextMesh multi = Get<TextMesh>(scene, "MultiText");
-        multi.gameObject.AddComponent<Animator>();
         Assert.False(multi.gameObject.activeSelf);
 
         Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 1, 11, 12 }, new[] { 1, 13, 14 }, new[] { 1, 15, 11 }, new[] { 12, 7, 13 }, new[] { 14, 8, 15 }) + "},\"gameData\":{\"reward\":{\"freeGame\":{\"value\":2}}}}");
@@ -63,10 +60,7 @@ public class MachineFeatureTests : MachineTest
     [Fact]
     public void MagicShowClonesWildsOverTheTransformedCellsUntilAPlainSpin()
     {
-        // The symbol art carries its sprite on the symbol itself.
-        WhenSceneLoads(name => { if (name == "MagicShowScene") Resources.Load<GameObject>("GeneralSymbol").AddComponent<SpriteRenderer>(); });
-        var scene = (MagicShowScene)Enter("MagicShowScene");
-        Fill(scene.symbolTransformEffect.AddComponent<SymbolTransformAnimator>());
+        var scene = (MagicShowScene)EnterMachine("MagicShowScene");
         // Two magicians (29) trigger the server's transform of two cells to wild.
         Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 29, 11, 12 }, new[] { 13, 29, 14 }, new[] { 15, 11, 12 }, new[] { 13, 14, 15 }, new[] { 11, 12, 13 }) +
             ",\"transformSymbol\":{\"transform\":[{\"type\":\"wild\",\"turn\":\"now\",\"transform\":[{\"trigger\":{\"29\":2}," +
@@ -92,9 +86,8 @@ public class MachineFeatureTests : MachineTest
     [Fact]
     public void DancingPartyCoversTheTransformedReelsWithDancers()
     {
-        GameScene scene = Enter("DancingParty");
-        DancingParty_DanceEffect[] dancers = Enumerable.Range(0, 5).Select(i => Engine.CreateSceneRoot<DancingParty_DanceEffect>()).ToArray();
-        Set(scene, "Special_Symbols", dancers);
+        GameScene scene = EnterMachine("DancingParty");
+        DancingParty_DanceEffect[] dancers = Get<DancingParty_DanceEffect[]>(scene, "Special_Symbols");
         bool[] Dancing() => dancers.Select(d => Get<GameObject>(d, "Body_Effect").activeSelf).ToArray();
         foreach (var d in dancers) Get<GameObject>(d, "Body_Effect").SetActive(false);
 
@@ -111,9 +104,8 @@ public class MachineFeatureTests : MachineTest
     [Fact]
     public void LuckyWheelLightsALampPerRewardIdAndHandsTheBonusToTheWheel()
     {
-        GameScene scene = Enter("LuckyWheelWannaBell");
-        var switches = Enumerable.Range(0, 3).Select(i => Engine.CreateSceneRoot<SwitchObjectPosition>()).ToList();
-        Set(scene, "SwitchObjects", switches);
+        GameScene scene = EnterMachine("LuckyWheelWannaBell");
+        var switches = Get<System.Collections.Generic.List<SwitchObjectPosition>>(scene, "SwitchObjects");
         LuckyWheelBonusControl wheel = Get<LuckyWheelBonusControl>(scene, "BonusControl");
         var lamps = Get<System.Collections.Generic.List<HitInfoShowObj>>(scene, "HitLists");
         bool Lit(HitInfoShowObj lamp) { Tween t = Get<Tween>(Get<FadeInOutObject>(lamp, "GlowFade"), "FadeTween"); return t != null && t.IsPlaying(); }
@@ -144,8 +136,7 @@ public class MachineFeatureTests : MachineTest
     [Fact]
     public void BellClassicLaysTheJackpotBellsOverTheReelsColumnByColumn()
     {
-        GameScene scene = Enter("BellClassic");
-        Prefab("JackpotText", typeof(Transform));
+        GameScene scene = EnterMachine("BellClassic");
         Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 5, 11, 12 }, new[] { 13, 5, 14 }, new[] { 15, 11, 5 }, new[] { 5, 14, 15 }, new[] { 11, 12, 13 }) + "}}");
         SpinOnce(scene);
         ClassicLine[] reels = Reels(scene);

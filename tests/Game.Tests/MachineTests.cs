@@ -10,18 +10,18 @@ public class MachineTests : MachineTest
     [MemberData(nameof(AllMachines))]
     public void EachMachineLoadsAndSpins(string type)
     {
-        GameScene scene = Enter(type);
+        GameScene scene = EnterMachine(type);
         Server.QueueSpinReply(NoWin());
         SpinOnce(scene);
 
-        Assert.Empty(Errors());
+        Assert.True(Errors().Length == 0, string.Join("\n", Errors()));
         Assert.Equal(Server.UserByToken(AccountManager.Instance.token).coins, AccountManager.Instance.credit);
     }
 
     [Fact]
     public void NeverlandTransformsTheServersCellsAtTheEndOfTheSpin()
     {
-        GameScene scene = Enter("Neverland");
+        GameScene scene = EnterMachine("Neverland");
         Server.QueueSpinReply(NoWin(",\"transformSymbol\":{\"transform\":[{\"type\":\"wild\",\"turn\":\"now\"," +
             "\"transform\":[{\"transformSymbol\":[{\"x\":2,\"y\":1,\"symbol\":0},{\"x\":4,\"y\":0,\"symbol\":0}]}]}]}"));
         SpinOnce(scene);
@@ -36,7 +36,7 @@ public class MachineTests : MachineTest
     [Fact]
     public void TripleGoldKeepsTransformedCellsOnlyForTheSpinThatTransformed()
     {
-        GameScene scene = Enter("TripleGoldScene");
+        GameScene scene = EnterMachine("TripleGoldScene");
         Server.QueueSpinReply(NoWin(",\"transformSymbol\":{\"transform\":[{\"type\":\"wild\",\"turn\":\"now\"," +
             "\"transform\":[{\"transformSymbol\":[{\"x\":1,\"y\":2,\"symbol\":0}]}]}]}"));
         SpinOnce(scene);

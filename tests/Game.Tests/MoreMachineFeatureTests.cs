@@ -9,8 +9,7 @@ public class MoreMachineFeatureTests : MachineTest
     [Fact]
     public void ManOfJungleKeepsItsWildsThroughFreeGamesAndDropsThemAfter()
     {
-        GameScene scene = Enter("ManOfJungle");
-        FreeGamePrefabs();
+        GameScene scene = EnterMachine("ManOfJungle");
         Server.QueueSpinReply(FreeGames(3));
         Server.QueueSpinReply(NoWin(Transforms(0, (1, 0))));
         Server.QueueSpinReply(NoWin(Transforms(0, (1, 0), (3, 2))));
@@ -32,8 +31,7 @@ public class MoreMachineFeatureTests : MachineTest
     [Fact]
     public void MonsterPicnicCopiesCrossSymbolsAndFillsThePumpkinMeterInFreeGames()
     {
-        GameScene scene = Enter("MonsterPicnic");
-        FreeGamePrefabs();
+        GameScene scene = EnterMachine("MonsterPicnic");
         Server.QueueSpinReply(FreeGames(1));
         Server.QueueSpinReply(NoWin(Transforms(31, (0, 1), (4, 2))));
         scene.OnSpinButton();
@@ -56,7 +54,7 @@ public class MoreMachineFeatureTests : MachineTest
     [Fact]
     public void NeonSevenCountsJackpotSymbolsOnlyInARunFromTheFirstReel()
     {
-        GameScene scene = Enter("NeonSeven");
+        GameScene scene = EnterMachine("NeonSeven");
         Server.QueueSpinReply("{\"detail\":{\"window\":[[11,5,13],[5,15,6],[15,11,12],[14,13,5],[13,14,15]]}}");
         SpinOnce(scene);
 
@@ -70,7 +68,7 @@ public class MoreMachineFeatureTests : MachineTest
     [Fact]
     public void RoseGardenBlossomsIntoBurningTime()
     {
-        GameScene scene = Enter("RoseGarden");
+        GameScene scene = EnterMachine("RoseGarden");
         Server.QueueSpinReply("{\"gameData\":{\"burningTime\":{\"isBurningTime\":true,\"count\":5,\"gauge\":100}}," + NoWin().Substring(1));
         scene.OnSpinButton();
         StepUntil(() => Get<bool>(scene, "isBurningTime"));
@@ -84,8 +82,7 @@ public class MoreMachineFeatureTests : MachineTest
     [Fact]
     public void Slot21thHandsItsBonusToSymbolMatchWithTheServersBonusInfo()
     {
-        GameScene scene = Enter("Slot21th");
-        Prefab("Freegame_cover", typeof(Animator));
+        GameScene scene = EnterMachine("Slot21th");
         Server.QueueSpinReply("{\"gameData\":{\"reward\":{\"bonusGame\":{\"value\":1,\"stage\":1}}}}");
         scene.OnSpinButton();
         BG_SymbolMatch bonus = Get<BG_SymbolMatch>(scene, "bonusController");
@@ -103,12 +100,7 @@ public class MoreMachineFeatureTests : MachineTest
     [Fact]
     public void TreasureHunterShowsWildMultipliersAndLaysOutTheJackpotGame()
     {
-        // The scene's jackpot effect, found by name.
-        GameObject effect = new GameObject("JackpotEffect");
-        Fill(effect.AddComponent<JackpotEffect>());
-        Object.DontDestroyOnLoad(effect);
-        Prefab("JackpotText", typeof(Transform));
-        GameScene scene = Enter("TreasureHunterScene");
+        GameScene scene = EnterMachine("TreasureHunterScene");
         Server.QueueSpinReply("{\"gameData\":{\"reward\":{\"jackpotGame\":{\"value\":1}}}," + NoWin(Transforms(19, (2, 1))).Substring(1));
         scene.OnSpinButton();
         ClassicLine[] reels = Get<ClassicLine[]>(scene, "reelLines");
@@ -126,11 +118,8 @@ public class MoreMachineFeatureTests : MachineTest
     [Fact]
     public void WildWestMovesItsWildColumnToAFullyWildReelInFreeGames()
     {
-        GameScene scene = Enter("WildWest");
-        FreeGamePrefabs();
-        GameObject[] backs = { new GameObject("Normal"), new GameObject("Free") };
-        Set(scene, "backGround", backs);
-        Set(scene, "Skins", new[] { new GameObject("Normal"), new GameObject("Free") });
+        GameScene scene = EnterMachine("WildWest");
+        GameObject[] backs = Get<GameObject[]>(scene, "backGround");
         Server.QueueSpinReply(FreeGames(2));
         Server.QueueSpinReply("{\"detail\":{\"window\":[[11,12,13],[14,15,6],[15,11,12],[0,0,0],[13,14,15]]}}");
         scene.OnSpinButton();

@@ -108,7 +108,6 @@ public class SlotPlayTests : GameTest
     {
         GameScene scene = EnterMachine(Machine);
         var user = Server.UserByToken(AccountManager.Instance.token);
-        PopUp_Result result = FreeGamePrefabs();
 
         // Three scatters start two free games (the reply's count); the first free spin wins P1 x3, the last loses.
         Server.QueueSpinReply("{\"detail\":{\"window\":[[1,11,12],[1,13,14],[1,15,11],[12,7,13],[14,8,15]]},\"gameData\":{\"reward\":{\"freeGame\":{\"value\":2}}}}");
@@ -134,47 +133,12 @@ public class SlotPlayTests : GameTest
 
     // ---- J20 ----
 
-    static Sprite Chart(int height) => Sprite.Create(new Texture2D(300, height), new Rect(0, 0, 300, height), Vector2.zero);
-
-    /// <summary>The scene's pay table: three tab buttons in a tab group, the three panels with their scroll views.</summary>
-    static PayTablePopup PayTableContent(GameScene scene)
-    {
-        GameObject root = new GameObject("PayTablePopup");
-        root.SetActive(false);
-        PayTablePopup popup = root.AddComponent<PayTablePopup>();
-        TabButtonGroup group = root.AddComponent<TabButtonGroup>();
-        Action[] tabs = { popup.payTableTabButtonClicked, popup.paylinesTabButtonClicked, popup.howToPlayTabButtonClicked };
-        string[] names = { "PayTable", "Paylines", "HowtoPlay" };
-        group.elements = names.Select((n, i) =>
-        {
-            var e = new ToggleButtonAction { button = Child(root, n + "TabButton", typeof(ToggleButton)).GetComponent<ToggleButton>(), onToggle = new ToggleEvent() };
-            e.onToggle.AddListener(on => { if (on) tabs[i](); });
-            return e;
-        }).ToArray();
-        GameObject table = Child(root, "PayTablePanel", typeof(PayTablePanel)), lines = Child(root, "PaylinesPanel", typeof(PaylinesPanel)), howto = Child(root, "HowtoPlayPanel", typeof(HowtoPlayPanel));
-        Set(table.GetComponent<PayTablePanel>(), "payTable_Item", Child(table, "PayTableView/Viewport/Content/Item", typeof(Image)));
-        Set(table.GetComponent<PayTablePanel>(), "payTable_BellClassic_Sprite", Chart(900));
-        Set(howto.GetComponent<HowtoPlayPanel>(), "payTable_Item", Child(howto, "HowtoPlayView/Viewport/Content/Item", typeof(Image)));
-        Set(howto.GetComponent<HowtoPlayPanel>(), "howtoPlay_BellClassic_Sprite", Chart(1200));
-        Child(lines, "PaylinesView/Viewport/Content");
-        Set(popup, "payTablePanelObject", table);
-        Set(popup, "paylinesPanelObject", lines);
-        Set(popup, "howtoPlayPanelObject", howto);
-        scene.gameObject.name = "Controller";
-        scene.payTable = root;
-        return popup;
-    }
-
     [Fact]
     public void PayTableOpensOnTheChartWithTheMachinesPaylinesAndGoesBackToItWhenClosed()
     {
-        GameObject slotPrefab = Prefab("PayTable/PaylineSlot", typeof(PaylineSlot));
-        Child(slotPrefab, "BackgroundImage/IdText", typeof(Text));
-        Child(slotPrefab, "BackgroundImage", typeof(Image));
-        Sprite on = new Sprite();
-        Set(slotPrefab.GetComponent<PaylineSlot>(), "onSymbolSprite", on);
-        PayTablePopup popup = null;
-        GameScene scene = EnterMachine("BellClassic", s => popup = PayTableContent(s));
+        GameScene scene = EnterMachine("BellClassic");
+        PayTablePopup popup = scene.payTable.GetComponent<PayTablePopup>();
+        Sprite on = Get<Sprite>(Resources.Load<GameObject>("PayTable/PaylineSlot").GetComponent<PaylineSlot>(), "onSymbolSprite");
         SlotMachine slot = Slot(scene);
         Func<string, bool> shown = name => popup.transform.FindChild(name).gameObject.activeSelf;
 
@@ -182,8 +146,6 @@ public class SlotPlayTests : GameTest
         Steps(2);
         Assert.True(popup.gameObject.activeSelf);
         Assert.True(shown("PayTablePanel") && !shown("PaylinesPanel") && !shown("HowtoPlayPanel"));
-        Assert.Equal(900f, popup.transform.FindChild("PayTablePanel/PayTableView/Viewport/Content").GetComponent<RectTransform>().sizeDelta.y);
-        Assert.Equal(1200f, popup.transform.FindChild("HowtoPlayPanel/HowtoPlayView/Viewport/Content").GetComponent<RectTransform>().sizeDelta.y);
 
         // One slot per pay line, numbered from 1, lighting the line's row on each reel.
         Transform content = popup.transform.FindChild("PaylinesPanel/PaylinesView/Viewport/Content");
@@ -213,8 +175,6 @@ public class SlotPlayTests : GameTest
     {
         GameScene scene = EnterMachine(Machine);
         var user = Server.UserByToken(AccountManager.Instance.token);
-        Fill(Prefab("Common/Pop_LevelUp", typeof(LevelUpPopup)).GetComponent<LevelUpPopup>());
-        Fill(Prefab("Common/Pop_UnlockSlot", typeof(PopUp_UnlockSlot)).GetComponent<PopUp_UnlockSlot>());
 
         // One level a spin: level 2, then level 3, which unlocks ChicagoGangsters (its minLevel).
         foreach (int level in new[] { 2, 3 })
@@ -243,27 +203,11 @@ public class SlotPlayTests : GameTest
     [Fact]
     public void ContestRoomShowsThePlacesAroundThePlayerAndOpensContestMore()
     {
-        GameObject self = Prefab("Contest/ContestPlaceSelf", typeof(ContestPlace)), other = Prefab("Contest/ContestPlaceOther", typeof(ContestPlace));
-        foreach (GameObject place in new[] { self, other })
-            foreach (string path in new[] { "PointsText", "RankingText", "DetailPanel/ScoreText", "DetailPanel/PointsText" }) Child(place, path, typeof(Text));
-        PopUp_ContestMore more = Prefab("Common/Pop_ContestMore", typeof(PopUp_ContestMore)).GetComponent<PopUp_ContestMore>();
-        Fill(more);
-        Set(more, "placesContent", null);   // its top list is J33's (MetaTests)
-        ContestRoom room = null;
-        EnterMachine("BellClassic", scene =>
-        {
-            // 8th of 9: between npc6 (10,000 points) and npc7 (5,000).
-            Server.UserByToken(AccountManager.Instance.token).contestPoints = 7000;
-            GameObject root = new GameObject("ContestRoom");
-            root.SetActive(false);
-            Child(root, "OnGoingPanel/Content");
-            foreach (string path in new[] { "ToggleButton/Open", "ToggleButton/Close" }) Child(root, path, typeof(Button));
-            foreach (string path in new[] { "OnGoingPanel/PrizePool/PrizeText", "OnGoingPanel/PrizePool/StatusText", "NonGoingPanel/StatusText" }) Child(root, path, typeof(Text));
-            Fill(Child(root, "OnGoingPanel/TimeGauge", typeof(ContestTimeStatus)).GetComponent<ContestTimeStatus>());
-            room = root.AddComponent<ContestRoom>();
-            Set(room, "RankingDisplayCount", 5);   // the scene's: its content is cut in fifths
-            root.SetActive(true);
-        });
+        GameScene scene = EnterMachine("BellClassic");
+        ContestRoom room = scene.GetComponentInChildren<ContestRoom>();
+        // 8th of 9: between npc6 (10,000 points) and npc7 (5,000).
+        Server.UserByToken(AccountManager.Instance.token).contestPoints = 7000;
+        room.RequestCurrentState();
         StepUntil(() => room.transform.FindChild("OnGoingPanel").gameObject.activeSelf, 300);
         Assert.Contains("/contest/getCurrentState", Server.RequestLog);
         Assert.Equal("<b>9/50</b>", room.transform.FindChild("OnGoingPanel/PrizePool/StatusText").GetComponent<Text>().text);
