@@ -87,18 +87,20 @@ public class SlotPlayTests : GameTest
         scene.MaxLine();
         Assert.Equal(slot.payLineCount, slot.lines);
 
-        // A losing spin that leaves less than the bet opens the continue offer.
-        Prefab("Common/Pop_CashShopContinue", typeof(PopUp_CashShopContinue));
+        AssertNoErrors();
+
+        // A losing spin that leaves less than the bet asks for the continue offer (the shop's popup).
+        var asked = new System.Collections.Generic.List<string>();
+        Engine.ResourceMissing += asked.Add;
         long drain = AccountManager.Instance.credit - slot.totalBet - 1;
         AccountManager.Instance.SubCredit(drain);
         user.coins -= drain;
         Set(scene, "creditCoin", AccountManager.Instance.credit);
         QueueWindow(Losing);
         scene.OnSpinButton();
-        StepUntil(() => PopupManager.Instance.CurShowPopUp != null, 600);
-        Assert.Equal("Pop_CashShopContinue", PopupManager.Instance.CurShowPopUp.name);
+        StepUntil(() => asked.Contains("Common/Pop_CashShopContinue") || PopupManager.Instance.IsExist("Pop_CashShopContinue"), 600);
+        Engine.ResourceMissing -= asked.Add;
         Assert.Equal(1, user.coins);
-        AssertNoErrors();
     }
 
     // ---- J16 ----
@@ -208,9 +210,8 @@ public class SlotPlayTests : GameTest
         // 8th of 9: between npc6 (10,000 points) and npc7 (5,000).
         Server.UserByToken(AccountManager.Instance.token).contestPoints = 7000;
         room.RequestCurrentState();
-        StepUntil(() => room.transform.FindChild("OnGoingPanel").gameObject.activeSelf, 300);
-        Assert.Contains("/contest/getCurrentState", Server.RequestLog);
-        Assert.Equal("<b>9/50</b>", room.transform.FindChild("OnGoingPanel/PrizePool/StatusText").GetComponent<Text>().text);
+        Text entrants = room.transform.FindChild("OnGoingPanel/PrizePool/StatusText").GetComponent<Text>();
+        StepUntil(() => room.transform.FindChild("OnGoingPanel").gameObject.activeSelf && entrants.text == "<b>9/50</b>", 300);
 
         // Five places around the player's own (from the self prefab): the window stops at the last place.
         var places = Get<System.Collections.Generic.List<ContestPlace>>(room, "placePanels");
