@@ -103,9 +103,8 @@ public static partial class Player
                 Set(game, "SwitchObjects", Parts<LuckyWheelSwitchObject.SwitchObjectPosition>(root, "SwitchObject", 3).ToList());
                 Set(Get<LuckyWheelBonusControl>(game, "BonusControl"), "BonusValues", new System.Collections.Generic.List<long> { 1, 2, 3, 5, 10, 20, 50 });
                 break;
-            case "MagicShowScene":
-                ((MagicShowScene)game).symbolTransformEffect.AddComponent<SymbolTransformAnimator>();
-                Fill(((MagicShowScene)game).symbolTransformEffect.GetComponent<SymbolTransformAnimator>());
+            case "MagicShowScene":   // the effect that turns a cell into a wild
+                Fill(((MagicShowScene)game).symbolTransformEffect.AddComponent<SymbolTransformAnimator>());
                 break;
             case "MonsterPicnic":
                 // The free-game choice's three buttons, 14 small pumpkins and the big one, normal and bonus art.
@@ -119,9 +118,15 @@ public static partial class Player
                 Set(game, "jackpotFontMaterial", new[] { new Material(), new Material() });
                 break;
             case "NeonSeven":
-            case "UnderTheSea":
+                Set(game, "SlotSpinBGSound", Clips(1));
+                break;
             case "Slot21th":
                 Set(game, "SlotSpinBGSound", Clips(1));
+                PickGame(Get<BG_SymbolMatch>(game, "bonusController"), 6);
+                break;
+            case "UnderTheSea":
+                Set(game, "SlotSpinBGSound", Clips(1));
+                PickGame(Get<BG_Mermaid>(game, "bonusController"), 4);
                 break;
             case "RoseGarden":   // normal and bonus backgrounds
                 Set(game, "BackGround", new[] { Child(root, "Normal"), Child(root, "Bonus") });
@@ -134,8 +139,6 @@ public static partial class Player
                 Set(game, "Skins", new[] { Child(root, "NormalSkin"), Child(root, "FreeSkin") });
                 break;
         }
-        if (scene == "UnderTheSea") PickGame(Get<BG_Mermaid>(game, "bonusController"), 4);
-        if (scene == "Slot21th") PickGame(Get<BG_SymbolMatch>(game, "bonusController"), 6);
     }
 
     /// <summary>A chest-pick bonus game: its chests, a sprite, dimmed sprite and sound per reward, and its lamps.</summary>
