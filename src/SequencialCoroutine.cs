@@ -83,7 +83,7 @@ public class SequencialCoroutine : MonoBehaviour
       this.StopAllCoroutines();
 
       // The head group is the one being run; its callbacks still fire on skip, then the runner
-      // restarts on the remaining groups.
+      // restarts on the remaining groups; with none left it is cleared, so the next Append starts one.
       EnumeratorGroup currentGroup = this.sequence[0];
       foreach (Action callback in currentGroup.callback) {
         callback.Invoke();
@@ -91,7 +91,7 @@ public class SequencialCoroutine : MonoBehaviour
 
       this.sequence.Remove(currentGroup);
 
-      this.coroutine = this.StartCoroutine(this.DoAction());
+      this.coroutine = this.sequence.Count > 0 ? this.StartCoroutine(this.DoAction()) : null;
     }
   }
 

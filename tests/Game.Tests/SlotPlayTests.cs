@@ -48,6 +48,12 @@ public class SlotPlayTests : GameTest
         Assert.Equal(before - slot.totalBet + slot.totalWin, user.coins);
         Assert.Equal(user.coins, Get<long>(scene, "creditCoin"));
         Assert.Equal(DisplayTextUtil.InsertComma(slot.totalWin.ToString(), 0), PanelText("WinCoinsPanel/WinCoinsText"));
+
+        // A tap while the win's lines cycle skips them and starts the next spin, which ends too.
+        QueueWindow(Losing);
+        Panel.OnSpinButtonClicked();
+        StepUntil(() => Server.RequestLog.Count(p => p == "/game/spin") == 2 && State(scene) == ReelState.STATE.WAIT, 600);
+        StepUntil(() => user.coins == AccountManager.Instance.credit, 900);
         AssertNoErrors();
     }
 
