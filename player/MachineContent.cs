@@ -67,11 +67,31 @@ public static partial class Player
             GameObject panel = Prefab(place, typeof(ContestPlace));
             foreach (string path in new[] { "PointsText", "RankingText", "DetailPanel/ScoreText", "DetailPanel/PointsText" }) Child(panel, path, typeof(Text));
         }
-        Prefab("Common/Pop_ContestMore", typeof(PopUp_ContestMore));
-        // Contest more's top list: the top three's group and a row for each place after them.
-        GameObject top = Prefab("Contest/ContestTopPlacesPanel", typeof(UserPanel)), row = Prefab("Contest/ContestPlacePanel", typeof(UserPanel));
-        foreach (GameObject place in new[] { "1stPlacePanel", "2ndPlacePanel", "3rdPlacePanel" }.Select(name => Child(top, name, typeof(UserPanel))).Append(row))
-            foreach (string path in new[] { "PlaceText", "ScoreText", "CoinPanel/CoinsText" }) Child(place, path, typeof(Text));
+        Prefab("Common/Pop_ContestMore", typeof(PopUp_ContestMore));   // its top list's places: MetaContent's contest prefabs
+    }
+
+    /// <summary>
+    /// GoldRush's jackpot scene: the matching game with its twelve chests (each shown as the game
+    /// starts), a sprite per prize tier and the places the winning chests fly to.
+    /// </summary>
+    static void MatchingGameContent(GameObject[] roots)
+    {
+        MatchingGame.MatchingGame game = Root<MatchingGame.MatchingGame>(roots);
+        var chests = Enumerable.Range(0, 12).Select(i =>
+        {
+            GameObject chest = Child(game.gameObject, "Chest" + i);
+            Child(chest, "PrizeImage", typeof(SpriteRenderer), typeof(Animator));
+            Child(chest, "ChestButton", typeof(Button));
+            Child(chest, "Selected", typeof(SpriteRenderer)).SetActive(false);
+            Fill(chest.AddComponent<MatchingGame.JackpotChest>());
+            chest.GetComponent<MatchingGame.JackpotChest>().controller = game;
+            chest.SetActive(false);
+            return chest;
+        }).ToList();
+        Set(game, "JackpotController", game.gameObject);   // StartGame shows the root GoldRush hid
+        Set(game, "chestArray", chests);
+        Set(game, "prizeSprites", Enumerable.Range(0, 4).Select(i => new Sprite()).ToArray());
+        Set(game, "WinMovePos", Enumerable.Range(0, 3).Select(i => Child(game.gameObject, "Win" + i).transform).ToArray());
     }
 
     static partial void MachineContent(string scene, GameObject[] roots)

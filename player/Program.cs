@@ -30,7 +30,8 @@ public static partial class Player
     /// Scene name -> its main script, PopupManager where the scene reaches it, SoundHelper, the
     /// effect player that Title leaves for every later scene, and CommonUiCanvas, the shared canvas
     /// that holds the jackpot notices; each scene with the content it holds, and each prefab the game loads.
-    /// AssetBundleBt is the developers' bundle panel, a scene the game's own flow does not open.
+    /// GoldRush's jackpot scene holds the matching game (the chests). AssetBundleBt is the developers'
+    /// bundle panel, a scene the game's own flow does not open.
     /// </summary>
     public static void RegisterBuildList()
     {
@@ -47,7 +48,7 @@ public static partial class Player
         foreach (string machine in Machines)
             Engine.RegisterScene(machine, roots => { PopupContent(roots); MachineContent(machine, roots); },
                 typeof(Game).Assembly.GetType(machine), typeof(PopupManager), typeof(CommonUiCanvas));
-        Engine.RegisterScene("JP_GoldRush", roots => MachineContent("JP_GoldRush", roots), typeof(JP_GoldRush));
+        Engine.RegisterScene("JP_GoldRush", MatchingGameContent, typeof(MatchingGame.MatchingGame));
         Engine.RegisterScene("AssetBundleBt", AssetBundleBtContent, typeof(TELVINIX.AssetBundleBt));
         SessionPrefabs();
         LobbyPrefabs();

@@ -153,15 +153,25 @@ public class BonusGameTests : MachineTest
     }
 
     [Fact]
-    public void GoldRushHandsItsJackpotToTheAdditiveJP_GoldRushSceneAndCreditsItsEnd()
+    public void GoldRushHandsItsJackpotToTheMatchingChestsWhichRevealTheServersPicksAndCreditTheResult()
     {
         GameScene scene = GoldRushJackpot();
         var user = Server.UserByToken(AccountManager.Instance.token);
         var extra = UnityEngine.SceneManagement.SceneManager.GetSceneByName("JP_GoldRush");
         StepUntil(() => extra.isLoaded && Get<SlotMachine>(scene, "slotMachine").jackpotGameOn);
-        Assert.False(extra.GetRootGameObjects().Single().activeSelf);   // JP_GoldRush waits hidden
-        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").jackpotGameOn, 600);   // the shake and shade, then JP_GoldRush ends at once
+        var game = extra.GetRootGameObjects().Single().GetComponent<MatchingGame.MatchingGame>();
+        Assert.False(game.gameObject.activeSelf);   // the matching game waits hidden
+        var chests = Get<System.Collections.Generic.List<GameObject>>(game, "chestArray").Select(c => c.GetComponent<MatchingGame.JackpotChest>()).ToList();
+        StepUntil(() => chests.All(c => c.gameObject.activeSelf), 600);
+        foreach (int i in new[] { 3, 0, 7, 5 }) chests[i].ButtonClicked();
+
+        Sprite[] prizes = Get<Sprite[]>(game, "prizeSprites");
+        Assert.Equal(new[] { prizes[2], prizes[1], prizes[2], prizes[2] }, new[] { 3, 0, 7, 5 }.Select(i => chests[i].transform.Find("PrizeImage").GetComponent<SpriteRenderer>().sprite));
+        StepUntil(() => PopupManager.Instance.GetComponentInChildren<PopUp_ResultRenew>() != null, 300);
+        Assert.Equal(new[] { 0 }, chests.Where(c => c.transform.Find("Selected").gameObject.activeSelf).Select(c => chests.IndexOf(c)));   // the picked minor: not the jackpot
+        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").jackpotGameOn, 600);   // the result closes, the game quits
         Steps(60);   // the win counts up
+        Assert.All(chests, c => Assert.False(c.gameObject.activeSelf));
         Assert.Equal(user.coins, AccountManager.Instance.credit);
         Assert.Equal(1, user.jackpots);
         Assert.Empty(Errors());
