@@ -220,8 +220,11 @@ public static partial class Player
         foreach (string button in new[] { "AutoSpinButton", "AutoSpineButton2", "SpinButton", "StopAutoButton", "PayTableButton" })
             Child(panel, button, typeof(Button));
         Child(panel, "AutoSpinButton/AutoSpinIcon");
-        Child(panel, "SpinCountPanel");
         Fill(panel.AddComponent<SlotControlPanel>());
+        // The auto spin counts, each button wired to start that many spins.
+        foreach (int count in new[] { 10, 50, 100 })
+            Child(panel, "SpinCountPanel/SpinCount" + count + "Button", typeof(Button)).GetComponent<Button>().onClick
+                .AddPersistentListener(panel.GetComponent<SlotControlPanel>(), nameof(SlotControlPanel.OnSpinCountButtonClicked), count);
         PayTable(game);
         ContestRoom(root);
     }

@@ -23,9 +23,10 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => Listeners.Remove(call);
 
-        /// A listener as a scene or prefab holds it (set in Unity's editor; here by the start's content).
-        public void AddPersistentListener(Object target, string methodName) =>
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        /// A listener as a scene or prefab holds it (set in Unity's editor; here by the start's content),
+        /// with the argument the editor may give the method.
+        public void AddPersistentListener(Object target, string methodName, object argument = null) =>
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
 
         /// Runs the persistent calls, then the listeners, from a snapshot taken first, so a call may add or remove listeners.
         public void Invoke()
@@ -36,7 +37,9 @@ namespace UnityEngine.Events
                 if (p.target == null) continue;
                 try
                 {
-                    p.target.GetType().GetMethod(p.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(p.target, null);
+                    Type[] parameters = p.argument == null ? Type.EmptyTypes : new[] { p.argument.GetType() };
+                    p.target.GetType().GetMethod(p.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, parameters, null)
+                        .Invoke(p.target, p.argument == null ? null : new[] { p.argument });
                 }
                 catch (TargetInvocationException e)
                 {
@@ -78,5 +81,6 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string methodName;
+        public object argument;
     }
 }
