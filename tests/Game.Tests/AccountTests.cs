@@ -8,13 +8,6 @@ public class AccountTests : GameTest
 {
     StandIn.GameServer.Server.User User => Server.UserByToken(AccountManager.Instance.token);
 
-    /// <summary>Guest login to the lobby; the lobby's own faults are cleared from the log.</summary>
-    void LoggedIn()
-    {
-        GuestLoginToLobby();
-        lock (Log) Log.Clear();
-    }
-
     static T Shown<T>() where T : Component =>
         Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
 
@@ -34,7 +27,8 @@ public class AccountTests : GameTest
     {
         // The login chain's VIP table fails, so the popup asks for it through PopupManager.
         Server.QueueReply("/vip/table", "{\"code\":1,\"code_msg\":\"busy\",\"data\":null}");
-        LoggedIn();
+        GuestLoginToLobby();
+        lock (Log) Log.Clear();   // the lobby's time bonus and offers read the missing table
         Assert.Empty(TableManager.Instance.VipDic);
         User.spins = 1234;
 
@@ -61,7 +55,7 @@ public class AccountTests : GameTest
     [Fact]
     public void APurchaseThatRaisesTheVipGradeShowsTheUpgrade()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         User.vipPoint = 95;
         Server.AcceptPayments(true);
         var order = new StandIn.GameServer.Server.Order { uuid = "u1", productId = 201, paid = true };   // 5 VIP points: grade 0 -> 1
@@ -82,7 +76,7 @@ public class AccountTests : GameTest
     [Fact]
     public void AchievementsListProgressAndAClaimCreditsItsRewardsOnce()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         User.spins = 10;
         long credit = AccountManager.Instance.credit;
 
@@ -113,7 +107,7 @@ public class AccountTests : GameTest
     [Fact]
     public void ChoosingAnAchievementTypeShowsOnlyItsRowsAndGeneralShowsAll()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         Top.OnVipShowButton();
         PopUp_VIP vip = Shown<PopUp_VIP>();
         StepUntil(() => Rows(vip).Length == 4);
@@ -135,7 +129,7 @@ public class AccountTests : GameTest
     [Fact]
     public void ProfileSavesNicknameAndPortraitAndShowsWhatTheServerSaved()
     {
-        LoggedIn();
+        GuestLoginToLobby();
 
         PopupManager.Instance.PopupShow("Pop_Profile");
         PopUp_Profile profile = Shown<PopUp_Profile>();
@@ -161,7 +155,7 @@ public class AccountTests : GameTest
     [InlineData("ABCDEFGHIJKLMNOPQ", "invalid input")]        // the server refuses it: its message, the popup stays
     public void ANicknameTheRulesRefuseIsNotSaved(string nickname, string message)
     {
-        LoggedIn();
+        GuestLoginToLobby();
         string before = AccountManager.Instance.userInfo.name;
 
         PopupManager.Instance.PopupShow("Pop_Profile");
@@ -182,7 +176,7 @@ public class AccountTests : GameTest
     [Fact]
     public void EmblemListShowsOwnedEmblemsAndOkSelectsOne()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         User.emblems.Add(2);
         Top.OnVipShowButton();   // its refresh brings the emblem list
         StepUntil(() => TableManager.Instance.EmblemDic[2].keep);
@@ -204,7 +198,7 @@ public class AccountTests : GameTest
     [Fact]
     public void SettingsAreSavedOnCloseReadBackAndTurnSoundOff()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         Top.OnMenuSettingsButton();
         PopUp_Setting setting = Shown<PopUp_Setting>();
         // A fresh install: every option on but the auto-spin lock.
@@ -232,7 +226,7 @@ public class AccountTests : GameTest
 
     PopUp_ContactUs FillContact(string email, string description)
     {
-        LoggedIn();
+        GuestLoginToLobby();
         Top.OnMenuContactUsButton();
         PopUp_ContactUs contact = Shown<PopUp_ContactUs>();
         Get<Dropdown>(contact, "categoryDropdown").value = 0;

@@ -30,21 +30,11 @@ public abstract class GameTest : IDisposable
         Engine.LogWritten += OnLog;
     }
 
-    readonly List<Action<string>> sceneHooks = new List<Action<string>>();
-
-    /// <summary>Runs after each scene load (after Awake, before Start), for this test only.</summary>
-    protected void WhenSceneLoads(Action<string> hook)
-    {
-        sceneHooks.Add(hook);
-        Engine.SceneLoaded += hook;
-    }
-
     void OnLog(string line) { lock (Log) Log.Add(line); }
 
     public void Dispose()
     {
         Engine.LogWritten -= OnLog;
-        foreach (Action<string> hook in sceneHooks) Engine.SceneLoaded -= hook;
         Server.Stop();
     }
 
@@ -92,18 +82,12 @@ public abstract class GameTest : IDisposable
             PopupManager.Instance.CurShowPopUp.GetComponent<PopUpCommon>().ClosePopup();
     }
 
-    protected static GameObject Prefab(string path, Type component) => Player.Prefab(path, component);
-    protected static GameObject Child(GameObject parent, string path, params Type[] components) => Player.Child(parent, path, components);
-    protected static void Fill(Component c) => Player.Fill(c);
-
     /// <summary>
     /// Guest login, then enters the machine as the lobby does, on the scene content of the build list.
-    /// The lobby's own faults are cleared from the log.
     /// </summary>
     protected GameScene EnterMachine(string machine)
     {
         GuestLoginToLobby();
-        lock (Log) Log.Clear();
         SceneLoader.Instance.SelectSlotMachineWithID(machine);
         StepUntil(() => ActiveScene == machine);
         Steps(30);

@@ -132,7 +132,6 @@ public class LobbyTests : GameTest
     public void FreeShopBonusIsCheckedCollectedOnceAndCoolsDown()
     {
         EnterLobby();
-        lock (Log) Log.Clear();
         var user = Server.UserByToken(AccountManager.Instance.token);
         Assert.True(Get<GameObject>(lobby, "freeShopBonusNotice").activeSelf);   // checked as the daily bonus closed
 

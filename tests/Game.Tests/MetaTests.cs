@@ -9,13 +9,6 @@ public class MetaTests : GameTest
 {
     StandIn.GameServer.Server.User User => Server.UserByToken(AccountManager.Instance.token);
 
-    /// <summary>Guest login to the lobby; the lobby's own faults are cleared from the log.</summary>
-    void LoggedIn()
-    {
-        GuestLoginToLobby();
-        lock (Log) Log.Clear();
-    }
-
     static T Find<T>() where T : Component => UnityEngine.Object.FindObjectOfType<T>();
 
     static string TextAt(Component root, string path) => root.transform.FindChild(path).GetComponent<Text>().text;
@@ -31,7 +24,7 @@ public class MetaTests : GameTest
     [Fact]
     public void MissionRowsShowTheServersMissionsAndStartGoesToTheMissionsMachine()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         OpenDailyMission();
         DailyMissionSlot[] rows = Find<DailyMissionPanel>().GetComponentsInChildren<DailyMissionSlot>();
 
@@ -60,7 +53,6 @@ public class MetaTests : GameTest
         SceneLoader.Instance.LoadScene("Lobby");   // leaving mid-spin hands the progress on (Game.OnDisable)
         StepUntil(() => ActiveScene == "Lobby");
         Steps(5);
-        lock (Log) Log.Clear();   // the lobby's own faults
         StepUntil(() => PopupManager.Instance.IsExist("Pop_StreakMissionComplete"), 3000);
         ClosePopupsBefore("Pop_StreakMissionComplete");   // the lobby's offers come first
         PopUp_StreakMissionComplete streak = Find<PopUp_StreakMissionComplete>();
@@ -79,7 +71,7 @@ public class MetaTests : GameTest
     [Fact]
     public void LotteryShowsTodaysPoolAndTicketsThenAPastDrawsWinners()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         User.lotteryTickets.Add(4711);
         OpenDailyMission().SelectLotteryTab();
         DailyLotteryPanel panel = Find<DailyLotteryPanel>();
@@ -108,7 +100,7 @@ public class MetaTests : GameTest
     [Fact]
     public void ContestLobbyListsTournamentsAndHistoryAndAnElementEntersItsMachine()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         Find<LobbyBottomPanel>().OnTournamentShow();
         ContestLobby contests = Find<ContestLobby>();
         contests.ToggleTournamentPanel();
@@ -127,7 +119,7 @@ public class MetaTests : GameTest
     [Fact]
     public void LeaderBoardShowsEachTypeAndPeriodAndPages()
     {
-        LoggedIn();
+        GuestLoginToLobby();
         Find<LobbyBottomPanel>().OnLeaderBoardClick();
         LeaderBoardPopup board = Find<LeaderBoardPopup>();
         Text page = Get<Text>(board, "pageText");

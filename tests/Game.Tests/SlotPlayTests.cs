@@ -95,18 +95,16 @@ public class SlotPlayTests : GameTest
 
         AssertNoErrors();
 
-        // A losing spin that leaves less than the bet asks for the continue offer (the shop's popup).
-        var asked = new System.Collections.Generic.List<string>();
-        Engine.ResourceMissing += asked.Add;
+        // A losing spin that leaves less than the bet opens the continue offer.
         long drain = AccountManager.Instance.credit - slot.totalBet - 1;
         AccountManager.Instance.SubCredit(drain);
         user.coins -= drain;
         Set(scene, "creditCoin", AccountManager.Instance.credit);
         QueueWindow(Losing);
         scene.OnSpinButton();
-        StepUntil(() => asked.Contains("Common/Pop_CashShopContinue") || PopupManager.Instance.IsExist("Pop_CashShopContinue"), 600);
-        Engine.ResourceMissing -= asked.Add;
+        StepUntil(() => PopupManager.Instance.IsExist("Pop_CashShopContinue"), 600);
         Assert.Equal(1, user.coins);
+        AssertNoErrors();
     }
 
     // ---- J16 ----
