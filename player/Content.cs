@@ -41,14 +41,20 @@ public static partial class Player
         return t.gameObject;
     }
 
-    /// <summary>Gives each unset serialized object field a blank child, as a scene's placeholder would be.</summary>
+    /// <summary>
+    /// Gives each unset serialized object field a blank child and each unset array or list none, as a
+    /// scene's placeholder would be.
+    /// </summary>
     public static void Fill(Component c)
     {
         for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-                if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
+                if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                    f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                else if (f.FieldType == typeof(GameObject)) f.SetValue(c, Child(c.gameObject, f.Name));
                 else if (typeof(Transform).IsAssignableFrom(f.FieldType)) f.SetValue(c, Child(c.gameObject, f.Name).transform);
                 else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(MonoBehaviour))
                 {

@@ -179,16 +179,11 @@ public static partial class Player
     static T[] Parts<T>(GameObject parent, string name, int count) where T : Component =>
         Enumerable.Range(0, count).Select(i => Part<T>(parent, name + i)).ToArray();
 
-    /// <summary>A part carrying T, its object fields given blank children and its lists and arrays empty.</summary>
+    /// <summary>A part carrying T, filled as a scene's would be.</summary>
     static T Part<T>(GameObject parent, string name) where T : Component
     {
         T part = Child(parent, name, typeof(T)).GetComponent<T>();
         if (part is MonoBehaviour behaviour) Fill(behaviour);
-        for (Type type = typeof(T); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                if (field.GetValue(part) == null && field.FieldType.IsArray) field.SetValue(part, Array.CreateInstance(field.FieldType.GetElementType(), 0));
-                else if (field.GetValue(part) == null && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
-                    field.SetValue(part, Activator.CreateInstance(field.FieldType));
         return part;
     }
 
