@@ -62,7 +62,20 @@ namespace StandIn.GameServer
                 g.type = type;
             }
             g.version = (string)MachineEntry(type)["version"];
-            return Reply(SUCCESS, new JsonData(Encrypt(MachineDefinition(type).ToJson(), s.Token)));
+            JsonData def = Copy(MachineDefinition(type));
+            def["BettingCost"]["section"] = Arr(BetSteps(s.User, def));
+            return Reply(SUCCESS, new JsonData(Encrypt(def.ToJson(), s.Token)));
+        }
+
+        /// <summary>The machine's bet steps whose total bet is within the maxBettingCost of the player's level; the first step at least.</summary>
+        List<long> BetSteps(User u, JsonData def)
+        {
+            int multiplier = (int)def["BasicPlay"]["requiredBetMultiplier"][0];
+            JsonData row = LevelRow(u.level);
+            List<long> steps = new List<long>();
+            foreach (JsonData b in def["BettingCost"]["section"])
+                if (steps.Count == 0 || row == null || AsLong(b) * multiplier <= AsLong(row["maxBettingCost"])) steps.Add(AsLong(b));
+            return steps;
         }
 
         /// <summary>A reel type named after a free game choice when the machine has it, else "freeGame".</summary>
@@ -89,9 +102,7 @@ namespace StandIn.GameServer
                 if (g.bonusPending) return Reply(PLAY_BONUS_GAME);
                 bet = req.Long("bettingCost");
                 lines = req.Int("bettingLine", def["PayLines"].Count);
-                bool valid = false;
-                foreach (JsonData b in def["BettingCost"]["section"]) if (AsLong(b) == bet) valid = true;
-                if (!valid) return Reply(INVALID_INPUT, null, "invalid bettingCost");
+                if (!BetSteps(u, def).Contains(bet)) return Reply(INVALID_INPUT, null, "invalid bettingCost");
                 if (lines < 1 || lines > def["PayLines"].Count) return Reply(INVALID_BETTING_LINE);
                 if (u.coins < bet * multiplier) return Reply(NOT_ENOUGH_COINS);
             }
@@ -419,6 +430,7 @@ namespace StandIn.GameServer
             }
 
             // Level and exp: a test-given level block wins, else exp grows with the bet.
+            int levelBefore = u.level;
             if (HasKey(reply, "level"))
             {
                 JsonData lv = reply["level"];
@@ -429,6 +441,8 @@ namespace StandIn.GameServer
             }
             else if (kind == "base")
                 reply["level"] = GainExp(u, (long)(totalBet * AsDouble(levels["ExpGainRatio"])));
+            if (u.level != levelBefore && HasKey(reply, "gameData"))
+                reply["gameData"]["bettingCost"] = Obj("section", Arr(BetSteps(u, def)));
             if (kind == "base" && !HasKey(reply, "vault"))
                 reply["vault"] = Obj("level", u.vaultLevel, "coins", (int)u.vaultCoins);
 

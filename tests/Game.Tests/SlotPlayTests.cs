@@ -71,20 +71,19 @@ public class SlotPlayTests : GameTest
         Panel.OnSpinCountButtonClicked(3);
         StepUntil(() => Server.RequestLog.Count(p => p == "/game/spin") == 3 && State(scene) == ReelState.STATE.WAIT, 900);
         Assert.Equal(0, Get<int>(scene, "autoSpinCount"));
-        // A level-up on the way credits its reward when its popup closes itself.
         StepUntil(() => PopupManager.Instance.CurShowPopUp == null, 300);
         Assert.Equal(user.coins, AccountManager.Instance.credit);
 
         long[] table = slot.betTable;
         int index = Array.IndexOf(table, slot.bet);
         Panel.OnPlusBetCoinsButtonClicked();
-        Assert.Equal(table[index + 1], slot.bet);
+        Assert.Equal(table[(index + 1) % table.Length], slot.bet);
         Assert.Equal(DisplayTextUtil.InsertComma(slot.totalBet.ToString(), 0), PanelText("TotalBetCoinsPanel/TotalBetCoinsText"));
         Panel.OnMinusBetCoinsButtonClicked();
         Assert.Equal(table[index], slot.bet);
         Panel.OnMaxBetCoinsButtonClicked();
         Assert.Equal(table.Last(b => b * slot.betMultiplier <= AccountManager.Instance.credit), slot.bet);
-        while (slot.bet != table[index]) scene.MinusBet();
+        while (slot.bet != table[0]) scene.MinusBet();
         scene.MinusLine();
         Assert.Equal(slot.payLineCount - 1, slot.lines);
         scene.PlusLine();
@@ -104,6 +103,27 @@ public class SlotPlayTests : GameTest
         scene.OnSpinButton();
         StepUntil(() => PopupManager.Instance.IsExist("Pop_CashShopContinue"), 600);
         Assert.Equal(1, user.coins);
+        AssertNoErrors();
+    }
+
+    [Fact]
+    public void MaxBetIsTheLevelsCapAndALevelUpWidensTheBetTable()
+    {
+        GameScene scene = EnterMachine(Machine);
+        SlotMachine slot = Slot(scene);
+        var user = Server.UserByToken(AccountManager.Instance.token);
+        Panel.OnMaxBetCoinsButtonClicked();
+        Assert.Equal("250", PanelText("TotalBetCoinsPanel/TotalBetCoinsText"));
+
+        // One exp short of level 2: the next spin levels up and its reply renews the bet steps.
+        user.exp = 999;
+        int steps = slot.betTable.Length;
+        QueueWindow(Losing);
+        Panel.OnSpinButtonClicked();
+        StepUntil(() => PopupManager.Instance.IsExist("Pop_LevelUp"), 600);
+        Assert.Equal(2, user.level);
+        Assert.True(slot.betTable.Length > steps);
+        Assert.Equal(20, slot.betTable.Last());   // level 2: 20 x 25 lines is within its 1,000
         AssertNoErrors();
     }
 
