@@ -827,6 +827,8 @@ public class GameScene : Game
                 // 2 * 0.05 = 25 coins per tick.
                 winCoinVelocity = Convert.ToInt64((winCoin - increasingWinCoin) / duration * WinCoinTerm);
             }
+            // A small win would round to 0 coins a tick and never close its gap: at least one coin a tick.
+            winCoinVelocity = System.Math.Max(1, winCoinVelocity);
             winCoinTimer = 0;
 
 			if(hitGrade == WinCoinGrade.WinGrade.None)
@@ -2092,8 +2094,7 @@ public class GameScene : Game
                 // carries into the next frame. Example: velocity 50, term 0.05, timer 0.12 gives
                 // 120 coins (the cast truncates), and the timer drops by 0.12, leaving about 0.
                 long increaseValue = (long)(winCoinVelocity * winCoinTimer / WinCoinTerm);
-                // Dividing by winCoinVelocity assumes it is nonzero; the count-up only runs once
-                // ChangeWinCoin has set a velocity for a gap that is still open.
+                // ChangeWinCoin keeps winCoinVelocity at one coin a tick or more, so the division is safe.
                 winCoinTimer -= increaseValue * WinCoinTerm / winCoinVelocity;
                 SetIncreasingWinCoin(System.Math.Min(winCoin, increasingWinCoin + increaseValue));
 

@@ -172,6 +172,8 @@ namespace StandIn.GameServer
             JsonData rewardLists = Obj();
             long win = 0;
             int freeGames = 0, bonusStage = 0, jackpotGames = 0;
+            // Bonus symbols award a bonus game only in a machine that has one to play.
+            bool hasBonusGame = HasKey(def, "BonusGame") && !string.IsNullOrEmpty((string)def["BonusGame"]);
             foreach (JsonData rule in RulesOf(def, reelType))
             {
                 string ruleType = (string)rule["type"];
@@ -186,6 +188,7 @@ namespace StandIn.GameServer
                     foreach (JsonData reward in entry["reward"])
                     {
                         string rewardType = (string)reward["type"];
+                        if (rewardType == "bonusGame" && !hasBonusGame) continue;
                         if (ruleType == "ContinuousHit")
                         {
                             for (int line = 0; line < lines && line < def["PayLines"].Count; line++)

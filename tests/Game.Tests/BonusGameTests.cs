@@ -84,6 +84,22 @@ public class BonusGameTests : MachineTest
     }
 
     [Fact]
+    public void BonusSymbolsInAMachineWithNoBonusGameAwardNoneAndTheNextSpinIsAnswered()
+    {
+        GameScene scene = EnterMachine("NeonSeven");
+        var user = Server.UserByToken(AccountManager.Instance.token);
+        Server.QueueSpinReply("{\"detail\":{\"window\":[[2,11,12],[13,2,14],[15,11,2],[14,13,12],[13,14,15]]}}");   // three bonus1
+        SpinOnce(scene);
+        Assert.False(Get<SlotMachine>(scene, "slotMachine").bonusGameOn);
+        Assert.Equal(0, user.bonusGames);
+
+        Server.QueueSpinReply(NoWin());
+        SpinOnce(scene);
+        Assert.Equal(2, user.spins);
+        Assert.Empty(Errors());
+    }
+
+    [Fact]
     public void JackpotGamePaysTheServersPrizeAndTheWinNoticeReachesTheNoticeSocket()
     {
         var scene = EnterMachine("UnderTheSea");

@@ -57,6 +57,24 @@ public class SlotPlayTests : GameTest
         AssertNoErrors();
     }
 
+    [Fact]
+    public void ASmallWinCountsUpToItsValueAndItsSpinEndsByItself()
+    {
+        GameScene scene = EnterMachine(Machine);
+        SlotMachine slot = Slot(scene);
+        var user = Server.UserByToken(AccountManager.Instance.token);
+        while (slot.bet != slot.betTable[0]) scene.MinusBet();
+        Assert.Equal("25", PanelText("TotalBetCoinsPanel/TotalBetCoinsText"));
+
+        // Three A (id 11) on pay line 0 win 10 coins, counted up over a plain win's 2 seconds.
+        QueueWindow(new[] { new[] { 12, 11, 13 }, new[] { 14, 11, 15 }, new[] { 13, 11, 12 }, new[] { 12, 7, 13 }, new[] { 14, 8, 15 } });
+        Panel.OnSpinButtonClicked();
+        StepUntil(() => State(scene) == ReelState.STATE.IDLE && AccountManager.Instance.credit == user.coins, 900);
+        Assert.Equal(10, slot.totalWin);
+        Assert.Equal("10", PanelText("WinCoinsPanel/WinCoinsText"));
+        AssertNoErrors();
+    }
+
     // ---- J15 ----
 
     [Fact]
