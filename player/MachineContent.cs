@@ -103,6 +103,15 @@ public static partial class Player
         GameObject root = game.gameObject;
         switch (scene)
         {
+            case "BellClassic":   // the jackpot's big bell, whose shake clip ends in its callback, and the five bell parts it drops
+                BellClassic_JackPot jackpot = Get<BellClassic_JackPot>(game, "BellJackPotController");
+                BellClassic_BigBell bell = Get<BellClassic_BigBell>(jackpot, "BigBell");
+                Animator shake = bell.gameObject.AddComponent<Animator>();
+                shake.runtimeAnimatorController = new RuntimeAnimatorController("shake").AddEvent("shake", 1f, nameof(BellClassic_BigBell.ShakeEndAnimation_CallBack));
+                Set(bell, "BigBellAni", shake);
+                Set(jackpot, "BellParts", Enumerable.Range(0, 5).Select(i => Child(jackpot.gameObject, "BellPart" + i)).ToList());
+                foreach (GameObject part in Get<System.Collections.Generic.List<GameObject>>(jackpot, "BellParts")) part.SetActive(false);
+                break;
             case "ChicagoGangsters":
                 Get<TextMesh>(game, "MultiText").gameObject.AddComponent<Animator>();
                 break;
@@ -120,7 +129,18 @@ public static partial class Player
             case "LuckyWheelWannaBell":
                 // A lamp per reward id, a flip per reel, and the wheel's rewards (times the bet).
                 Set(game, "HitLists", Parts<HitInfoShowObj>(root, "HitList", 4).ToList());
-                Set(game, "SwitchObjects", Parts<LuckyWheelSwitchObject.SwitchObjectPosition>(root, "SwitchObject", 3).ToList());
+                // Each flip's clip shows its switch object mid-flip (0 as the bonus starts, 1 as it ends) and calls back at its end.
+                var flips = Parts<LuckyWheelSwitchObject.SwitchObjectPosition>(root, "SwitchObject", 3);
+                foreach (var flip in flips)
+                {
+                    Animator clip = flip.gameObject.AddComponent<Animator>();
+                    clip.runtimeAnimatorController = new RuntimeAnimatorController("Stop", "Hit")
+                        .AddEvent("Hit", 0.5f, nameof(flip.AnihalfCall)).AddEvent("Hit", 1f, nameof(flip.AniEndCall));
+                    Set(flip, "SwitchAni", clip);
+                    Set(flip, "SwitchObjects", Enumerable.Range(0, 2).Select(i => Child(flip.gameObject, "Switch" + i)).ToList());
+                    foreach (GameObject shown in Get<System.Collections.Generic.List<GameObject>>(flip, "SwitchObjects")) shown.SetActive(false);
+                }
+                Set(game, "SwitchObjects", flips.ToList());
                 Set(Get<LuckyWheelBonusControl>(game, "BonusControl"), "BonusValues", new System.Collections.Generic.List<long> { 1, 2, 3, 5, 10, 20, 50 });
                 break;
             case "MagicShowScene":   // the effect that turns a cell into a wild

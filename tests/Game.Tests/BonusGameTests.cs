@@ -63,24 +63,29 @@ public class BonusGameTests : MachineTest
         var flips = Get<System.Collections.Generic.List<LuckyWheelSwitchObject.SwitchObjectPosition>>(scene, "SwitchObjects");
         LuckyWheelBonusControl wheel = Get<LuckyWheelBonusControl>(scene, "BonusControl");
 
-        // Symbol 0 on each of the first three reels is what the bonus flips into the wheel's lamps.
-        Server.QueueSpinReply("{\"detail\":{\"window\":[[0,11,12],[13,0,14],[15,11,0]]},\"gameData\":{\"reward\":{\"bonusGame\":{\"value\":1,\"stage\":1}}}}");
+        // Symbol 0 on each of the three reels: the server's own rules award the bonus, and the flips turn those cells into the wheel's lamps.
+        Server.QueueSpinReply("{\"detail\":{\"window\":[[0,11,12],[13,0,14],[15,11,0]]}}");
         scene.OnSpinButton();
-        StepUntil(() => flips[2].SwitchActionEndCallBack != null);
-        flips[2].AniEndCall();   // the flip clip's event
         RayObject button = Get<RayObject>(wheel, "WheelButton");
-        StepUntil(() => button.ClickDelegate != null);
+        StepUntil(() => button.ClickDelegate != null);   // the last flip's clip ended
+        for (int r = 0; r < 3; r++)
+        {
+            Assert.False(Reels(scene)[r].GetVisibleTile(r).activeSelf);
+            Assert.True(Get<System.Collections.Generic.List<GameObject>>(flips[r], "SwitchObjects")[0].activeSelf);   // shown mid-flip
+        }
         long totalBet = Server.UserByToken(AccountManager.Instance.token).lastTotalBet;
         Server.QueueBonusReply("{\"reward\":10,\"winCoins\":" + 10 * totalBet + "}");
         button.Click();
-        StepUntil(() => flips[2].SwitchActionEndCallBack.Method.Name == "OnEndBonusGame");   // the result popup closed, the wheel zoomed out
-        flips[2].AniEndCall();   // the flip back
-        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").bonusGameOn);
+        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").bonusGameOn);   // the result popup closed, the wheel zoomed out, the cells flipped back
 
         Assert.Equal(10 * totalBet, Get<SlotMachine>(scene, "slotMachine").bonusWinCoins);
         Assert.Equal(360 - 18 * 4, Get<Transform>(wheel, "BrightBody").eulerAngles.z, 3);
         Assert.Equal(Server.UserByToken(AccountManager.Instance.token).coins, AccountManager.Instance.credit);
-        Assert.DoesNotContain(Errors(), e => e.Contains("LuckyWheel"));
+        StepUntil(() => Reels(scene).All(reel => Enumerable.Range(0, 3).All(row => reel.GetVisibleTile(row).activeSelf)));   // the cells back
+        Server.QueueSpinReply("{\"detail\":{\"window\":[[11,12,13],[14,15,11],[12,13,14]]}}");
+        SpinOnce(scene);
+        Assert.Equal(2, Server.UserByToken(AccountManager.Instance.token).spins);
+        Assert.Empty(Errors());
     }
 
     [Fact]

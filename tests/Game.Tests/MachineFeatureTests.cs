@@ -11,8 +11,6 @@ public class MachineFeatureTests : MachineTest
     /// <summary>A 5x3 window as the server sends it, reel by reel.</summary>
     static string Window(params int[][] reels) => "\"window\":[" + string.Join(",", reels.Select(r => "[" + string.Join(",", r) + "]")) + "]";
 
-    ClassicLine[] Reels(GameScene scene) => Get<ClassicLine[]>(scene, "reelLines");
-
     bool[] Fevers(GameScene scene) => Reels(scene).Select(r => Get<bool>(r, "feverMode")).ToArray();
 
     [Fact]
@@ -127,14 +125,13 @@ public class MachineFeatureTests : MachineTest
             Assert.False(cell.activeSelf);
             Assert.Equal(cell.transform.position, switches[r].transform.position);
         }
-        switches[2].AniEndCall();
         StepUntil(() => Get<RayObject>(wheel, "WheelButton").ClickDelegate != null);
         Assert.True(Get<GameObject>(wheel, "ClickArrow").activeSelf);
         Assert.Empty(Errors());
     }
 
     [Fact]
-    public void BellClassicLaysTheJackpotBellsOverTheReelsColumnByColumn()
+    public void BellClassicLaysTheJackpotBellsOverTheReelsColumnByColumnAndAfterItsBellShakesPlaysTheJackpotGame()
     {
         GameScene scene = EnterMachine("BellClassic");
         Server.QueueSpinReply("{\"detail\":{" + Window(new[] { 5, 11, 12 }, new[] { 13, 5, 14 }, new[] { 15, 11, 5 }, new[] { 5, 14, 15 }, new[] { 11, 12, 13 }) + "}}");
@@ -145,6 +142,11 @@ public class MachineFeatureTests : MachineTest
         // jackpot1 (32) to jackpot15 (46), numbered down each reel: reel 1 row 0 is jackpot4.
         Assert.Equal(35, reels[1].GetVisibleTile(0).GetComponent<NewSymbol>().type);
         Assert.Equal(46, reels[4].GetVisibleTile(2).GetComponent<NewSymbol>().type);
+
+        // The big bell's shake clip ends in its animation event; the bell parts drop and the reels take the jackpot game's spin.
+        StepUntil(() => !Get<ReelState>(scene, "reelState").isPaused());
+        scene.OnSpinButton();
+        StepUntil(() => Server.RequestLog.Contains("/game/jackpotGame"));
         Assert.Empty(Errors());
     }
 }

@@ -14,6 +14,8 @@ public abstract class MachineTest : GameTest
             "[[11,12,13],[14,15,11],[12,13,14],[15,11,12],[13,14,15]]" + detail + "}}";
     }
 
+    protected ClassicLine[] Reels(GameScene scene) => Get<ClassicLine[]>(scene, "reelLines");
+
     /// <summary>Spins through the machine's own button handler and waits for the spin's end.</summary>
     protected void SpinOnce(GameScene scene)
     {

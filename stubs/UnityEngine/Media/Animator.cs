@@ -3,15 +3,20 @@
 // normalizedTime runs with the game clock times speed while the Animator is active and enabled.
 // States exist only in a RuntimeAnimatorController; without one, HasState is false and Play does
 // nothing (Unity warns and ignores it), and the Animator sits in its empty default state.
+// A state's clip may hold animation events: as the playing state passes an event's normalized time,
+// during the frame's animation update, the method is sent to the scripts on the Animator's object.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
+using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
     public class RuntimeAnimatorController : Object
     {
         internal readonly HashSet<int> m_States = new HashSet<int>();
+        internal readonly Dictionary<int, List<(float time, string function)>> m_Events = new Dictionary<int, List<(float, string)>>();
 
         public RuntimeAnimatorController()
         {
@@ -21,6 +26,15 @@ namespace UnityEngine
         public RuntimeAnimatorController(params string[] stateNames)
         {
             foreach (string s in stateNames) m_States.Add(Animator.StringToHash(s));
+        }
+
+        /// Stand-in only: an animation event of a state's clip, the method called at this normalized time.
+        public RuntimeAnimatorController AddEvent(string stateName, float normalizedTime, string functionName)
+        {
+            int hash = Animator.StringToHash(stateName);
+            if (!m_Events.TryGetValue(hash, out var events)) m_Events[hash] = events = new List<(float, string)>();
+            events.Add((normalizedTime, functionName));
+            return this;
         }
     }
 
@@ -52,13 +66,19 @@ namespace UnityEngine
         float m_SampledAt = Time.time;
         bool m_Stopped;
         float m_Speed = 1f;
+        float m_EventsFrom;
         RuntimeAnimatorController m_Controller;
         readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
+        static readonly List<Animator> s_WithEvents = new List<Animator>();
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get => m_Controller;
-            set => m_Controller = value;
+            set
+            {
+                m_Controller = value;
+                if (value != null && value.m_Events.Count > 0 && !s_WithEvents.Contains(this)) s_WithEvents.Add(this);
+            }
         }
 
         public float speed
@@ -108,7 +128,25 @@ namespace UnityEngine
             m_Stopped = false;
             if (!float.IsNegativeInfinity(normalizedTime)) m_Normalized = normalizedTime;
             else if (!same) m_Normalized = 0f;
+            m_EventsFrom = m_Normalized;
             return true;
+        }
+
+        /// The frame's animation update: each playing state's events passed since the last frame, in order.
+        internal static void FireEvents()
+        {
+            s_WithEvents.RemoveAll(a => a.m_Destroyed);
+            foreach (Animator a in s_WithEvents.ToArray())
+            {
+                if (!a.isActiveAndEnabled || !a.m_Controller.m_Events.TryGetValue(a.m_StateHash, out var events)) continue;
+                a.Sample();
+                int state = a.m_StateHash;
+                float from = a.m_EventsFrom, to = a.m_Normalized;
+                a.m_EventsFrom = to;
+                foreach (var e in events.OrderBy(e => e.time))
+                    if (from < e.time && e.time <= to && a.m_StateHash == state && a.isActiveAndEnabled)
+                        Messages.SendToObject(a.gameObject, e.function, null);
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

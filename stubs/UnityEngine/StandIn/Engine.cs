@@ -8,7 +8,7 @@ namespace UnityEngine.StandIn
 {
     public static class Engine
     {
-        /// One frame: pending Starts, FixedUpdate, Update, coroutines, Invoke timers, FrameHooks, LateUpdate,
+        /// One frame: pending Starts, FixedUpdate, Update, coroutines, Invoke timers, animation events, FrameHooks, LateUpdate,
         /// end-of-frame coroutines, due destroys, then pending scene loads. Time advances by dt (scaled).
         public static void Step(float dt = 1f / 30f)
         {
@@ -28,6 +28,7 @@ namespace UnityEngine.StandIn
             World.CallOnRunning("Update");
             Coroutines.Tick(Coroutines.Wait.NextFrame);
             Invokes.Tick();
+            Animator.FireEvents();
             FrameHooks?.Invoke(World.DeltaTime);
             World.CallOnRunning("LateUpdate");
             Coroutines.Tick(Coroutines.Wait.EndOfFrame);
