@@ -71,10 +71,14 @@ public static class AssetBundleLoader
 				// A failed download still reports complete, with progress 0 and nothing stored.
 				if (www.isDone) {
 					if (www.assetBundle != null) {
-						AssetBundleRef abRef = new AssetBundleRef(url,version);
-						abRef.assetBundle = www.assetBundle;
-						// Add throws if the same key was stored while this request was pending.
-						dicAssetBundleRefs.Add(keyName,abRef);
+						// If the same key was stored while this request was pending, keep the stored one.
+						if (dicAssetBundleRefs.ContainsKey (keyName)) {
+							www.assetBundle.Unload(false);
+						} else {
+							AssetBundleRef abRef = new AssetBundleRef(url,version);
+							abRef.assetBundle = www.assetBundle;
+							dicAssetBundleRefs.Add(keyName,abRef);
+						}
 						_progress = 100f;
 					}
 				}
