@@ -17,15 +17,15 @@ public class AssetBundleVersion {
 
 	public void Add(string key, JsonData value) {
 		if(value.IsInt) {
-			// Scene keys are lowercased here, but asset-group keys below keep their case while
-			// lookups lowercase them, so only lowercase group keys are found.
+			// Scene keys are lowercased here, and asset-group keys below are lowercased too,
+			// to match the lowercased lookups.
 			sceneVersion.Add(key.ToLower(), (int)value);
 		}else {
 			Dictionary<string, int> version = new Dictionary<string, int>();
 			foreach(string subKey in value.Keys) {
 				version.Add(subKey.ToLower(), (int)value[subKey]);
 			}
-			assetVersion.Add(key, version);
+			assetVersion.Add(key.ToLower(), version);
 		}
 	}
 
