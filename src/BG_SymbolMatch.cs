@@ -103,8 +103,8 @@ public class BG_SymbolMatch : ExtraGame {
 	{
 		Spwan ();
 
-		// Waits with no timeout, so a failed or cancelled request leaves the boxes on screen with
-		// no click handler set.
+		// Waits with no timeout; a failed response stops this wait and ends the game from
+		// RequestBonusGameCallback.
 		yield return new WaitWhile (() => {
 			return bonusStageResult == null;
 		});
@@ -411,6 +411,9 @@ public class BG_SymbolMatch : ExtraGame {
 		if (result.IsSuccess) {
 			ParseBonusStageResult (result.data.ToJson ());
 		} else {
+			StopAllCoroutines ();
+			isReady = false;
+			Quit ();
 		}
 	}
     /// <summary>
