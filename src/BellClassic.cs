@@ -245,7 +245,10 @@ public class BellClassic : GameScene
 
     protected override void OnEndEssentialEffect()
     {
-        BellJackPotController.HitJackPotBell(slotMachine.BurningTime.gauge);
+        if (slotMachine.BurningTime != null)
+        {
+            BellJackPotController.HitJackPotBell(slotMachine.BurningTime.gauge);
+        }
         base.OnEndEssentialEffect();
     }
 
