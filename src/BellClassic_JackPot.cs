@@ -58,6 +58,7 @@ public class BellClassic_JackPot : MonoBehaviour {
         {
             HitJackPotBells[i].SetActive(false);
         }
+        CurOnJackPotBellCount = 0;
     }
     #endregion
     //------------------------------------------------------------------------------------------
