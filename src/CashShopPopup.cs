@@ -440,8 +440,9 @@ public class CashShopPopup : PopUpCommon
 		if(responseUtil.code !=WWWResult.SUCCESS)
 		{
 			PopupManager.Instance.PopupNotice(responseUtil.code, responseUtil.codeMessage);
+			return;
 		}
-		// The cooldown and rewards are read even when the response code is not success.
+		// The cooldown and rewards are read only when the response code is success.
 		long coolTimeMilliSeconds = ResponseUtil.IntOrLongToLong(responseUtil.data["coolTime"]);
 		AccountManager.Instance.nextShopBonusTime = DateTimeUtil.currentTime + DateTimeUtil.MillisecondsToTimeSpan(coolTimeMilliSeconds);
 
