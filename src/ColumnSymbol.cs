@@ -70,9 +70,10 @@ public class ColumnSymbol : NewSymbol
         {
             // 애니메이터 오브젝트를 재생
             animator.Play(name, 0, 0);
+            animator.Update(0f);
             if (callback != null)
             {
-                // The length read right after Play may still be the previous state's length.
+                // The animator is updated after Play so the length read here is the new state's length.
                 StartCoroutine(DelayAction(animator.GetCurrentAnimatorStateInfo(0).length, callback));
             }
         }

@@ -172,6 +172,13 @@ namespace UnityEngine
         {
         }
 
+        /// Evaluates the Animator now, moving the playing state on by deltaTime seconds.
+        public void Update(float deltaTime)
+        {
+            Sample();
+            if (isActiveAndEnabled && !m_Stopped) m_Normalized += deltaTime * m_Speed / k_StateLength;
+        }
+
         /// Freezes the current state until the next Play.
         public void Stop()
         {
