@@ -21,8 +21,8 @@ public class ContestLobbyTournament : MonoBehaviour
     private GameObject defaultRoomPrefab;
 
     /// <summary>
-    /// Keys are machine infos, so two contests on the same machine both add that key and Add throws
-    /// on the second.
+    /// Keys are machine infos, so two contests on the same machine share one entry, holding the
+    /// last counter registered.
     /// </summary>
     Dictionary<MachineShortInfo, NumberSynchronizing> contestJackpotPrizeTexts = new Dictionary<MachineShortInfo, NumberSynchronizing>();
 
@@ -144,7 +144,7 @@ public class ContestLobbyTournament : MonoBehaviour
                 {
                     if (contestElement.jackpotText != null)
                     {
-                        contestJackpotPrizeTexts.Add(slotInfo, contestElement.jackpotText);
+                        contestJackpotPrizeTexts[slotInfo] = contestElement.jackpotText;
                     }
                 }
             }
