@@ -21,7 +21,7 @@ public class ContestManager : SingletonPattern.Singleton<ContestManager>
 
     /// <summary>
     /// Keyed by the response method itself, so only one pending top-ranking callback can be held; a
-    /// second registration before the response throws on Add.
+    /// second registration before the response replaces the first.
     /// </summary>
     Dictionary<CallbackFunction, object> callbackFunctions = new Dictionary<CallbackFunction, object>();
 
@@ -71,11 +71,14 @@ public class ContestManager : SingletonPattern.Singleton<ContestManager>
 
     private void SortOngoingContest(List<ContestRoomDetails> contests)
     {
-        // Moves joined contests ahead of the rest; the comparer returns 1 when both are unjoined,
-        // which List.Sort may not handle consistently.
+        // Moves joined contests ahead of the rest; contests with the same joined state compare equal.
         contests.Sort((a, b) =>
         {
-            if (a.IsContestJoined() == false)
+            if (a.IsContestJoined() == b.IsContestJoined())
+            {
+                return 0;
+            }
+            else if (a.IsContestJoined() == false)
             {
                 return 1;
             }
@@ -151,9 +154,9 @@ public class ContestManager : SingletonPattern.Singleton<ContestManager>
     {
         if (_calleeFunction != null)
         {
-            // Registered before the session check, so with no session the entry stays and the next
-            // call with a callback throws.
-            callbackFunctions.Add(RequestContestTopRankingsCallback, _calleeFunction);
+            // Registered before the session check, so with no session the entry stays until the next
+            // call with a callback replaces it.
+            callbackFunctions[RequestContestTopRankingsCallback] = _calleeFunction;
         }
 
         Dictionary<string, object> pairs = SingletonPattern.Singleton<AccountManager>.Instance.CreateSessionParameter();
