@@ -106,9 +106,8 @@ public class DailyBonus : PopUpCommon
 			Version serverVersion = new Version("1.2");
 			Version totalDailyBonusVersion = new Version("1.6");
 
-			// With the fixed values 1.6 and 1.2 the comparison is never less than 0, so this
-			// branch never runs and the total stays 0.
-			if(totalDailyBonusVersion.CompareTo(serverVersion) < 0)
+			// A server older than the total daily bonus version sends no total, so it is computed here.
+			if(totalDailyBonusVersion.CompareTo(serverVersion) > 0)
 				resultParam.totalValue = (long)(resultParam.rewardValue * resultParam.vipValue);
 		}
 
