@@ -197,6 +197,13 @@ public class DailyLotteryPanel : MonoBehaviour
             if (currentDaysAgo == 0)
             {
                 UpdatePrizePool(missionData.prizePool);
+                if (todayWinners.Count == 0)
+                {
+                    foreach (Transform child in playersContent.transform)
+                    {
+                        Destroy(child.gameObject);
+                    }
+                }
                 var ticketPrefab = UserResourceLoad.PrefabLoad("Bonus/", "LotteryPlayer");
                 float playerSlotHeight = ticketPrefab.GetComponent<RectTransform>().sizeDelta.y;
                 for (int i = 0, length = missionData.prizes.Count; i < length; i++)
