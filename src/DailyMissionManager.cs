@@ -108,13 +108,14 @@ public class DailyMissionManager : SingletonPattern.Singleton<DailyMissionManage
                 foreach (var returnedDaily in data.mission.dailyMission)
                 {
                     // Progress is copied onto the stored mission with the same id. A reward is
-                    // collected for every update that leaves that mission completed.
+                    // collected when an update changes that mission to completed.
                     foreach (var myMission in missionData.mission.dailyMission)
                     {
                         if (returnedDaily.id == myMission.id)
                         {
+                            bool wasCompleted = myMission.isCompleted;
                             myMission.progress = returnedDaily.progress;
-                            if (myMission.isCompleted)
+                            if (!wasCompleted && myMission.isCompleted)
                             {
                                 StartCoroutine(CollectReward(myMission.GetDescriptionString(), myMission.rewards));
                             }
@@ -124,8 +125,9 @@ public class DailyMissionManager : SingletonPattern.Singleton<DailyMissionManage
             }
             if (data.mission.streakMission != null)
             {
+                bool streakWasCompleted = missionData.mission.streakMission.isCompleted;
                 missionData.mission.streakMission.progress = data.mission.streakMission.progress;
-                if (missionData.mission.streakMission.isCompleted)
+                if (!streakWasCompleted && missionData.mission.streakMission.isCompleted)
                 {
                     string title = missionData.mission.streakMission.requirement.ToString() + " days consecutive mission complete";
                     StartCoroutine(CollectStreakMissionReward(title, missionData.mission.streakMission.rewards));

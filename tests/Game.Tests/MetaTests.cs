@@ -69,6 +69,25 @@ public class MetaTests : GameTest
     }
 
     [Fact]
+    public void AMissionCompletedEarlierIsNotCreditedAgainByALaterUpdate()
+    {
+        GameScene scene = EnterMachine("ClassicGameScene");
+        User.missionProgress["m1"] = 9;
+        scene.OnSpinButton();
+        StepUntil(() => !scene.IsPlaying && User.spins == 1);
+        Steps(60);
+        Assert.True(DailyMissionManager.Instance.missionData.mission.dailyMission.Single(m => m.id == "m1").isCompleted);
+        Assert.Equal(User.coins, AccountManager.Instance.credit);
+
+        // The next update names the completed mission again.
+        Server.QueueSpinReply("{\"detail\":{\"window\":[[11,12,13],[14,15,11],[12,13,14],[15,11,12],[13,14,15]]},\"dailyMission\":{\"missions\":[{\"id\":\"m1\",\"progress\":10}]}}");
+        scene.OnSpinButton();
+        StepUntil(() => !scene.IsPlaying && User.spins == 2);
+        Steps(60);
+        Assert.Equal(User.coins, AccountManager.Instance.credit);
+    }
+
+    [Fact]
     public void LotteryShowsTodaysPoolAndTicketsThenAPastDrawsWinners()
     {
         GuestLoginToLobby();
