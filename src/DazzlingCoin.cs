@@ -168,7 +168,7 @@ public class DazzlingCoin : GameScene
         
     /// <summary>
     /// Returns true when findSymbol on this reel sits on a pay line that already held it on every
-    /// earlier reel. Reel 0 starts the list of lines; later reels only read it or drop the key.
+    /// earlier reel. Reel 0 starts the list of lines; later reels narrow it or drop the key.
     /// Reels must be checked in order from 0.
     /// </summary>
     bool HitSymbolCheck(int _reelID, string findSymbol, bool _isAnimation = false)
@@ -231,6 +231,11 @@ public class DazzlingCoin : GameScene
             //if the symbol is not on this reel, we don't have to consider existing pay line
             if (existed == true)
             {                
+                if (ExpectedPayLine.ContainsKey(findSymbol))
+                {
+                    // Lines whose row on this reel does not hold the symbol cannot continue.
+                    ExpectedPayLine[findSymbol].RemoveAll(index => !Symbol.IsEqual(GetCurrentReelSymbol(payLineIndex[index][_reelID], _reelID), findSymbol));
+                }
                 for (int i=0; i< slotMachine.totalLine[_reelID]; i++)
                 {
                     if (Symbol.IsEqual(GetCurrentReelSymbol(i, _reelID), findSymbol))
