@@ -495,8 +495,13 @@ public class FacebookManager : SingletonPattern.Singleton<FacebookManager>
                         // The callback gets the raw "data" list; the paging cursors are read but
                         // not used.
                         var dict = Json.Deserialize(result.RawResult) as Dictionary<string, object>;
+                        if (result.Error != null || dict == null || !dict.ContainsKey("data"))
+                        {
+                            callback(null);
+                            return;
+                        }
                         var data = dict["data"] as List<object>;
-                        if (data.Count > 0)
+                        if (data != null && data.Count > 0)
                         {
                             var paging = dict["paging"] as Dictionary<string, object>;
                             var cursors = paging["cursors"] as Dictionary<string, object>;
@@ -526,6 +531,11 @@ public class FacebookManager : SingletonPattern.Singleton<FacebookManager>
                 FB.API("/me/friends", HttpMethod.GET, result =>
                 {
                     var dict = Json.Deserialize(result.RawResult) as Dictionary<string, object>;
+                    if (result.Error != null || dict == null || !dict.ContainsKey("data"))
+                    {
+                        callback(null);
+                        return;
+                    }
                     var data = dict["data"] as List<object>;
                     // Passes the "data" list of the response through as is.
                     callback(data);
