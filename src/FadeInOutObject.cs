@@ -31,6 +31,8 @@ public class FadeInOutObject : MonoBehaviour
     {
         FadeSprite.transform.localScale = new Vector3(_scale, _scale, 1f);
         FadeSprite.sortingOrder = _sortOrder;
+        if (FadeTween != null)
+            FadeTween.Kill();
         // With Yoyo loops, an even loop count ends back at the starting alpha and an odd count
         // ends at the target.
         FadeTween = FadeSprite.DOFade(GetMaxAlpha, _duration).SetDelay(Delay).SetLoops(_loopCount, LoopType.Yoyo).OnComplete(EndFadeInOut);
@@ -55,6 +57,7 @@ public class FadeInOutObject : MonoBehaviour
             return false;
         }
         FadeTween = FadeSprite.DOFade(_toAlpha, _duration).SetDelay(_delay).SetLoops(_loopCount, LoopType.Yoyo).OnComplete(EndFadeInOut);
+        EffectEndCallBack = _effectEndCallBack;
         return true;
     }
     public void StartFadeInOut(int _loopCount, float _toAlpha, float _duration, float _delay)
@@ -96,10 +99,14 @@ public class FadeInOutObject : MonoBehaviour
     }
     public void StartFadeInOutForeverWithSpeed(float _duration)
     {
+        if (FadeTween != null)
+            FadeTween.Kill();
         FadeTween = FadeSprite.DOFade(GetMaxAlpha, _duration).SetDelay(Delay).SetLoops(-1, LoopType.Yoyo);
     }
     public void StartFadeInOutForeverWithSpeed(float _duration, float _toAlpha)
     {
+        if (FadeTween != null)
+            FadeTween.Kill();
         FadeTween = FadeSprite.DOFade(_toAlpha, _duration).SetDelay(Delay).SetLoops(-1, LoopType.Yoyo);
     }
     public void StartNotFadeButOnlyVisible()
