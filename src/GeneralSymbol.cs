@@ -52,6 +52,7 @@ public class GeneralSymbol : MonoBehaviour
 			if(_symbolAnimator.HasState(0, state))
 			{
 				_symbolAnimator.Play(_stateName, -1, 0);
+				_symbolAnimator.Update(0);
 				// The clip length is read right after Play, so the completion delay follows the
 				// state's length as the Animator reports it at that moment.
 				if(animationCompleteCallback != null) StartCoroutine(DelayAction(_symbolAnimator.GetCurrentAnimatorStateInfo(0).length, OnCompleteAnimation));
