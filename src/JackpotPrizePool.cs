@@ -18,7 +18,7 @@ public class JackpotPrizePool{
         if(string.IsNullOrEmpty(group.unit) || group.unit.Equals("coin"))
             return  Int64.Parse(group.accPrize);
         else if( group.unit.Equals("totalBet"))
-            return (long)(totalBet * Double.Parse(group.accPrize));
+            return (long)(totalBet * Double.Parse(group.accPrize, System.Globalization.CultureInfo.InvariantCulture));
 
         return 0;
     }
@@ -32,7 +32,7 @@ public class JackpotPrizePool{
 
         for( int i = 0; i < jpGroups.Count; i++ ) {
             if( jpGroups[i].maxBet == 0 || jpGroups[i].maxBet >= totalBet ) {
-                if( maxBetGroup == null || maxBetGroup.maxBet > jpGroups[i].maxBet )
+                if( maxBetGroup == null || ( jpGroups[i].maxBet != 0 && ( maxBetGroup.maxBet == 0 || maxBetGroup.maxBet > jpGroups[i].maxBet ) ) )
                     maxBetGroup = jpGroups[i];
             }
         }

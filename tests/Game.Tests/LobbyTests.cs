@@ -92,6 +92,20 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
+    public void AJackpotPoolPaysTheSmallestBetGroupHoldingTheBetBeforeTheUnboundedOne()
+    {
+        EnterLobby();
+        Server.QueueReply("/game/jackpot/prizeList", "{\"code\":0,\"data\":[{\"name\":\"progressive\",\"jpGroups\":[" +
+            "{\"gpName\":\"grand\",\"accPrize\":\"2500000\",\"maxBet\":0,\"unit\":\"coin\"}," +
+            "{\"gpName\":\"major\",\"accPrize\":\"500000\",\"maxBet\":100000000,\"unit\":\"coin\"}," +
+            "{\"gpName\":\"minor\",\"accPrize\":\"300000\",\"maxBet\":10000000,\"unit\":\"coin\"}]}]}");
+        int polls = Requests("/game/jackpot/prizeList");
+        StepUntil(() => Requests("/game/jackpot/prizeList") > polls);
+        Steps(2);
+        Assert.Equal(300000, SlotMachineManager.Instance.GetMachineInfo("BellClassic").jackpotPrize);
+    }
+
+    [Fact]
     public void TimeBonusCollectCreditsTheRewardAndStartsTheNextCountdown()
     {
         EnterLobby();
