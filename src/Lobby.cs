@@ -161,8 +161,7 @@ public class Lobby : MonoBehaviour
         List<EventBannerInfo> _bannerInfo = new List<EventBannerInfo>();
 
         resultCode = (int)_data["code"];
-        // On a failed banner response neither success nor failure is reported, though the popup is
-        // closed.
+        // On a failed banner response the failure is reported, and the popup is closed.
         if(resultCode == WWWResult.SUCCESS)
         {
             int _localL = (int)_data["data"].Count;
@@ -176,6 +175,10 @@ public class Lobby : MonoBehaviour
             }
 
             OnSlotMachineListSuccess(_bannerInfo);
+        }
+        else
+        {
+            OnSlotMachineListFail();
         }
 
         PopupManager.Instance.HideLoadingPopUp("slotlist");
