@@ -320,8 +320,8 @@ public class LoginScene : MonoBehaviour {
     }
 
     /// <summary>
-    /// Success starts the table chain with the daily bonus table; a failure only shows the message
-    /// and leaves the progress bar up.
+    /// Success starts the table chain with the daily bonus table; a failure shows the message
+    /// and brings the login buttons back.
     /// </summary>
     void OnUserDataResponse(ResponseUtil response)
     {
@@ -335,6 +335,7 @@ public class LoginScene : MonoBehaviour {
         else
         {
             PopupManager.Instance.PopupMessage(response.codeMessage);
+            WaitForData(false);
         }
     }
 
@@ -367,6 +368,9 @@ public class LoginScene : MonoBehaviour {
             IncreaseProgress();
             SingletonPattern.Singleton<TableManager>.Instance.SetDailyBonusTable(response.data);
             GetTimeBonusTable();
+        } else {
+            PopupManager.Instance.PopupMessage(response.codeMessage);
+            WaitForData(false);
         }
     }
 
@@ -385,6 +389,9 @@ public class LoginScene : MonoBehaviour {
             IncreaseProgress();
             SingletonPattern.Singleton<TableManager>.Instance.SetTimeBonusTable(response.data);
             GetAchieveTable();
+        } else {
+            PopupManager.Instance.PopupMessage(response.codeMessage);
+            WaitForData(false);
         }
     }
 
@@ -412,6 +419,9 @@ public class LoginScene : MonoBehaviour {
             IncreaseProgress();
             SingletonPattern.Singleton<TableManager>.Instance.SetAchieveTable(response.data);
             GetVaultTable();
+        } else {
+            PopupManager.Instance.PopupMessage(response.codeMessage);
+            WaitForData(false);
         }
     }
 
@@ -423,6 +433,9 @@ public class LoginScene : MonoBehaviour {
             // and achievement receive only response.data.
             SingletonPattern.Singleton<TableManager>.Instance.SetVaultTable(_data);
             GetVipTable();
+        } else {
+            PopupManager.Instance.PopupMessage(response.codeMessage);
+            WaitForData(false);
         }
     }
 

@@ -30,6 +30,24 @@ public class SessionTests : GameTest
     }
 
     [Fact]
+    public void AFailedDataRequestAfterLoginBringsTheLoginButtonsBackToTryAgain()
+    {
+        LoadScene("Login");
+        LoginScene login = Object.FindObjectOfType<LoginScene>();
+        GameObject buttons = Get<GameObject>(login, "ConnectGroup");
+        foreach (string path in new[] { "/user/data", "/dailyBonus/table" })
+        {
+            Server.QueueReply(path, "{\"code\":1,\"code_msg\":\"Try again later\",\"data\":null}");
+            login.GuestLogin();
+            Assert.False(buttons.activeSelf);
+            StepUntil(() => buttons.activeSelf);
+            Assert.Equal("Login", ActiveScene);
+        }
+        login.GuestLogin();
+        StepUntil(() => ActiveScene == "Lobby");
+    }
+
+    [Fact]
     public void TitleChecksTheVersionThenLoadsLogin()
     {
         SceneManager.LoadScene("Title");
