@@ -281,6 +281,9 @@ public class LuckyWheelBonusControl : MonoBehaviour
         }
         else
         {   
+            PopupManager.Instance.ResumeAnnounce();
+            WheelButton.ClickDelegate = SpinWheel;
+            ClickArrow.SetActive(true);
         }
     }
 

@@ -89,6 +89,27 @@ public class BonusGameTests : MachineTest
     }
 
     [Fact]
+    public void LuckyWheelTapTheServerRefusesLeavesTheWheelToTapAgain()
+    {
+        var scene = (LuckyWheelWannaBell)EnterMachine("LuckyWheelWannaBell");
+        LuckyWheelBonusControl wheel = Get<LuckyWheelBonusControl>(scene, "BonusControl");
+        Server.QueueSpinReply("{\"detail\":{\"window\":[[0,11,12],[13,0,14],[15,11,0]]}}");
+        scene.OnSpinButton();
+        RayObject button = Get<RayObject>(wheel, "WheelButton");
+        StepUntil(() => button.ClickDelegate != null);
+
+        Server.QueueReply("/game/bonusGame", "{\"code\":1,\"code_msg\":\"Try again later\",\"data\":null}");
+        button.Click();
+        Assert.Null(button.ClickDelegate);
+        StepUntil(() => button.ClickDelegate != null);
+        Assert.True(Get<GameObject>(wheel, "ClickArrow").activeSelf);
+        button.Click();
+        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").bonusGameOn);
+        Assert.Equal(2, Server.RequestLog.Count(p => p == "/game/bonusGame"));
+        Assert.Equal(Server.UserByToken(AccountManager.Instance.token).coins, AccountManager.Instance.credit);
+    }
+
+    [Fact]
     public void BonusSymbolsInAMachineWithNoBonusGameAwardNoneAndTheNextSpinIsAnswered()
     {
         GameScene scene = EnterMachine("NeonSeven");
