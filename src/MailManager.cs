@@ -128,6 +128,11 @@ public class MailManager : Singleton<MailManager>
 					//loop to others
 					GetMailAttachments(_mailId, _gained);
 				}
+				else
+				{
+					PopupManager.Instance.PopupNotice(responseUtil.code, responseUtil.codeMessage);
+					GetMailAttachments(_mailId, _gained);
+				}
 			});
 		}
 		else //loop end
