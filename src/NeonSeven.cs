@@ -97,7 +97,7 @@ public class NeonSeven : GameScene
                 // 잭팟 심볼 찾기
                 JackpotSymbolCheck(i);
             }
-            else if (this.findJackpotSymbolCount >= 1 && !this.slotMachine.isJackpot)
+            else if (i > this.findJackpotSymbolCount && this.findJackpotSymbolCount >= 1 && !this.slotMachine.isJackpot)
             {
                 // 잭팟 심볼을 찾고 잭팟 결과가 아닐 때 잭팟 심볼 idle 애니메이션 설정
                 JackpotIdleAnimation();
