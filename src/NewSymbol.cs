@@ -132,6 +132,7 @@ public class NewSymbol : MonoBehaviour
 			// getter runs ahead of the visual.
 			_type = type;
 			_symbolAnimator.Play("Transform", 0, 0);
+			_symbolAnimator.Update(0);
 			StartCoroutine(DelayAction(_symbolAnimator.GetCurrentAnimatorStateInfo(0).length, () =>
 			{
 		   		if(hidingObj != null) hidingObj.SetActive(true);
