@@ -133,9 +133,9 @@ public class NumberCounting : MonoBehaviour
         else if (MaxNumber < CurrentNumber)
         {
             CurrentNumber -= numPlus;
-            if (CurrentNumber < 0)
+            if (CurrentNumber < MaxNumber)
             {
-                CurrentNumber = 0;
+                CurrentNumber = MaxNumber;
             }
         }
 
