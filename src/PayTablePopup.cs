@@ -150,9 +150,9 @@ public class PayTablePopup : MonoBehaviour
 
     private GameScene GetGameScene()
     {
-        // Find returns null when no "Controller" object exists, and GetComponent on it then
-        // throws.
-        return GameObject.Find("Controller").GetComponent<GameScene>();
+        // Find returns null when no "Controller" object exists, and null is returned then.
+        GameObject controller = GameObject.Find("Controller");
+        return controller ? controller.GetComponent<GameScene>() : null;
     }
     #endregion
     #region 유니티
