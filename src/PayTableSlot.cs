@@ -47,6 +47,7 @@ public class PayTableSlot : MonoBehaviour
     private Sprite symbolSprite;
 	[SerializeField]
 	private GameObject symbolHolder;
+	private GameObject symbolInstance;
     //배당
     [SerializeField]
     private PayRule payRule1 = new PayRule();
@@ -66,8 +67,8 @@ public class PayTableSlot : MonoBehaviour
     #endregion
     #region 메서드
     /// <summary>
-    /// Every call instantiates another copy of the symbol prefab under symbolHolder without
-    /// removing earlier ones.
+    /// Every call instantiates a copy of the symbol prefab under symbolHolder, replacing the
+    /// copy made by the previous call.
     /// </summary>
     public void Refresh( bool _isSpecial, string _symbolName, GameObject _symbolPrefab, Sprite _symbolSprite, List<PayRule> _payRules )
     {
@@ -90,7 +91,11 @@ public class PayTableSlot : MonoBehaviour
         this.symbolName = _symbolName;
         this.symbolSprite = _symbolSprite;
 
+		if(symbolInstance) {
+			Destroy(symbolInstance);
+		}
 		GameObject symbolPrefab = (GameObject)Instantiate(_symbolPrefab);
+		symbolInstance = symbolPrefab;
 
         symbolPrefab.transform.SetParent(symbolHolder.transform, false);
 
