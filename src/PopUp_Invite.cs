@@ -93,10 +93,12 @@ public class PopUp_Invite : PopUpCommon
 			}
 		} else {
 			for ( int i = 0; i < NowShowUserList.Count; i++ ) {
+				if ( NowShowUserList[i].selected ) {
+					selectCount--;
+				}
 				NowShowUserList[i].selected = _isOn;
 			}
-			// Clearing resets the count to zero even though only the visible list was cleared.
-			selectCount = 0;
+			// Clearing lowers the count only by the visible friends that were cleared.
 		}
 
 		RefreshList();
@@ -169,8 +171,9 @@ public class PopUp_Invite : PopUpCommon
         NowShowUserList.Clear();
         cellOffset = 0;
         itemOffset = 0;
-        // The count restarts at zero even when the friends shown are already selected.
-        selectCount = 0;
+        // The count restarts at zero only when the list is replaced; a search keeps the selections.
+        if ( _isListChange )
+            selectCount = 0;
 
         SelectableFriendInfo userTemp;
         for (int i = 0; i < GameUserList.Count; i++)
@@ -257,7 +260,7 @@ public class PopUp_Invite : PopUpCommon
         if( success ) {
             UpdateLayout();
         } else {
-            DisConnectFrame.SetActive( false );
+            DisConnectFrame.SetActive( true );
         }
     }
 }
