@@ -116,7 +116,8 @@ public class PopUp_Result : PopUpCommon {
         if (resultCoins <= coin)
         {
             // Needs currentDisplay set, i.e. a type present in displaySetting.
-            StartAutoClose(currentDisplay.closeDelay, false);
+            if (currentDisplay != null)
+                StartAutoClose(currentDisplay.closeDelay, false);
             StartCoroutine(ActivateCloseButton());
         }
     }
