@@ -165,8 +165,8 @@ public class PopupManager : MonoBehaviour
         // Dropped queue and stack entries are neither deactivated nor destroyed here.
         PopUpStack.Clear();
 
-        // This deactivates the wrapper, so the popup's own active flag stays on.
-        CurShowPopUp.transform.parent.gameObject.SetActive(false);
+        // This deactivates the popup itself, so its wrapper stays active for reuse.
+        CurShowPopUp.SetActive(false);
         CurShowPopUp = null;
 
         // 다음 팝업이 있으면 팝업을 표현한다.
