@@ -70,8 +70,8 @@ public class RouletteItem : MonoBehaviour
 
 
     /// <summary>
-    /// Six digits drop the last three and add K (250000 becomes 250K); seven or more drop four of
-    /// the last five digits (1500000 becomes 1.5M, 12000000 becomes 12M); shorter values are
+    /// Six digits drop the last three and add K (250000 becomes 250K); seven or more drop the
+    /// last five digits (1500000 becomes 1.5M, 12000000 becomes 12M); shorter values are
     /// unchanged and offset is unused.
     /// </summary>
     private string DailyInsertComma(string _string, int offset = 0)
@@ -86,18 +86,17 @@ public class RouletteItem : MonoBehaviour
         }
         else if (length >= 7)
         {
-            _string = _string.Remove(length - 5, 4);
+            _string = _string.Remove(length - 5, 5);
             length = _string.Length;
 
-            if (length >= 4)
+            if (length >= 2)
             {
                 var dotposstr = _string.Substring(_string.Length-1, 1);
-                _string = _string.Insert(2, ".");
-                // A trailing zero after the dot is removed so 10.0M shows as 10.M; only one digit
-                // is checked.
+                _string = _string.Insert(length - 1, ".");
+                // A zero after the dot is removed together with the dot so 10.0M shows as 10M.
                 if(dotposstr == "0")
                 {
-                    _string = _string.Remove(_string.Length-1, 1);
+                    _string = _string.Remove(_string.Length-2, 2);
                 }
             }
             else
