@@ -33,7 +33,7 @@ public class SecretBox : RayObject
 
     public override void Click()
     {
-        if (ClickDelegate != null)
+        if (ClickDelegate != null && clickEnable)
         {
             // The hover tween is stopped and the scale reset before the handler runs, so an opened
             // box is never left enlarged.
