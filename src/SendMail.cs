@@ -30,8 +30,10 @@ public class SendMail : MonoBehaviour
 
 		Text _coins = transform.FindChild("CoinsInputField/Text").GetComponent<Text>();
 		List<MailAttachment> _attachment = new List<MailAttachment>();
-		// int.Parse throws on an empty or non-numeric field, so nothing is sent or closed.
-		_attachment.Add(new MailAttachment("coin", int.Parse(_coins.text)));
+		// Coins are attached only when the field holds a whole number.
+		int coins;
+		if (int.TryParse(_coins.text, out coins))
+			_attachment.Add(new MailAttachment("coin", coins));
 
 		MailManager.Instance.SendMail(recipientId, _sendMessage, _attachment);
 		
