@@ -23,6 +23,11 @@ public class SlotControlPanel : UiResolutionSizeCheck
     {
         set
         {
+            if (gameScene)
+            {
+                gameScene.WinCoinMoveStartListener -= CoinMovePathEffectStart;
+                gameScene.BabySpinEnableListener -= SetBabySpinEnable;
+            }
             gameScene = value.GetComponent<GameScene>();
             SetupButtonHandler();
         }
@@ -146,6 +151,11 @@ public class SlotControlPanel : UiResolutionSizeCheck
 
         // The scene found at Start wins over any earlier assignment through controller, and
         // handlers are bound again to it.
+        if (gameScene)
+        {
+            gameScene.WinCoinMoveStartListener -= CoinMovePathEffectStart;
+            gameScene.BabySpinEnableListener -= SetBabySpinEnable;
+        }
         gameScene = GameScene.CurrentGameScene;
 
         SetupButtonHandler();
