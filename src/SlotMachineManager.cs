@@ -29,6 +29,7 @@ public class SlotMachineManager : Singleton<SlotMachineManager>
 	
 	private bool		jackpotPrizeUpdateEnable;
 	public float		jackpotPrizeUpdateTerm;
+	private Coroutine	jackpotPrizeUpdateCoroutine;
 
 	/////////////////////////////////////////////
 	#region MachineList
@@ -139,9 +140,13 @@ public class SlotMachineManager : Singleton<SlotMachineManager>
 	/// </summary>
 	public void StopJackpotPrizeUpdate()
 	{
-		// Does not cancel a pending wait; the running coroutine sees the flag and skips its next
-		// request.
+		// Cancels a pending wait so that a later start does not run alongside it.
 		jackpotPrizeUpdateEnable = false;
+		if ( jackpotPrizeUpdateCoroutine != null )
+		{
+			StopCoroutine( jackpotPrizeUpdateCoroutine );
+			jackpotPrizeUpdateCoroutine = null;
+		}
 	}
 
 	/// <summary>
@@ -187,7 +192,7 @@ public class SlotMachineManager : Singleton<SlotMachineManager>
 		
 		// The next poll is scheduled on both success and failure, using the current delay before
 		// it grows.
-		StartCoroutine( AutoUpdateJackpotPrizePool( jackpotPrizeUpdateTerm ) );
+		jackpotPrizeUpdateCoroutine = StartCoroutine( AutoUpdateJackpotPrizePool( jackpotPrizeUpdateTerm ) );
 
 		if ( jackpotPrizeUpdateTerm < jackpotPrizeUpdateTermMax )
 		{
