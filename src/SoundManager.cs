@@ -226,8 +226,9 @@ public class SoundManager : MonoBehaviour
             ClearMusic();
         }
         musicChan = PlayClip( c, musicMask, true );
-        // If channel 15 is busy, musicChan is -1 and this index would throw.
-        SetVolume(musicChan, musicVolumnMax);
+        // If channel 15 is busy, musicChan is -1 and no volume is set.
+        if ( musicChan >= 0 )
+            SetVolume(musicChan, musicVolumnMax);
     }
 
     public void         StopMusic( float duration = 5.0f )
