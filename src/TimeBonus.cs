@@ -225,7 +225,7 @@ public class TimeBonus : MonoBehaviour
     public void CollectTimeBonusCallback(JsonData _data)
     {
         JsonData reward = _data["reward"];
-        JsonData vipReward = reward["vipReward"];
+        JsonData vipReward = reward.Keys.Contains("vipReward") ? reward["vipReward"] : null;
 
         // The optional dailyMission block is found by searching the serialized JSON text, not by
         // key lookup.
