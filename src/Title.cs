@@ -204,7 +204,14 @@ public class Title : MonoBehaviour
 
             AssetBundleLoader.assetSaveUrl = AccountManager.Instance.resourceUrl;
 
-            // Assumes at least one bundle; if the list is empty, indexing here throws.
+            // With no bundles to download, loading ends at once and the Login scene loads.
+            if (TotalAssetC == 0)
+            {
+                IsLoadingEnd = true;
+                LoadingAssetData();
+                return;
+            }
+
             KeyValuePair<string, int> info = preloadAssetBundles[CurAssetC];
 
             string name = info.Key;
