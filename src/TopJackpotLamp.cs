@@ -43,8 +43,8 @@ public class TopJackpotLamp : MonoBehaviour
         foreach (TopLampPattern pattern in patterns)
         {
             // Segments start 10 lamps apart: pattern 0 at 0, pattern 1 at 10, pattern 2 at 20.
-            // With fewer lamps than the start offsets, this index is not wrapped here.
-            pattern.lastIndex = count* 10;
+            // With fewer lamps than the start offsets, this index wraps around the ring.
+            pattern.lastIndex = (count* 10) % lamps.Length;
             count++;
             for (int i = 0; i < pattern.length; i++)
             {
