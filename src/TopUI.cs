@@ -294,10 +294,10 @@ public class TopUI : UiResolutionSizeCheck
         var level = AccountManager.Instance.level;
         var exp = AccountManager.Instance.exp;
 
-        // The gap is split into 15 steps; a 300 gap moves 20 per frame. Integer division can give
-        // 0 for gaps under 15, and then the gauge never moves and the animation never ends unless
-        // the target drops.
+        // The gap is split into 15 steps; a 300 gap moves 20 per frame. Gaps under 15 move at
+        // least 1 per frame.
         expGageAniValue = (exp - userExp) / EXP_GAGE_ANI_STEP;
+        if (expGageAniValue == 0) expGageAniValue = 1;
         isExpGageAni = true;
 
         // The level-up popup and the new level range are applied at once, while the gauge keeps
