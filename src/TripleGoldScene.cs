@@ -37,17 +37,22 @@ public class TripleGoldScene : GameScene
 
 	/// <summary>
 	/// Keeps transformedSymbols in step with the spin result before the base end-of-spin runs: it
-	/// fills in transformed cells or clears them all.
+	/// clears all cells, then fills in transformed cells when transforms are on.
 	/// </summary>
 	protected override IEnumerator EndSpin()
 	{
 		if (slotMachine.symbolTransformOn)
 		{
+			for (int ir = 0; ir < slotMachine.totalReel; ++ir)
+			{
+				for (int il = 0; il < slotMachine.totalLine[ir]; ++il)
+					transformedSymbols[ir][il] = null;
+			}
 			foreach (var t in slotMachine.symbolTransform.transforms)
 			{
 				int line = t["y"];
 				int reel = t["x"];
-				// Only empty cells are filled, so a symbol already recorded for a cell is kept.
+				// Cells were cleared above, so each transformed cell takes its symbol from this spin.
 				if (transformedSymbols[reel][line] == null)
 					transformedSymbols[reel][line] = reelLines[reel].GetVisibleTile(line).GetComponent<NewSymbol>();
 			}
