@@ -41,8 +41,9 @@ public class UiAchieveItem : MonoBehaviour {
                 Achieve_Reward_Image.gameObject.SetActive(false);
                 Achieve_Reward_Text.text = string.Empty;
             } else if (reward.type == "coin" || reward.type == "vipPoint") {
-                // The reward image is never reactivated here, so a row reused after an emblem or
-                // unknown reward keeps it hidden.
+                // The reward image is reactivated here, so a row reused after an emblem or
+                // unknown reward shows it again.
+                Achieve_Reward_Image.gameObject.SetActive(true);
                 Achieve_Reward_Image.sprite = GetRewardImage(reward.type);
                 Achieve_Reward_Text.text = reward.value.ToString();
             } else {
