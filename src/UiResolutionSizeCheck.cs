@@ -67,7 +67,7 @@ public class UiResolutionSizeCheck : MonoBehaviour
         float workRate = resolutionWorkRate / _resolutionWorkRate;
 
         // Applies the same rate to x and y.
-        _tr.localScale = new Vector2( workRate , workRate );
+        _tr.localScale = new Vector3( workRate , workRate , _tr.localScale.z );
 
         return workRate;
     }
