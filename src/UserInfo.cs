@@ -52,9 +52,9 @@ public class UserInfo
             if (string.IsNullOrEmpty(facebookName) == false)
                 return facebookName;
 
-            // Since a non-null type never equals both null and "facebook", this is true for every
-            // type, so the empty-string return below is never reached.
-            if (type != null || type != "facebook")
+            // Any type other than "facebook", including null, gets a guest name; a Facebook user
+            // whose Facebook name is not known yet gets the empty string below.
+            if (type == null || type != "facebook")
                 return MakeGuestName();
 
             return string.Empty;
