@@ -39,6 +39,7 @@ public class WWWManager : SingletonPattern.Singleton<WWWManager>
     /// the value in place when the class initializes.
     /// </summary>
     static string URL_BASE = "https://game.example";
+    static readonly string URL_BASE_DEFAULT = URL_BASE;
 
     public static readonly string URL_VERSION = URL_BASE + "/version";
     public static readonly string URL_JOIN = URL_BASE + "/user/join";
@@ -338,9 +339,17 @@ public class WWWManager : SingletonPattern.Singleton<WWWManager>
 	/// </summary>
     public void RedirectGameServer(string url)
     {
-        // Affects only URLs built later from URL_BASE; the URL_ fields already hold the earlier
-        // base.
+        // The URL_ fields keep the earlier base; SendRequest maps them onto the current URL_BASE.
         URL_BASE = url;
+    }
+
+    private static string ResolveUrl(string url)
+    {
+        if (url != null && URL_BASE != URL_BASE_DEFAULT && url.StartsWith(URL_BASE_DEFAULT, System.StringComparison.Ordinal))
+        {
+            return URL_BASE + url.Substring(URL_BASE_DEFAULT.Length);
+        }
+        return url;
     }
 
     public void RedirectSocketServer(string url)
@@ -394,11 +403,11 @@ public class WWWManager : SingletonPattern.Singleton<WWWManager>
     {
         if( request.dataType == WWWRequest.DATA_TYPE.Dictionary )
         {
-            helper.Post( request.id, request.url, request.param as IDictionary<string, string> );
+            helper.Post( request.id, ResolveUrl( request.url ), request.param as IDictionary<string, string> );
         }
         else
         {
-            helper.PostJson( request.id, request.url, request.param as string );
+            helper.PostJson( request.id, ResolveUrl( request.url ), request.param as string );
         }
     }
     #endregion
