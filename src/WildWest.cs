@@ -56,6 +56,7 @@ public class WildWest : GameScene {
             // A reel counts as a wild column only when every visible row on it is wild; the last
             // such reel wins.
             bool isWildColumn = false;
+            int prevWildColumnIndex = wildColumnIndex;
             
             for (int i = 0; i < slotMachine.totalReel; i++)
             {
@@ -79,7 +80,7 @@ public class WildWest : GameScene {
                         MoveWildColumnTo(i);
                     }
                 }
-                else if (wildColumnIndex == i)
+                else if (prevWildColumnIndex == i)
                 {
                     // Restore the symbol of the wild column
                     reelLines[i].SetSymbolSheet(slotMachine.virtualReels[reelType][i].reel, slotMachine.virtualReels[reelType][i].spin);
@@ -188,10 +189,10 @@ public class WildWest : GameScene {
         }
         else
         {
-            // Hooks the current track's completion so the column is hidden once the fade-out ends;
-            // this needs a track 0 entry to exist.
-            wildColumnAnimation.state.GetCurrent(0).Complete += OnWildColumnHidden;
+            // Hooks the fade-out entry's completion so the column is hidden once the fade-out ends;
+            // the fade-out is started first so track 0 holds its entry.
             wildColumnAnimation.AnimationName = WILD_COLUMN_HIDE;
+            wildColumnAnimation.state.GetCurrent(0).Complete += OnWildColumnHidden;
         }
     }
 
