@@ -21,6 +21,6 @@ public class WinCoinJumpEffect : MonoBehaviour
     {
         // Meant to read true until the animation finishes; it requires StartCoinAni to have set
         // coinAni first.
-        return coinAni.GetCurrentAnimatorStateInfo(0).length > coinAni.GetCurrentAnimatorStateInfo(0).normalizedTime;
+        return coinAni.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f;
     }
 }
