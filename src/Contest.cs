@@ -18,12 +18,12 @@ public class Contest : MonoBehaviour {
   /// unchanged.
   /// </summary>
   public void Refresh(OngoingContestRanking _ongoingContestPlace){
-    Text nameTitle	= (Text) transform.FindChild("TitleText").GetComponent<Text>();
+    Text nameTitle	= transform.FindChild("TitleText").GetComponent<Text>();
     nameTitle.text = DisplayTextUtil.TypeToSlotsTitle(_ongoingContestPlace.type);
 
-    Image icon = (Image) transform.FindChild ("IconImage").GetComponent<Image> ();
+    Image icon = transform.FindChild ("IconImage").GetComponent<Image> ();
 
-    Text place = (Text) transform.FindChild("RankingText").GetComponent<Text>();
+    Text place = transform.FindChild("RankingText").GetComponent<Text>();
     place.text = DisplayTextUtil.MakeRankingText(_ongoingContestPlace.ranking);
   }
 }

@@ -131,7 +131,7 @@ public class DailyBonusResult : MonoBehaviour
 		// Counters stay at 0 when the count is below 1.
 		if (resultData.likeCount >= 1) 
 		{
-			likeCountText.SetNumberText ((long)resultData.likeCount, 0.8f);
+			likeCountText.SetNumberText (resultData.likeCount, 0.8f);
 		}
 	}
 
@@ -139,7 +139,7 @@ public class DailyBonusResult : MonoBehaviour
 	{
 		if (resultData.friendCount >= 1)
 		{
-			friendCountText.SetNumberText ((long)resultData.friendCount, 0.8f);
+			friendCountText.SetNumberText (resultData.friendCount, 0.8f);
 		}
 	}
 
@@ -147,7 +147,7 @@ public class DailyBonusResult : MonoBehaviour
 	{
 		if (resultData.missingCount >= 1)
 		{
-			missingCountText.SetNumberText ((long)resultData.missingCount, 0.8f);
+			missingCountText.SetNumberText (resultData.missingCount, 0.8f);
 		}
 	}
 
@@ -166,7 +166,7 @@ public class DailyBonusResult : MonoBehaviour
 
 	public void Skip()
 	{
-		Animator animator = GetComponent<Animator> () as Animator;
+		Animator animator = GetComponent<Animator> ();
 		AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo (0);
 
 		for (int i = 0; i < unitKeyFames.Length; ++i) 

@@ -227,7 +227,7 @@ public class DisplayTextUtil
     public static string GetTimeString(float _time, bool _blank = true)
     {
         int m = (int)(_time / 60);
-        int h = (int)(m / 60);
+        int h = m / 60;
         int s = (int)(_time % 60);
         m = m % 60;
 

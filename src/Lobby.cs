@@ -164,7 +164,7 @@ public class Lobby : MonoBehaviour
         // On a failed banner response the failure is reported, and the popup is closed.
         if(resultCode == WWWResult.SUCCESS)
         {
-            int _localL = (int)_data["data"].Count;
+            int _localL = _data["data"].Count;
 
             JsonData test = _data["data"];
             for (int i = 0; i< _localL; i++)

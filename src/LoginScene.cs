@@ -510,6 +510,6 @@ public class LoginScene : MonoBehaviour {
         loginStep++;
         // Integer division happens before the float cast, so progress moves in whole-percent
         // steps: 4 of 9 gives 400/9 = 44.
-        statusText.UpdateProgress((float)(100 * loginStep / TotalLoginStep));
+        statusText.UpdateProgress(100 * loginStep / TotalLoginStep);
     }
 }

@@ -186,7 +186,7 @@ public class PaylineSlot : MonoBehaviour
             // many units.
             if( topOffset != null )
             {
-                offset = (float)topOffset[column];
+                offset = topOffset[column];
             }
 
             for (uint row = 0; row < lineCount; row++)

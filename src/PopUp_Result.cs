@@ -164,7 +164,7 @@ public class PopUp_Result : PopUpCommon {
             // Count always starts from zero.
             CoinText.ResetNumberText(0);
 			//	모바일과 유니티 씬간의 버전이 달라 Action으로 캐스팅이 가능하지만 강제로 형변환
-			CoinText.SetNumberText(resultCoins, parts.coinDuration, (System.Action<long>)CoinNumberChanged);
+			CoinText.SetNumberText(resultCoins, parts.coinDuration, CoinNumberChanged);
         }
         else
         {

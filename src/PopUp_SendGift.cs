@@ -346,8 +346,7 @@ public class PopUp_SendGift : PopUpCommon
 			Destroy(child.gameObject);
 		}
 
-		RectTransform rt = InBoxScrollContent as RectTransform;
-		rt.sizeDelta = new Vector2(rt.sizeDelta.x, InBoxHeight * mails.Count);
+		InBoxScrollContent.sizeDelta = new Vector2(InBoxScrollContent.sizeDelta.x, InBoxHeight * mails.Count);
 
 		for(int i = 0; i < mails.Count; i++) {	    
 			GameObject inboxObj = GetPrefab(mails[i]);
@@ -430,8 +429,7 @@ public class PopUp_SendGift : PopUpCommon
 	void	AddMailToPanel(MailDetails _mailDetail)
 	{
 		int childCount = InBoxScrollContent.childCount;
-		RectTransform rt = InBoxScrollContent as RectTransform;
-		rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.y + (InBoxHeight));
+		InBoxScrollContent.sizeDelta = new Vector2(InBoxScrollContent.sizeDelta.x, InBoxScrollContent.sizeDelta.y + (InBoxHeight));
 
 		GameObject inboxObj = GetPrefab(_mailDetail);
 		if(inboxObj == null){

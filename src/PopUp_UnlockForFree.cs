@@ -72,7 +72,7 @@ public class PopUp_UnlockForFree : PopUpCommon {
 	/// full.
 	/// </summary>
 	void Update() {
-		RemainTime				+= (float)Time.deltaTime;
+		RemainTime				+= Time.deltaTime;
 		if(RemainTime > MaxTime) {
 			RemainTime			= MaxTime;
 		}

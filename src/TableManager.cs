@@ -90,7 +90,7 @@ public class TableManager : Singleton<TableManager> {
 
     JsonData data = _data ["data"];
     VipTableCount =  (int) data ["total_row"];
-    foreach (JsonData i in (IEnumerable) data["table"]) {
+    foreach (JsonData i in data["table"]) {
       Table.VIP.Table vip = new Table.VIP.Table ();
       vip.level = (int) i["level"];
       vip.minPoint = (int) i["minPoint"];
@@ -127,7 +127,7 @@ public class TableManager : Singleton<TableManager> {
     long coinsSave = ResponseUtil.IntOrLongToLong(data["coinsSaved"]);
     AccountManager.Instance.vaultCoins = coinsSave;
 
-    foreach (JsonData i in (IEnumerable) data["table"]) {
+    foreach (JsonData i in data["table"]) {
       VaultInfo vi = new VaultInfo ();
       vi.id = (int) i["id"];
       vi.level = (int) i["level"];
@@ -168,7 +168,7 @@ public class TableManager : Singleton<TableManager> {
     // no tie-break by id.
     Dictionary<string, long> minSpinAchieveBySlotId = new Dictionary<string, long>();
 
-    foreach (JsonData _data in (IEnumerable) _table["achievements"]) {
+    foreach (JsonData _data in _table["achievements"]) {
       bool recvReward = false;
       if(JsonDataContainsKey(_data, "recvReward")){
         recvReward = (bool)_data["recvReward"];
@@ -202,7 +202,7 @@ public class TableManager : Singleton<TableManager> {
 
     // Second pass keeps every rewarded achievement, but only the next unrewarded one per type or
     // slot; slot entries sharing the minimum value all stay.
-    foreach (JsonData _data in (IEnumerable) _table["achievements"]) {
+    foreach (JsonData _data in _table["achievements"]) {
       Table.Achievement.Table achieveData = JsonMapper.ToObject<Table.Achievement.Table>(_data.ToJson());
 
       achieveData.title = DisplayTextUtil.FindWordAndChange(achieveData.title, "value", achieveData.requirement.value.ToString());
@@ -259,7 +259,7 @@ public class TableManager : Singleton<TableManager> {
 
     this.EmblemHas = false;
 
-    foreach (JsonData i in (IEnumerable) data["emblems"]) {
+    foreach (JsonData i in data["emblems"]) {
       Table.Emblem.Data emblemData = new Table.Emblem.Data ();
       emblemData.id = (int)i ["id"];
       emblemData.imagePath = (string)i ["imagePath"];
@@ -285,7 +285,7 @@ public class TableManager : Singleton<TableManager> {
 
     this.PortraitHas = false;
 
-    foreach (JsonData i in (IEnumerable) data["portraits"]) {
+    foreach (JsonData i in data["portraits"]) {
       Table.Emblem.Data emblemData = new Table.Emblem.Data ();
       emblemData.id = (int)i ["id"];
       emblemData.title = (string)i ["title"];
