@@ -347,21 +347,21 @@ public class LeaderBoardPopup : PopUpCommon
         if(nowButton)
         {
             nowButton.transform.FindChild("OnText").gameObject.SetActive(currentOffsets[(int)(period)] == 0);
-            nowButton.enabled = (currentOffsets[(int)(period)] == 0) ? false : true;
+            nowButton.enabled = currentOffsets[(int)(period)] != 0;
             nowButton.GetComponent<ToggleButton>().SetToggle(!nowButton.enabled);
         }
 
         if(lastButton)
         {
             lastButton.transform.FindChild("OnText").gameObject.SetActive(currentOffsets[(int)(period)] == 1);
-            lastButton.enabled = (currentOffsets[(int)(period)] == 1) ? false : true;
+            lastButton.enabled = currentOffsets[(int)(period)] != 1;
             lastButton.GetComponent<ToggleButton>().SetToggle(!lastButton.enabled);
         }
 
         if(previousButton)
         {
             // The Next button is never disabled here, and nextButtonClicked has no upper limit.
-            previousButton.interactable = (currentOffsets[(int)(period)] > 0) ? true : false;
+            previousButton.interactable = currentOffsets[(int)(period)] > 0;
         }
     }
 

@@ -415,7 +415,7 @@ public class MonsterPicnic : GameScene
                     // The counts come only from reels to the left, because this reel is counted in
                     // the loop below. Example: scatters on reels 0 and 1 make reel 2 a fever reel
                     // if it also holds one.
-                    result[i] = (scatterCnt >= 2 || bonusCnt >= 2 || freeChoiceCnt >= 2) == true ? true : false;
+                    result[i] = scatterCnt >= 2 || bonusCnt >= 2 || freeChoiceCnt >= 2;
                     break;
                 }
             }

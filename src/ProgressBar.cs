@@ -29,7 +29,7 @@ public class ProgressBar : MonoBehaviour
 					effectSpine.localPosition = new Vector3 (w, effectSpine.localPosition.y, -1f);
 					// Hides the effect while the bar is narrower than 5 units, so it does not show
 					// at the empty end.
-					effectSpine.gameObject.SetActive (w > 5f ? true : false);
+					effectSpine.gameObject.SetActive (w > 5f);
 				}
 			}
 

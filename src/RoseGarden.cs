@@ -270,6 +270,6 @@ public class RoseGarden : GameScene
     {
         base.ShowSymbolEffectOnPayLine(duration, rule, lineId, symbol, count, rightMost);
         // free game 일때만 wild 연출 x2
-        ChangeWildSymbol(gameState == GAME_STATE.ST_GAME_FREE ? true : false);
+        ChangeWildSymbol(gameState == GAME_STATE.ST_GAME_FREE);
     }
 }

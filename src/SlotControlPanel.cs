@@ -290,7 +290,7 @@ public class SlotControlPanel : UiResolutionSizeCheck
     {
         // A negative spin count means no free game is running; zero or more turns the free game
         // display on.
-        isFreeGame = (_spinCount >= 0) ? true : false;
+        isFreeGame = _spinCount >= 0;
 
         if (!isFreeGame)
         {

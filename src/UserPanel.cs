@@ -93,7 +93,7 @@ public class UserPanel : MonoBehaviour {
 	protected virtual void SetUserLv(Text text)
 	{
 		// Level 0 or below hides the label; the text is still set.
-		text.gameObject.SetActive(pu.level > 0 ? true : false);
+		text.gameObject.SetActive(pu.level > 0);
 		text.text = "Lv." + pu.level;
 	}
 

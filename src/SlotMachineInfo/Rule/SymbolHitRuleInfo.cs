@@ -31,7 +31,7 @@ namespace SlotMachineInfo.Rule
 		public bool Contains(int index)
 		{
 			// Ids of 32 or more wrap through C#'s shift masking and test a lower bit.
-			return (((int)symbols & (1 << index)) == 0) ? false : true;
+			return ((int)symbols & (1 << index)) != 0;
 		}
 
 		public bool IsUndefined()
