@@ -367,7 +367,7 @@ public class BG_Mermaid : ExtraGame
 	private IEnumerator StartAction()
 	{
 
-		Spwan();
+		Spawn();
 
 		// If the request fails or the session parameter is null, bonusStageResult stays null and
 		// this wait never ends.
@@ -381,11 +381,11 @@ public class BG_Mermaid : ExtraGame
 	}
 
 	// 새로운 환경 보너스 초기화
-	private void Spwan()
+	private void Spawn()
 	{
 		for (var q = 0; q < boxList.Count; q++)
 		{
-			boxList[q].Spwan();
+			boxList[q].Spawn();
 		}
 	}
 

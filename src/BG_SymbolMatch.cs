@@ -101,7 +101,7 @@ public class BG_SymbolMatch : ExtraGame {
 
 	IEnumerator StartAction ()
 	{
-		Spwan ();
+		Spawn ();
 
 		// Waits with no timeout; a failed response stops this wait and ends the game from
 		// RequestBonusGameCallback.
@@ -124,9 +124,9 @@ public class BG_SymbolMatch : ExtraGame {
 	}
 	#endregion
 
-	void Spwan() {
+	void Spawn() {
 		for(int i = 0; i < boxList.Count; i++) {
-			boxList [i].Spwan ();
+			boxList [i].Spawn ();
 		}
 	}
 

@@ -164,12 +164,12 @@ public class Lobby : MonoBehaviour
         // On a failed banner response the failure is reported, and the popup is closed.
         if(resultCode == WWWResult.SUCCESS)
         {
-            int _localL = _data["data"].Count;
+            int bannerCount = _data["data"].Count;
 
-            JsonData test = _data["data"];
-            for (int i = 0; i< _localL; i++)
+            JsonData bannerData = _data["data"];
+            for (int i = 0; i< bannerCount; i++)
             {
-                EventBannerInfo _bannerRow = JsonMapper.ToObject<EventBannerInfo>(test[i].ToJson());
+                EventBannerInfo _bannerRow = JsonMapper.ToObject<EventBannerInfo>(bannerData[i].ToJson());
 
                 _bannerInfo.Add(_bannerRow);
             }

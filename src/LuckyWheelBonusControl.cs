@@ -27,7 +27,7 @@ public class LuckyWheelBonusControl : MonoBehaviour
     /// </summary>
     private bool IsZoomIn = false;
     /// <summary>
-    /// Set only once the wheel is ready to spin. WheelWheel clears it so a second server reply
+    /// Set only once the wheel is ready to spin. TurnWheel clears it so a second server reply
     /// cannot start a second spin.
     /// </summary>
     private bool IsWheelEnd = false;
@@ -186,7 +186,7 @@ public class LuckyWheelBonusControl : MonoBehaviour
         RequestBonusGame();
     }
 
-    void WheelWheel()
+    void TurnWheel()
     {
         if (IsWheelEnd == false)
             return;
@@ -292,7 +292,7 @@ public class LuckyWheelBonusControl : MonoBehaviour
         bonusStageResult = JsonMapper.ToObject<LuckWheelBonusResult>(_jsonResultString);
 
 
-        WheelWheel();
+        TurnWheel();
     }
 
     /// <summary>

@@ -46,7 +46,7 @@ public class SecretBox : RayObject
         }
     }
 
-    public void Spwan()
+    public void Spawn()
     {
         isOpen = false;
         this.SetEnable(true);
