@@ -369,8 +369,8 @@ public class BG_Mermaid : ExtraGame
 
 		Spawn();
 
-		// If the request fails or the session parameter is null, bonusStageResult stays null and
-		// this wait never ends.
+		// If the session parameter is null, bonusStageResult stays null and this wait never ends,
+		// behind the dialog that reloads Login; a failed reply quits the game instead.
 		yield return new WaitWhile(() => bonusStageResult == null); //결과가 올 때 까지 대기
 
 		isReady = true; //게임 시작
@@ -1036,14 +1036,14 @@ public class BG_Mermaid : ExtraGame
 			yield return new WaitForSeconds(iconActionLength);
 			prize += rewardPrize;
 			yield return new WaitForSeconds(textActionLength);
+		}
 
-			// triesLeft 에는 GetResultCount에서 미리 계산된 총 대상 잭팟 당첨내역 개수가 보관되어 있습니다.
-			if (triesLeft <= 0)
-			{
-				gameOver = true;
-				yield return new WaitForSeconds(textActionLength);
-				StartCoroutine(ShowRemains()); //남은 상자 공개 후 결과 팝업을 띄우는 코루틴
-			}
+		// triesLeft 에는 GetResultCount에서 미리 계산된 총 대상 잭팟 당첨내역 개수가 보관되어 있습니다.
+		if (triesLeft <= 0)
+		{
+			gameOver = true;
+			yield return new WaitForSeconds(textActionLength);
+			StartCoroutine(ShowRemains()); //남은 상자 공개 후 결과 팝업을 띄우는 코루틴
 		}
 
 		// 선택 다시 진행하도록
@@ -1123,7 +1123,11 @@ public class BG_Mermaid : ExtraGame
 
 		}
 		else
-		{ }
+		{
+			StopAllCoroutines();
+			isReady = false;
+			Quit();
+		}
 	}
 
 

@@ -31,6 +31,34 @@ public class BonusGameTests : MachineTest
     }
 
     [Fact]
+    public void MermaidGameEndsWhenTheServerRefusesItAndAfterALastPickThatIsNoWitch()
+    {
+        var scene = (UnderTheSea)EnterMachine("UnderTheSea");
+        BG_Mermaid bonus = Get<BG_Mermaid>(scene, "bonusController");
+        var boxes = Get<System.Collections.Generic.List<SecretBox>>(bonus, "boxList");
+        GameObject selecting = Get<GameObject>(bonus, "selectingObject");
+        string bonusSpin = "{\"gameData\":{\"reward\":{\"bonusGame\":{\"value\":1,\"stage\":1}}}}";
+
+        Server.QueueSpinReply(bonusSpin);
+        Server.QueueBonusReply("{\"miniGame\":[\"Nimo\",\"Pearl\"],\"winCoins\":1300}");   // no Witch: both picks are the game
+        scene.OnSpinButton();
+        StepUntil(() => boxes[0].ClickDelegate != null);
+        boxes[0].Click();
+        StepUntil(() => Get<int>(bonus, "rewardIndex") < 0);
+        boxes[1].Click();
+        StepUntil(() => !selecting.activeSelf);
+        Assert.Equal(Server.UserByToken(AccountManager.Instance.token).coins, AccountManager.Instance.credit);
+
+        Steps(60);
+        Server.QueueSpinReply(bonusSpin);
+        Server.QueueReply("/game/bonusGame", "{\"code\":1,\"code_msg\":\"Try again later\",\"data\":null}");
+        scene.OnSpinButton();
+        StepUntil(() => Server.RequestLog.Count(p => p == "/game/bonusGame") == 2);
+        StepUntil(() => !Get<SlotMachine>(scene, "slotMachine").bonusGameOn);   // the refusal quits the game
+        Assert.False(selecting.activeSelf);
+    }
+
+    [Fact]
     public void SymbolMatchPicksUntilAPrizeShowsThreeTimesThenRevealsTheRestAndCredits()
     {
         var scene = (Slot21th)EnterMachine("Slot21th");
