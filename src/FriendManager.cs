@@ -318,7 +318,7 @@ public class FriendManager
 	}
 
 	/// <summary>
-	/// Sends gifts one at a time: each success starts the next request, so they never overlap. When
+	/// Sends gifts one at a time: each answer starts the next request, so they never overlap. When
 	/// the queue is empty, listeners are notified and the loading popup is closed.
 	/// </summary>
 	private void SendGiftRequests(Queue userIds){
@@ -362,10 +362,10 @@ public class FriendManager
 							}
 
 						}
-						// This recursive call moves to the next id only after a success. A failed
-						// response stops the chain and leaves the popup shown.
-						SendGiftRequests (userIds);
 					}
+					// This recursive call moves to the next id once the answer is in, whether the
+					// gift was taken or refused, so the requests never overlap.
+					SendGiftRequests (userIds);
 				}),  2);
 			}
 

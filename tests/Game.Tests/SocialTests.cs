@@ -172,6 +172,20 @@ public class SocialTests : GameTest
     }
 
     [Fact]
+    public void GiftsToSeveralFriendsGoOnPastOneTheServerRefuses()
+    {
+        FriendListPanel list = Friends();
+        Server.QueueReply("/friend/sendGift", "{\"code\":1,\"code_msg\":\"Try again later\",\"data\":null}");
+
+        StandInUser.SendNextRequestTo("npc0", "npc1");
+        list.ClickedSendGifts();
+        StepUntil(() => Server.UserByUserId("npc1").mails.Count == 1);
+        Steps(3);
+        Assert.Empty(Server.UserByUserId("npc0").mails);
+        Assert.DoesNotContain("sendgift", Get<HashSet<string>>(PopupManager.Instance, "loadingPopupObjects"));
+    }
+
+    [Fact]
     public void BeSocialSharesAndInvitesThroughTheSignInService()
     {
         GuestLoginToLobby();
