@@ -86,7 +86,7 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
             {
 
                 Texture2D _tex = www.texture;
-                if (_tex != null)
+                if (_tex != null && !UsingTextureList.ContainsKey(_textureNameList[_texture]))
                 {
                     AddUsingTexture(_textureNameList[_texture], _tex);
                 }
@@ -105,7 +105,8 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
 
 		if(sp == null)
 		{
-			GetSprite(_name, _image);
+			// A cached texture comes back at once; otherwise the download fills the image later.
+			_image.sprite = GetSprite(_name, _image) ?? _image.sprite;
 		}
 		else
 		{
@@ -248,6 +249,12 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
 
     public Sprite GetSprite(string _name, Image _im)
     {
+        // An image still waiting on another name leaves that download, as in SetSpriteByUrl.
+        if (waitForTextureSprite.isWaiting(_im) && waitForTextureSprite.GetUrl(_im) != _name)
+        {
+            waitForTextureSprite.Remove(_im);
+        }
+
         if (UsingTextureList.ContainsKey(_name))
         {
             Texture2D tex = GetUsingTexture(_name);
@@ -256,12 +263,16 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
         }
         else
         {
-            // Only the first image asking for a name is registered; later images for the same name
-            // are not filled by this download.
+            // Only the first image asking for a name starts a download; later images for the same
+            // name join it.
             if (!waitForTextureSprite.isWaiting(_name))
             {
                 waitForTextureSprite.Add(_name, _im);
                 StartCoroutine(DownSingleTexture(_name));
+            }
+            else if (!waitForTextureSprite.isWaiting(_im))
+            {
+                waitForTextureSprite.Add(_name, _im);
             }
         }
 
@@ -288,6 +299,12 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
             }
 
         }// if (www.error == null && www.size > 0)
+
+        // A failed download lets go of its images, so a later request tries again.
+        if (waitForTextureSprite.isWaiting(_textureName))
+        {
+            waitForTextureSprite.Remove(_textureName);
+        }
 
         www.Dispose();
     }//private IEnumerator DownSingleTexture(string _textureName)
@@ -347,6 +364,11 @@ public class DownLoadTexture : Singleton<DownLoadTexture>
             }
 
         }// if (www.error == null && www.size > 0)
+
+        if (waitForTextureSprite.isWaiting(_url))
+        {
+            waitForTextureSprite.Remove(_url);
+        }
 
         www.Dispose();
     }//private IEnumerator DownSingleTextureByUrl(string _url)
