@@ -55,7 +55,7 @@ public class JackpotNoticePanel : MonoBehaviour
 	public void Add(JackpotNotice.NoticeData data)
 	{
 		noticeQueue.Enqueue(data);
-		// Only one display coroutine runs at a time; each run shows at most one notice.
+		// Only one display coroutine runs at a time; each run shows every notice it can take.
 		if (coroutine == null) {
 			coroutine = StartCoroutine(PopupNotice());
 		} 
@@ -77,7 +77,7 @@ public class JackpotNoticePanel : MonoBehaviour
 	IEnumerator PopupNotice()
 	{
 		var data = GetNextNotice();
-		if (data != null) {
+		while (data != null) {
 			if (elements.Count > 0) {
 				// Each existing element moves down one slot: element 0 goes to elementsTop - 120,
 				// element 1 to elementsTop - 240.
@@ -105,6 +105,7 @@ public class JackpotNoticePanel : MonoBehaviour
 				CloseElement (elements [elements.Count - 1]);
 
 			yield return new WaitForSeconds(0.5f);
+			data = GetNextNotice();
 		}
 		// Yields once so coroutine is cleared after StartCoroutine has stored it, also when
 		// nothing was shown.

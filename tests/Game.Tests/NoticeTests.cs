@@ -32,6 +32,10 @@ public class NoticeTests : GameTest
         JackpotNotice shown = panel.GetComponentsInChildren<JackpotNotice>(true).Single();
         Assert.Equal("X 20", Get<Text>(shown, "winMultiple").text);
 
+        foreach (int multiple in new[] { 30, 40 })   // two at once: both slide in, one after the other
+            NoticeHub.Push("win_notice_s2c", Notice(new Dictionary<string, object> { { "slotId", slot }, { "multiple", multiple }, { "winCoin", 1000000L } }));
+        StepUntil(() => panel.GetComponentsInChildren<JackpotNotice>(true).Length == 3, 60);
+
         WWWManager.Instance.NoticeSocketClose();
         Assert.Empty(NoticeHub.Connected);
     }
