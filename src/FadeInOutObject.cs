@@ -48,6 +48,7 @@ public class FadeInOutObject : MonoBehaviour
             return false;
         }
         FadeTween = FadeSprite.DOFade(_toAlpha, Duration).SetDelay(Delay).SetLoops(_loopCount, LoopType.Yoyo).OnComplete(EndFadeInOut);
+        EffectEndCallBack = null;
         return true;
     }
     public bool StartFadeInOut_LuckyWheel(int _loopCount, float _toAlpha, float _duration, float _delay, System.Action _effectEndCallBack = null)
@@ -65,12 +66,14 @@ public class FadeInOutObject : MonoBehaviour
         if (FadeTween != null && FadeTween.IsPlaying())
             FadeTween.Kill();
         FadeTween = FadeSprite.DOFade(_toAlpha, _duration).SetDelay(_delay).SetLoops(_loopCount, LoopType.Yoyo).OnComplete(EndFadeInOut);
+        EffectEndCallBack = null;
     }
     public void StartFadeInOut(int _loopCount, float _duration, float _delay)
     {
         if (FadeTween != null && FadeTween.IsPlaying())
             FadeTween.Kill();
         FadeTween = FadeSprite.DOFade(GetMaxAlpha, _duration).SetDelay(_delay).SetLoops(_loopCount, LoopType.Yoyo).OnComplete(EndFadeInOut);
+        EffectEndCallBack = null;
     }
     public void StartFadeInOut(int _loopCount, float _toAlpha, System.Action _callBack)
     {
