@@ -382,11 +382,11 @@ public class ClassicLine : MonoBehaviour
 
     public void Stop(bool fever, Action callback = null, AudioClip _feverSound = null)
     {
-        stopCallback = callback;
         // A second stop is ignored unless it upgrades a normal reserved stop to fever; stops
-        // outside prespin or loop are always ignored.
+        // outside prespin or loop are always ignored, and keep the callback already given.
         if ((stopReserved && (!feverMode || fever))
             || (spinState != SPIN_STATE.ST_SPIN_PRESPIN && spinState != SPIN_STATE.ST_SPIN_LOOP)) return;
+        stopCallback = callback;
 
         stopReserved = true;
         // A pending fever stop is cancelled with its glow and sound before the new stop starts.
